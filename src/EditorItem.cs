@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class EditorItem : MonoBehaviour
+{
+	[ItemName]
+	public string Name;
+}

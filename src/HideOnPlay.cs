@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class HideOnPlay : MonoBehaviour
+{
+    void Awake()
+    {
+        gameObject.SetActive(false);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class Play : MonoBehaviour
+{
+    void OnClick()
+    {
+        LevelMenuHandler.Get.Play();
+    }
+}
