@@ -40,6 +40,12 @@ public class AnalyticsManager : MonoBehaviour
         FB.LogAppEvent(name, valueToSum, data);
     }
 
+    // An event with one property and a summed value, such as ("BuyItem", item name, price, level).
+    public void LogEvent(string name, string key, string value, int valueToSum)
+    {
+        LogEvent(name, valueToSum, new Dictionary<string, object>() { { key, value } });
+    }
+
     public void LogPurchase(float priceAmount, string currency, string packageName )
     {
         Dictionary<string, object> properties = new Dictionary<string, object>();

@@ -1,7 +1,7 @@
 /*
  * Holds the player's save data in one persistent object, and loads and writes it as XML in the
- * app's persistent data folder. Attack, defense and mana are derived from that data rather than
- * stored in it. Level, chest and objective events look up or create a progress entry and then save
+ * app's persistent data folder. Attack, defense and mana are derived from that data (the level-up
+ * stats aside). Level, chest and objective events look up or create a progress entry and then save
  * at once. A downloaded compressed save that replaces the current one only raises a flag. Update
  * then writes and reloads it and sends the menu back to chapter selection.
  */
@@ -51,6 +51,9 @@ public class ChouchouData : MonoBehaviour
 
         public int Level = 1;
         public int HP = 25;
+        public int Attack;
+        public int Defense;
+        public int Mana;
         /// <summary>
         /// Slot 0 always starts with the heal spell, and Reset copies that slot into Items so the
         /// spell is also owned.
@@ -372,6 +375,13 @@ public class ChouchouData : MonoBehaviour
             return String.Empty;
         }
         return Data.Spells[index];
+    }
+
+    public bool IsEquipped(ShopItemType type, string itemName)
+    {
+        if (type == ShopItemType.Weapon) return ShopItems.Get.GetCurrentWeapon().Name == itemName;
+        if (type == ShopItemType.Shield) return ShopItems.Get.GetCurrentShield().Name == itemName;
+        return IsSpellEquipped(itemName);
     }
 
     public bool IsSpellEquipped(string itemName)

@@ -57,7 +57,7 @@ public class DebugObject : MonoBehaviour
     {
         Sound.Get.Play("GUI_Click");
         DebugSettings.Get.UnlockAllLevels();
-        if (MenuManager.Get.CurrentMenu != MenuType.MAP_3D)
+        if (MenuManager.Get.CurrentMenu != MenuManager.MenuType.ChapterSelection)
         {
             MenuManager.Get.GoBack();
         }

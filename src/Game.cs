@@ -299,7 +299,7 @@ public class Game : MonoBehaviour
         }
 
         // ignore input while in ultimate transitions or casting spells
-        if (!mZoom && mZoomTimer == 0 && !SpellManager.Get.Casting && GameUI.Get.SpellGrid.CurrentState == SpellGrid.State.Normal)
+        if (!mZoom && mZoomTimer == 0 && !SpellManager.Get.Casting && GameUI.Get.SpellGrid.CurrentState == SpellGrid.State.Closed)
         {
             UpdateInput();
         }

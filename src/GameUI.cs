@@ -65,7 +65,7 @@ public class GameUI : MonoBehaviour
 		text.transform.GetChild(0).localScale *= 2.5f;
 	}
 
-	public void ShowFadingText(int value, Icon icon, float scale, Transform target = null)
+	public void ShowFadingText(int value, Icon icon, float scale = 1f, Transform target = null)
 	{
 		bool showSign = true;
 		Color textColor = Color.white;
@@ -110,7 +110,7 @@ public class GameUI : MonoBehaviour
 		text.GetComponent<FadingText>().Init(value, textColor, showSign);
 	}
 
-	public void SetHandTarget(UITarget target, bool leftToRight)
+	public void SetHandTarget(UITarget target, bool leftToRight = false)
 	{
 		if (target == UITarget.None)
 		{

@@ -196,9 +196,9 @@ public class GenerateShopPanel : MonoBehaviour
         switch (ItemType)
         {
             case ShopItemType.Weapon:
-                return ChouchouData.Get.Data.CurrentSword;
+                return ShopItems.Get.GetCurrentWeapon().Name;
             case ShopItemType.Shield:
-                return ChouchouData.Get.Data.CurrentShield;
+                return ShopItems.Get.GetCurrentShield().Name;
             case ShopItemType.Spell:
                 return ChouchouData.Get.Data.Spells[0];
             default:

@@ -110,7 +110,7 @@ public class Goal : MonoBehaviour
     {
         var icons = FindObjectsOfType<InGameObjective>();
         var objectives = Game.Get.Objectives.Where(objective => objective.Type == Objective.ObjectiveType.LimitedMoves ||
-            objective.Type == Objective.ObjectiveType.CollectSpecificItem ||
+            objective.Type == Objective.ObjectiveType.NotInUse ||
             objective.Type == Objective.ObjectiveType.NoKill ||
             objective.Type == Objective.ObjectiveType.NoTrap).ToArray();
 

@@ -6,13 +6,17 @@ using System.Collections.Generic;
 public class MenuManager : MonoBehaviour
 {
 	public delegate void EventHandler(object sender, EventArgs e);
-	public enum MenuType { ChapterSelection, LevelSelection, Options, Credits, MENU_COUNT }
+	public enum MenuType { ChapterSelection, LevelSelection, Options, Credits, MENU_COUNT, Shop, Chouchou }
 
 	public List<GameObject> Menus;
 
 	public UILabel TopBarTitle;
 
 	public Camera MenuCamera;
+
+	public GameObject Notification;
+
+	public GameObject InAppPurchases;
 
 	private static MenuManager sInstance;
 	
@@ -67,6 +71,11 @@ public class MenuManager : MonoBehaviour
 		Sound.Get.StopAmbient();		
         ShopTabs.Get.Show(levelSelected);
     }
+
+	public void ShowInAppPurchases()
+	{
+		InAppPurchases.SetActive(true);
+	}
 
 	public void EnableButtons(bool enable)
     {

@@ -17,12 +17,12 @@ public class SelectSpell : MonoBehaviour {
 
         string spellName = string.Empty;
         spellName = ChouchouData.Get.GetSpell(SpellNumber);
-        ShopItemDesc shopItemDesc = ShopItems.Get.Find(spellName);
+        ShopItemDesc shopItemDesc = ShopItems.Get.FindSpell(spellName);
 
         if (shopItemDesc != null)
         {
             mSprite.enabled = true;
-            mSprite.spriteName = ShopItems.Get.Find(spellName).Prefab;
+            mSprite.spriteName = ShopItems.Get.FindSpell(spellName).Prefab;
             mSprite.MakePixelPerfect();
             Background.normalSprite = "PastilleWSpell";
         }

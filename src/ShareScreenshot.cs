@@ -46,5 +46,6 @@ public class ShareScreenshot : MonoBehaviour
 
     void PostImage()
     {
+        File.WriteAllBytes(GetScreenShotPath(), sTexture.EncodeToJPG());
     }
 }

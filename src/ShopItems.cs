@@ -37,6 +37,8 @@ public class ShopItems : MonoBehaviour
 
 	public List<ShopItemDesc> Spells;
 
+	public List<ShopItemDesc> ShopItemList { get; private set; }
+
 	private static ShopItems sInstance;
 
 	public static ShopItems Get
@@ -115,7 +117,7 @@ public class ShopItems : MonoBehaviour
 		{
 			Debug.LogError("ShopItems.xml not found");
 		}
-		List<ShopItemDesc> list = Serialization.DeserialiseFromTextAsset<List<ShopItemDesc>>(textAsset);
+		List<ShopItemDesc> list = ShopItemList = Serialization.DeserialiseFromTextAsset<List<ShopItemDesc>>(textAsset);
 		// Entries are appended after whatever the lists already hold, so the lists must be
 		// non-null before Awake.
 		for (int i = 0; i < list.Count; i++)

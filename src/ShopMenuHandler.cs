@@ -181,10 +181,10 @@ public class ShopMenuHandler : MonoBehaviour
             switch (CurrentItemType)
             {
                 case ShopItemType.Weapon:
-                    ChouchouData.Get.Data.CurrentSword = mSelectedItem.Name;
+                    ChouchouData.Get.Data.Weapon = ShopItems.Get.Weapons.IndexOf(mSelectedItem);
                     break;
                 case ShopItemType.Shield:
-                    ChouchouData.Get.Data.CurrentShield = mSelectedItem.Name;
+                    ChouchouData.Get.Data.Shield = ShopItems.Get.Shields.IndexOf(mSelectedItem);
                     break;
                 default:
                     break;

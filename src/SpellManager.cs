@@ -283,6 +283,23 @@ public class SpellManager : MonoBehaviour
 
 		return SpellList.Find(x => x.Name == spellName);
 	}
+
+	/// <summary>
+	/// Shop preview on its own Chouchou: selecting highlights its tile, casting plays the spell's effect on it
+	/// </summary>
+	public void ShopSelectSpell(GameObject chouchou, Spell spell)
+	{
+		DeselectedSpell();
+		AddHighlight(chouchou.transform.localPosition, true);
+	}
+
+	public void ShopCastSpell(GameObject chouchou, Spell spell)
+	{
+		if (spell.TargetEffect != FX.Nothing)
+		{
+			FxManager.Get.PlayFollowing(spell.TargetEffect, chouchou.transform);
+		}
+	}
 	#endregion
 
 	#region Spell Cast

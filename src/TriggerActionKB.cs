@@ -33,7 +33,7 @@ public class TriggerActionKB : TriggerAction
     {
         GameUI.Get.Show(true);
        
-        if (mKingBling.CurrentState == KingBling.State.Idle)
+        if (mKingBling.CurrentState == KingBling.State.None)
         {
             Game.Get.DistanceCamera = DistanceFightCamera;
             mKingBling.FightBegin();

@@ -74,7 +74,7 @@ public class TutorialAction : TriggerAction {
 			ExecuteAction();
 		}
 
-		if(mShowHand && Game.Get.CurrentCameraBehaviour == Game.CamBehaviour.FIXED && !GameUI.Get.Hand.activeSelf) {
+		if(mShowHand && Game.Get.CurrentCameraBehaviour == Game.CameraBehaviour.None && !GameUI.Get.Hand.activeSelf) {
 			GameUI.Get.Hand.SetActive(true);
 		}
 
@@ -112,7 +112,7 @@ public class TutorialAction : TriggerAction {
 					if(mAnim != null && !mAnim.isPlaying) {
 						mAnim = null;
 					}
-					if(CameraTarget && Game.Get.CurrentCameraBehaviour == Game.CamBehaviour.FIXED  && !MessageBox.Get.IsVisible())  { //wait until cam is done
+					if(CameraTarget && Game.Get.CurrentCameraBehaviour == Game.CameraBehaviour.None  && !MessageBox.Get.IsVisible())  { //wait until cam is done
 						if(CamWaitTime > 0) {
 							CamWaitTime -= Time.deltaTime;
 						} else {

@@ -7,8 +7,11 @@ public class TutorialManager : MonoBehaviour
     public enum Tutorial
     {
         REVIEW,
-        ULTIMATE
+        ULTIMATE,
+        SHOP
     }
+
+    public bool TutorialInProgress { get; set; }
 
     public static TutorialManager Get
     {

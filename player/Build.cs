@@ -1,0 +1,120 @@
+// Helpers the scene builders share: nodes, prefabs, serialized fields and a few NGUI widgets (blank art).
+// Inside a class that has a Build method (the scenes), write global::Build.Node(...).
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+public static class Build
+{
+    // A GameObject under parent (or at the root when parent is null), local position zero.
+    public static GameObject Node(string name, GameObject parent)
+    {
+        GameObject go = new GameObject(name);
+        if (parent != null)
+        {
+            go.transform.parent = parent.transform;
+        }
+        go.transform.localPosition = Vector3.zero;
+        return go;
+    }
+
+    public static T Add<T>(string name, GameObject parent) where T : Component
+    {
+        return Node(name, parent).AddComponent<T>();
+    }
+
+    // An asset GameObject (no lifecycle) that Resources.Load finds at path.
+    public static GameObject Prefab(string path)
+    {
+        GameObject go = EngineHost.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
+        EngineHost.RegisterAsset(path, go);
+        return go;
+    }
+
+    // Sets a serialized field (public or private, declared on the type or a base), as a scene file would.
+    public static void Set(object target, string field, object value)
+    {
+        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+        {
+            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+            if (f != null)
+            {
+                f.SetValue(target, value);
+                return;
+            }
+        }
+        throw new System.MissingFieldException(target.GetType().Name, field);
+    }
+
+    public static UILabel Label(string name, GameObject parent, string text = "")
+    {
+        UILabel label = Add<UILabel>(name, parent);
+        label.text = text;
+        return label;
+    }
+
+    public static UISprite Sprite(string name, GameObject parent, string spriteName = null)
+    {
+        UISprite sprite = Add<UISprite>(name, parent);
+        sprite.spriteName = spriteName;
+        return sprite;
+    }
+
+    public static UITexture Texture(string name, GameObject parent)
+    {
+        return Add<UITexture>(name, parent);
+    }
+
+    // A button node: a sprite, a collider for the touch and a UIButton; handlers are the caller's components.
+    public static GameObject Button(string name, GameObject parent)
+    {
+        GameObject go = Sprite(name, parent).gameObject;
+        go.AddComponent<BoxCollider>();
+        go.AddComponent<UIButton>();
+        return go;
+    }
+
+    // The loading overlay every scene holds (Loading.Get is the latest one awake); the "Loading" scene's copy loads.
+    public static Loading LoadingPanel(GameObject parent, bool isLoadingScene)
+    {
+        Loading loading = Add<Loading>("Loading", parent);
+        loading.IsLoadingScene = isLoadingScene;
+        loading.Texture = Texture("Texture", loading.gameObject);
+        loading.HintLabel = Label("HintLabel", loading.gameObject);
+        loading.Continue = Node("Continue", loading.gameObject);
+        loading.Continue.SetActive(false);
+        loading.Progress = Node("Progress", loading.gameObject);
+        loading.Slider = Add<UISlider>("Slider", loading.Progress);
+        return loading;
+    }
+
+    // The speech box (one sticker texture per MessageBox.Icon after None); it hides itself on Awake.
+    public static MessageBox MessageBoxPanel(GameObject parent)
+    {
+        MessageBox box = Add<MessageBox>("MessageBox", parent);
+        box.gameObject.AddComponent<BoxCollider>();
+        box.Textures = new List<Texture2D>();
+        for (int i = 1; i < System.Enum.GetValues(typeof(MessageBox.Icon)).Length; i++)
+        {
+            box.Textures.Add(new Texture2D(2, 2));
+        }
+        box.Message = Label("Message", box.gameObject);
+        box.Sticker = Texture("Sticker", box.gameObject);
+        box.Sticker.transform.localPosition = new Vector3(-200f, 0f, 0f);
+        box.Arrow = Sprite("Arrow", box.gameObject);
+        box.Arrow.transform.localPosition = new Vector3(-150f, 0f, 0f);
+        box.CloseButton = Button("CloseButton", box.gameObject);
+        return box;
+    }
+
+    // The yes/no question box: click YesNoDialog/Panel/Yes OnYes (or No OnNo).
+    public static YesNoDialog YesNoPanel(GameObject parent)
+    {
+        YesNoDialog dialog = Add<YesNoDialog>("YesNoDialog", parent);
+        dialog.Panel = Node("Panel", dialog.gameObject);
+        dialog.Message = Label("Message", dialog.Panel);
+        dialog.YesLabel = Label("Label", Button("Yes", dialog.Panel));
+        dialog.NoLabel = Label("Label", Button("No", dialog.Panel));
+        return dialog;
+    }
+}

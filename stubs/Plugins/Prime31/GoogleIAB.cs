@@ -1,0 +1,45 @@
+// Stands in for Prime31's Google Play billing plugin. The store answers unpaid: init reports billing
+// supported, a query returns the asked products with no price, and every purchase fails.
+using System;
+using System.Collections.Generic;
+
+public class GoogleSkuInfo
+{
+    public string productId;
+    public string price;
+}
+
+public static class GoogleIABManager
+{
+    public static event Action billingSupportedEvent;
+    public static event Action<List<GoogleSkuInfo>> queryInventorySucceededEvent;
+    public static event Action<string> purchaseFailedEvent;
+
+    internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
+    internal static void RaiseQuerySucceeded(List<GoogleSkuInfo> skus) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(skus); }
+    internal static void RaisePurchaseFailed(string error) { if (purchaseFailedEvent != null) purchaseFailedEvent(error); }
+}
+
+public static class GoogleIAB
+{
+    public static void init(string publicKey)
+    {
+        GoogleIABManager.RaiseBillingSupported();
+    }
+
+    public static void queryInventory(string[] skus)
+    {
+        var infos = new List<GoogleSkuInfo>();
+        foreach (string sku in skus)
+        {
+            infos.Add(new GoogleSkuInfo { productId = sku, price = "" });
+        }
+        GoogleIABManager.RaiseQuerySucceeded(infos);
+    }
+
+    public static void purchaseProduct(string sku)
+    {
+        Console.WriteLine("[Store] purchase " + sku + " refused: unpaid");
+        GoogleIABManager.RaisePurchaseFailed("purchase of " + sku + " refused: unpaid");
+    }
+}
