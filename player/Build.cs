@@ -1,7 +1,6 @@
-// Helpers the scene builders share: nodes, prefabs, serialized fields and a few NGUI widgets (blank art).
+// Helpers the scene builders share: nodes, prefabs and a few NGUI widgets and panels (blank art).
 // Inside a class that has a Build method (the scenes), write global::Build.Node(...).
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 public static class Build
@@ -29,21 +28,6 @@ public static class Build
         GameObject go = EngineHost.NewPrefab(path.Substring(path.LastIndexOf('/') + 1));
         EngineHost.RegisterAsset(path, go);
         return go;
-    }
-
-    // Sets a serialized field (public or private, declared on the type or a base), as a scene file would.
-    public static void Set(object target, string field, object value)
-    {
-        for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-        {
-            FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-            if (f != null)
-            {
-                f.SetValue(target, value);
-                return;
-            }
-        }
-        throw new System.MissingFieldException(target.GetType().Name, field);
     }
 
     public static UILabel Label(string name, GameObject parent, string text = "")

@@ -208,7 +208,7 @@ public static class Commands
         if (Game.Get != null && Game.Get.Chouchou != null)
         {
             Chouchou hero = Game.Get.Chouchou;
-            sb.AppendFormat(CultureInfo.InvariantCulture, "hero: HP {0}/{1}, attack {2}, defense {3}, mana {4}\n", hero.HP, hero.MaxHP, hero.Attack, hero.Defense, hero.Mana);
+            sb.AppendFormat(CultureInfo.InvariantCulture, "hero: HP {0:0.#}/{1:0.#}, attack {2}, defense {3}, mana {4}\n", hero.HP, hero.MaxHP, hero.Attack, hero.Defense, hero.Mana);
             sb.Append(Board());
         }
         return sb.ToString();
@@ -224,34 +224,38 @@ public static class Commands
         return index < list.Count ? index + " " + list[index].Name : index.ToString();
     }
 
-    // The board's items by square, top row first; "." for an empty square.
+    // The board's items by square, top row first: "." for an empty square, blank where there is no square.
     private static string Board()
     {
         Dictionary<(int, int), string> names = new Dictionary<(int, int), string>();
         int minX = int.MaxValue, maxX = int.MinValue, minY = int.MaxValue, maxY = int.MinValue, width = 1;
-        foreach (Item item in Game.Get.ItemsByPos.Values)
+        foreach (int key in Game.Get.BackgroundItemsByPos.Keys)
         {
-            if (item == null || !item.gameObject.activeInHierarchy)
-            {
-                continue;
-            }
-            int x = Mathf.RoundToInt(item.Pos.x), y = Mathf.RoundToInt(item.Pos.y);
-            names[(x, y)] = item.Name;
+            int y = (int)Math.Round(key / 1000.0), x = key - 1000 * y;
+            names[(x, y)] = ".";
             minX = Math.Min(minX, x);
             maxX = Math.Max(maxX, x);
             minY = Math.Min(minY, y);
             maxY = Math.Max(maxY, y);
-            width = Math.Max(width, item.Name.Length);
+        }
+        foreach (Item item in Game.Get.ItemsByPos.Values)
+        {
+            if (item != null && item.gameObject.activeInHierarchy)
+            {
+                names[(Mathf.RoundToInt(item.Pos.x), Mathf.RoundToInt(item.Pos.y))] = item.Name;
+                width = Math.Max(width, item.Name.Length);
+            }
         }
         StringBuilder sb = new StringBuilder("board:\n");
         for (int y = maxY; y >= minY; y--)
         {
+            StringBuilder row = new StringBuilder();
             for (int x = minX; x <= maxX; x++)
             {
                 string name;
-                sb.Append(' ').Append((names.TryGetValue((x, y), out name) ? name : ".").PadRight(width));
+                row.Append(' ').Append((names.TryGetValue((x, y), out name) ? name : "").PadRight(width));
             }
-            sb.AppendLine();
+            sb.AppendLine(row.ToString().TrimEnd());
         }
         return sb.ToString();
     }

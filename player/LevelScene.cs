@@ -61,23 +61,19 @@ public static class LevelScene
         B.Node("items", map);
         B.Node("background", map);
 
-        foreach (SquareData square in squares)
+        SquareData[] free = squares.Where(s => !items.Any(i => i.Pos.x == s.Pos.x && i.Pos.z == s.Pos.z)).ToArray();
+        if (free.Length > 0)
         {
-            if (items.Any(i => i.Pos.x == square.Pos.x && i.Pos.z == square.Pos.z))
-            {
-                continue;
-            }
             Goal goal = B.Add<Goal>("Goal", map);
-            goal.transform.localPosition = square.Pos;
+            goal.transform.localPosition = free[0].Pos;
             BoxCollider box = goal.GetComponent<BoxCollider>();
             box.isTrigger = true;
             box.center = 0.5f * Vector3.up;
             box.size = 0.5f * Vector3.one;
             goal.DoorAnimation = B.Add<Animation>("Door", map);
-            goal.DoorAnimation.transform.localPosition = square.Pos;
+            goal.DoorAnimation.transform.localPosition = free[0].Pos;
             goal.DoorAnimation.AddClip(Clip("OpenGate", 1f), "OpenGate");
             Off(B.Node("Rays_door", goal.DoorAnimation.gameObject));
-            break;
         }
     }
 

@@ -1,6 +1,7 @@
 // The Unity player's part: settings, assets and scenes, then the first scene.
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -12,7 +13,7 @@ public static class Player
         Directory.CreateDirectory(dataPath);
         EngineHost.PersistentDataPath = Path.GetFullPath(dataPath);
         EngineHost.ResourcesPath = FindResources(AppContext.BaseDirectory) ?? FindResources(Directory.GetCurrentDirectory())
-            ?? EngineHost.ResourcesPath;
+            ?? FindResources(SourceFolder()) ?? EngineHost.ResourcesPath;
         LevelScene.RegisterAssets();
         MapScene.RegisterAssets();
         Scenes.RegisterAll();
@@ -21,6 +22,12 @@ public static class Player
     public static void Start()
     {
         SceneManager.LoadScene(Global.STARTUP);
+    }
+
+    // Where this file was built from (for builds whose output is outside the repository).
+    private static string SourceFolder([CallerFilePath] string file = "")
+    {
+        return Path.GetDirectoryName(file);
     }
 
     // The repository's Assets/Resources, found from dir or one of its parents.

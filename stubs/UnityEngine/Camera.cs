@@ -27,7 +27,7 @@ namespace UnityEngine
         public int pixelHeight { get { return targetTexture != null ? targetTexture.height : Screen.height; } }
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }
 
-        // Half extents of the view at distance 1 (perspective) or at any distance (orthographic).
+        // Half extents of the view at distance z from the camera.
         private Vector2 HalfView(float z)
         {
             float h = orthographic ? orthographicSize : (float)Math.Tan(fieldOfView * Mathf.Deg2Rad / 2) * z;

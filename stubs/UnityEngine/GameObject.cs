@@ -32,7 +32,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return mTransform; } }
-        public GameObject gameObject { get { return this; } }
         public string tag { get { return mTag; } set { mTag = value; } }
         public bool activeSelf { get { return mActiveSelf; } }
         public bool activeInHierarchy
@@ -58,7 +57,7 @@ namespace UnityEngine
                 EngineHost.ComponentAdded(c);
         }
 
-        public Component AddComponent(Type type)
+        internal Component AddComponent(Type type)
         {
             if (type == null || type.IsAbstract || !typeof(Component).IsAssignableFrom(type) || type == typeof(Transform))
             {

@@ -51,7 +51,6 @@ namespace UnityEngine
             if (Alive(obj))
                 EngineHost.sPendingDestroys.Add(obj);
         }
-        public static void DestroyImmediate(Object obj) { EngineHost.DestroyNow(obj); }
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { EngineHost.DestroyNow(obj); }
 
         public static void DontDestroyOnLoad(Object target)
@@ -173,7 +172,7 @@ namespace UnityEngine
                 bool all = IsEngineType(t);
                 foreach (FieldInfo f in t.GetFields(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                 {
-                    if (f.IsNotSerialized)
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false))
                         continue;
                     if (all || (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField), true))))
                         list.Add(f);

@@ -10,6 +10,7 @@ public static class AdinCube
     private static readonly List<Action> sPending = new List<Action>();
     private static AdinCubeCallbacks sCallbacks;
 
+    // The stand-in needs no key.
     public static void SetAndroidAppKey(string key)
     {
     }

@@ -1,0 +1,43 @@
+// Base of the tests: a fresh engine, the player's assets and scenes, and a temporary data folder.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public abstract class PlayerTest : IDisposable
+{
+    protected readonly string DataPath = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
+
+    protected PlayerTest()
+    {
+        EngineHost.Reset();
+        Player.Setup(DataPath);
+    }
+
+    // Starts the game at the "Startup" scene and lets it settle.
+    protected void Start(float seconds = 0.5f)
+    {
+        Player.Start();
+        EngineHost.RunFor(seconds);
+    }
+
+    // Runs the player's input commands, as a script would.
+    protected void Run(params string[] lines)
+    {
+        foreach (string line in lines)
+        {
+            Commands.Execute(line);
+        }
+    }
+
+    public void Dispose()
+    {
+        EngineHost.Reset();
+        if (Directory.Exists(DataPath))
+        {
+            Directory.Delete(DataPath, true);
+        }
+    }
+}
