@@ -64,6 +64,7 @@ public static class Build
         Loading loading = Add<Loading>("Loading", parent);
         loading.IsLoadingScene = isLoadingScene;
         loading.Texture = Texture("Texture", loading.gameObject);
+        loading.Texture.gameObject.AddComponent<LoadingScreenTexture>();
         loading.HintLabel = Label("HintLabel", loading.gameObject);
         loading.Continue = Node("Continue", loading.gameObject);
         loading.Continue.SetActive(false);

@@ -129,12 +129,21 @@ public static class Commands
             {
                 found = CallFirst(t.GetComponents<MonoBehaviour>(), handler);
             }
-            if (!found && !CallFirst(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), handler))
+            // NGUI buttons may call a handler on an inactive panel of the same UI root.
+            Transform root = go.transform;
+            while (root.parent != null)
+            {
+                root = root.parent;
+            }
+            if (!found && !CallFirst(root.GetComponentsInChildren<MonoBehaviour>(true), handler)
+                && !CallFirst(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), handler))
             {
                 Console.WriteLine("error: no handler " + handler);
                 return;
             }
         }
+        // The click ends with the button's release.
+        EngineHost.ReleaseMouse(0);
         EngineHost.Step();
     }
 

@@ -8,13 +8,14 @@ using B = Build;
 
 public static class LevelScene
 {
+    private const int SPELL_SLOTS = 5;
     private static readonly string[] CLIPS = { "Walk", "Attack", "ShortAttack", "FirstAttack", "Defense", "Death", "Heal", "Dance", "Ultimate" };
     private static readonly float[] CLIP_LENGTHS = { 0.3f, 0.6f, 0.4f, 0.6f, 0.5f, 0.6f, 0.6f, 1f, 1.2f };
 
     private static List<FxPool> sFxPools;
     private static GameObject sFrozenGround;
     private static GameObject sShaoLuSpellFX;
-    private static GameObject[] sFadingTexts;
+    private static GameObject sFadingText;
 
     public static void Build(string levelName)
     {
@@ -33,6 +34,7 @@ public static class LevelScene
         spells.ShaoLuSpellFX = sShaoLuSpellFX;
         B.Add<FxManager>("FxManager", null).FxPools = sFxPools;
         B.Add<ComboFxManager>("ComboFxManager", null);
+        B.Add<ChapterManager>("ChapterManager", null);
         BuildBoard(levelName);
         BuildUI();
     }
@@ -115,10 +117,10 @@ public static class LevelScene
         grid.RequirementsPanel = B.Node("Requirements", book);
         grid.RequirementsLabel = B.Label("Label", grid.RequirementsPanel);
 
-        // One slot per spell of the save (click Spells/Spell<n>/Button); ToggleGrid opens the book.
+        // A slot per entry of the save's spells (click Spells/Spell<n>/Button); ToggleGrid opens the book.
         game.Spells = B.Node("Spells", hud);
         grid.SelectSpellButtons = new List<UISpell>();
-        for (int i = 0; i < ChouchouData.Get.Data.Spells.Length; i++)
+        for (int i = 0; i < SPELL_SLOTS; i++)
         {
             GameObject button = B.Button("Button", B.Node("Spell" + i, game.Spells));
             UISpell slot = button.AddComponent<UISpell>();
@@ -137,12 +139,8 @@ public static class LevelScene
         game.Arrow.AddComponent<TweenPosition>();
         game.ChestOpacity = Off(B.Sprite("ChestOpacity", hud).gameObject);
         game.LowHealthVignetting = Off(B.Sprite("LowHealthVignetting", hud).gameObject);
-        game.FadingText = sFadingTexts[0];
-        game.FadingTextXP = sFadingTexts[1];
-        game.FadingTextAttack = sFadingTexts[2];
-        game.FadingTextDefense = sFadingTexts[3];
-        game.FadingTextMana = sFadingTexts[4];
-        game.FadingTextCoin = sFadingTexts[5];
+        game.FadingText = game.FadingTextXP = game.FadingTextAttack = sFadingText;
+        game.FadingTextDefense = game.FadingTextMana = game.FadingTextCoin = sFadingText;
 
         for (int i = 0; i < 3; i++)
         {
@@ -189,6 +187,7 @@ public static class LevelScene
         end.Opacity = B.Sprite("Opacity", panel).gameObject;
         end.RedBar = Off(B.Sprite("RedBar", panel).gameObject);
         end.Screenshot = B.Button("Screenshot", panel);
+        end.Screenshot.AddComponent<ShareScreenshot>().Texture = B.Texture("Texture", end.Screenshot);
         end.RestartButton = B.Button("RestartButton", panel);
         end.HomeButton = B.Button("HomeButton", panel);
 
@@ -290,14 +289,10 @@ public static class LevelScene
             Animation crystal = B.Add<Animation>("Crystal", B.Node("Shard" + i, sShaoLuSpellFX));
             crystal.clip = Clip("Spin", 1f);
         }
-        sFadingTexts = new GameObject[6];
-        for (int i = 0; i < sFadingTexts.Length; i++)
-        {
-            FadingText text = EngineHost.NewPrefab("FadingText").AddComponent<FadingText>();
-            text.Text = B.Add<TextMesh>("Text", text.gameObject);
-            text.Sprite = B.Add<SpriteRenderer>("Icon", text.gameObject);
-            sFadingTexts[i] = text.gameObject;
-        }
+        FadingText text = EngineHost.NewPrefab("FadingText").AddComponent<FadingText>();
+        text.Text = B.Add<TextMesh>("Text", text.gameObject);
+        text.Sprite = B.Add<SpriteRenderer>("Icon", text.gameObject);
+        sFadingText = text.gameObject;
 
         // One pool per effect, in FX order. A particle effect turns itself off when played out; highlights are tiles to tap.
         sFxPools = new List<FxPool>();
@@ -314,8 +309,9 @@ public static class LevelScene
             }
             else
             {
-                go.AddComponent<ParticleSystem>().duration = 1f;
-                go.GetComponent<ParticleSystem>().loop = false;
+                ParticleSystem particles = go.AddComponent<ParticleSystem>();
+                particles.duration = 1f;
+                particles.loop = false;
                 go.AddComponent<DisableFxOnEnd>().Reparent = true;
             }
             sFxPools.Add(new FxPool { Prefab = go, InitialPoolSize = 1, MaxPoolSize = 50 });

@@ -1,5 +1,5 @@
 /*
- * Save records the root's direct children, all at depth 0. Create rebuilds a list in depth order,
+ * Save records the root's descendants in depth order with their depth. Create rebuilds such a list,
  * keeping a stack of open parents with the root at the bottom.
  */
 using UnityEngine;
@@ -38,10 +38,10 @@ public class PrefabHierarchy
 
     private static void SaveHierarchy(List<PrefabObject> prefabs, Transform root, int level)
     {
-        // Only direct children are visited, so every entry gets the same level.
         foreach (Transform child in root)
         {
             prefabs.Add(new PrefabObject(child, level));
+            SaveHierarchy(prefabs, child, level + 1);
         }
     }
 }

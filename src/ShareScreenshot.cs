@@ -13,7 +13,6 @@ public class ShareScreenshot : MonoBehaviour
 
 	void OnEnable ()
 	{
-        gameObject.SetActive(false);
 	}
 
 	void Start ()

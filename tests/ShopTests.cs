@@ -1,3 +1,4 @@
+// The shop of the map: upgrades, spells, tabs and cat, gold for a video, the in-app store.
 using System;
 using System.IO;
 using UnityEngine;
@@ -6,12 +7,18 @@ using Xunit;
 
 public class ShopTests : PlayerTest
 {
-    private StringWriter mOut = new StringWriter();
+    private static ChouchouData.SaveData Data { get { return ChouchouData.Get.Data; } }
 
-    private void Shop()
+    // Starts the game, sets the save up, goes to the map and opens the shop.
+    private void OpenShop(int gold, Action<ChouchouData.SaveData> setup = null)
     {
         MapShop.RegisterAssets();
         Start();
+        Data.Gold = gold;
+        if (setup != null)
+        {
+            setup(Data);
+        }
         EngineHost.RegisterScene("ShopScratch", () => { new GameObject("Menu").AddComponent<MenuManager>(); MapShop.Build(); });
         SceneManager.LoadScene("ShopScratch");
         EngineHost.RunFor(0.5f);
@@ -19,24 +26,143 @@ public class ShopTests : PlayerTest
         EngineHost.RunFor(0.5f);
     }
 
-    [Fact]
-    public void Scratch()
+    private static string Text(string path)
+    {
+        return Commands.Find(path).GetComponent<UILabel>().text;
+    }
+
+    private ChouchouData.SaveData Saved()
+    {
+        return Serialization.FromFile<ChouchouData.SaveData>(Path.Combine(DataPath, "SaveData.xml"));
+    }
+
+    // Runs the commands and returns what they printed.
+    private string Output(params string[] lines)
     {
         TextWriter old = Console.Out;
-        Console.SetOut(mOut);
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
         try
         {
-            Shop();
-            ChouchouData.Get.Data.Gold = 5000;
-            Run("state", "click Weapon/Upgrade/Button OnClickUpgrade", "state", "click Weapon/Unlock/Button OnClickUnlock", "state",
-                "click Weapon/InfoButton OnClickInfo", "click SpellsTab OnClickSpells", "click Cat", "wait 1",
-                "click ScrollView/Grid/SPELL_FIREBOLT/BuyButton BuyItem", "state",
-                "click AddGold", "click WatchButton PlayAd", "wait 1", "state", "click BuyGold ShowInAppPurchases", "click Product0", "state");
+            Run(lines);
         }
         finally
         {
             Console.SetOut(old);
         }
-        File.WriteAllText("/tmp/h10/scratch.txt", mOut.ToString());
+        return output.ToString();
+    }
+
+    [Theory]
+    [InlineData("Weapon")]
+    [InlineData("Shield")]
+    [InlineData("Mana")]
+    public void UpgradeAndUnlockSpendTheShownPriceAndSave(string item)
+    {
+        OpenShop(1000);
+        Func<ChouchouData.SaveData, int[]> levels = d => item == "Weapon" ? new[] { d.Weapon, d.WeaponUpgrade }
+            : item == "Shield" ? new[] { d.Shield, d.ShieldUpgrade } : new[] { d.ManaLevel, d.ManaUpgrade };
+        Func<int> stat = () => item == "Weapon" ? ChouchouData.Get.GetAttack() : item == "Shield" ? ChouchouData.Get.GetDefense() : ChouchouData.Get.GetMana();
+        int price = int.Parse(Text(item + "/Upgrade/Button/Price"));
+        int power = int.Parse(Text(item + "/Power"));
+
+        Run("click " + item + "/Upgrade/Button OnClickUpgrade");
+        Assert.Equal(1000 - price, Data.Gold);
+        Assert.Equal(new[] { 0, 1 }, levels(Saved()));
+        Assert.True(Commands.Find(item + "/Stars/Star0") != null && Commands.Find(item + "/Stars/Star1") == null);
+        Assert.Equal(stat().ToString(), Text(item + "/Power"));
+        Assert.True(stat() > power);
+
+        int unlock = int.Parse(Text(item + "/Unlock/Button/Price"));
+        Run("click " + item + "/Unlock/Button OnClickUnlock");
+        Assert.Equal(1000 - price - unlock, Saved().Gold);
+        Assert.Equal(new[] { 1, 0 }, levels(Saved()));
+        Assert.Null(Commands.Find(item + "/Stars/Star0"));
+    }
+
+    [Fact]
+    public void UpgradeNeedsGoldHidesAtTheLastAndInfoListsStatRanges()
+    {
+        OpenShop(50, d => { d.WeaponUpgrade = 4; d.Shield = 2; });
+        Run("click Weapon/Upgrade/Button OnClickUpgrade", "click Shield/Upgrade/Button OnClickUpgrade");
+        Assert.Equal(new[] { 50, 4, 0 }, new[] { Data.Gold, Data.WeaponUpgrade, Data.ShieldUpgrade });
+        Assert.Null(Commands.Find("Shield/Unlock/Button"));
+
+        Data.Gold = 1000;
+        Run("click Weapon/Upgrade/Button OnClickUpgrade");
+        Assert.Equal(5, Data.WeaponUpgrade);
+        Assert.Null(Commands.Find("Weapon/Upgrade/Button"));
+        Assert.NotNull(Commands.Find("Weapon/Unlock/Button"));
+
+        Run("click Weapon/InfoButton OnClickInfo");
+        Assert.Equal("5 - 10", Text("ItemsPopup/Grid/ITEM_SW1/Stats"));
+        Assert.Equal("18 - 23", Text("ItemsPopup/Grid/ITEM_SW3/Stats"));
+        Run("click ItemsPopup/CloseButton Close", "click Shield/InfoButton OnClickInfo");
+        Assert.Equal(new[] { "ITEM_SH1", "ITEM_SH2", "ITEM_SH3" }, Array.ConvertAll(Commands.Find("ItemsPopup/Grid").GetComponentsInChildren<PopUpItem>(), p => p.name));
+        Assert.Equal("2 - 7", Text("ItemsPopup/Grid/ITEM_SH1/Stats"));
+    }
+
+    [Fact]
+    public void SpellsShowLockedOrBuyableAndBuyingNeedsGold()
+    {
+        OpenShop(200);
+        Run("click SpellsTab OnClickSpells");
+        Assert.NotNull(Commands.Find("Grid/SPELL_SHIELD/Locked"));
+        Assert.Null(Commands.Find("Grid/SPELL_SHIELD/BuyButton"));
+
+        Run("click Grid/SPELL_PUSH/BuyButton BuyItem");
+        Assert.Equal(50, Data.Gold);
+        Assert.Contains("SPELL_PUSH", Saved().Items);
+        Assert.NotNull(Commands.Find("Grid/SPELL_PUSH/Purchased"));
+        Assert.Null(Commands.Find("Grid/SPELL_PUSH/BuyButton"));
+
+        Run("click Grid/SPELL_FIREBOLT/BuyButton BuyItem");
+        Assert.Equal(50, Data.Gold);
+        Assert.DoesNotContain("SPELL_FIREBOLT", Data.Items);
+    }
+
+    [Fact]
+    public void TabsSwitchAndTheCatMeows()
+    {
+        OpenShop(0);
+        Assert.NotNull(Commands.Find("Shop/PopUp/Equipment"));
+        Run("click SpellsTab OnClickSpells");
+        Assert.Null(Commands.Find("Shop/PopUp/Equipment"));
+        Assert.NotNull(Commands.Find("Shop/PopUp/Spells"));
+        Assert.NotNull(Commands.Find("SpellsTab/On"));
+        Assert.Null(Commands.Find("EquipmentTab/On"));
+        Run("click EquipmentTab OnClickEquipment");
+        Assert.NotNull(Commands.Find("Shop/PopUp/Equipment"));
+        Assert.Null(Commands.Find("Shop/PopUp/Spells"));
+
+        Assert.Contains("SFX_Simlish_Cat_Short", Output("click Cat"));
+        Assert.True(Commands.Find("Cat").transform.localScale.x > 1.05f);
+        Run("wait 0.5");
+        Assert.Equal(1f, Commands.Find("Cat").transform.localScale.x, 3);
+    }
+
+    [Fact]
+    public void WatchingAVideoGives25GoldWithTheSoundMuted()
+    {
+        OpenShop(10);
+        Run("click AddGold");
+        Assert.Equal("Watch a video to earn 25 coins?", Text("PopUpWatchVideo/Label"));
+        string output = Output("click WatchButton PlayAd", "wait 0.1");
+        Assert.Equal(35, Saved().Gold);
+        Assert.Contains("[Analytics] RewardedVideo", output);
+        int mute = output.IndexOf("[Sound] mute"), reward = output.IndexOf("Gold reward: 25"), unmute = output.IndexOf("[Sound] unmute");
+        Assert.True(mute >= 0 && mute < reward && reward < unmute);
+        Assert.Null(Commands.Find("PopUpWatchVideo"));
+    }
+
+    [Fact]
+    public void BuyingGoldIsRefusedAndTheGameGoesOn()
+    {
+        OpenShop(100);
+        Run("click BuyGold ShowInAppPurchases");
+        Assert.Contains("refused", Output("click InAppPurchases/Product0"));
+        Assert.Equal(100, Data.Gold);
+        Run("click Weapon/Upgrade/Button OnClickUpgrade");
+        Assert.Equal(0, Data.Gold);
     }
 }

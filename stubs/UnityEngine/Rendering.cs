@@ -246,9 +246,23 @@ namespace UnityEngine
 
     public class Canvas : Behaviour { }
 
+    // The screen is the console: a label is printed when it appears (it was not drawn the frame before).
     public static class GUI
     {
-        public static void Label(Rect position, string text) { }
+        private static int sFrame = -1;
+        private static HashSet<string> sDrawn = new HashSet<string>(), sBefore = new HashSet<string>();
+
+        public static void Label(Rect position, string text)
+        {
+            if (Time.frameCount != sFrame)
+            {
+                sBefore = Time.frameCount == sFrame + 1 ? sDrawn : new HashSet<string>();
+                sDrawn = new HashSet<string>();
+                sFrame = Time.frameCount;
+            }
+            if (sDrawn.Add(text) && !sBefore.Contains(text))
+                Console.WriteLine("[GUI] " + text);
+        }
     }
 }
 
