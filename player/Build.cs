@@ -73,6 +73,16 @@ public static class Build
         return loading;
     }
 
+    // The daily reward's bonuses and their time left, for a level's HUD (DailyRewardsDisplay reads Game.Get).
+    public static DailyRewardsDisplay DailyRewardsDisplayPanel(GameObject parent)
+    {
+        DailyRewardsDisplay display = Add<DailyRewardsDisplay>("DailyRewardsDisplay", parent);
+        display.HPBonusLabel = Label("HPBonus", display.gameObject);
+        display.XPBonusLabel = Label("XPBonus", display.gameObject);
+        display.BonusTimerLabel = Label("BonusTimer", display.gameObject);
+        return display;
+    }
+
     // The speech box (one sticker texture per MessageBox.Icon after None); it hides itself on Awake.
     public static MessageBox MessageBoxPanel(GameObject parent)
     {

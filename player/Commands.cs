@@ -99,8 +99,9 @@ public static class Commands
         EngineHost.Step();
     }
 
-    // NGUI's part: OnClick on the object's behaviours, or the named handler on the first component (on the object,
-    // its parents, then anywhere) that has it.
+    // NGUI's part: OnClick on the object's behaviours, or the handler the button calls: "Method" on the first component
+    // (on the object, its parents, then anywhere active) that has it, or "Type.Method" on that component of the same UI
+    // root, active or not.
     private static void Click(string path, string handler)
     {
         GameObject go = Find(path);
@@ -125,18 +126,23 @@ public static class Commands
         else
         {
             bool found = false;
-            for (Transform t = go.transform; t != null && !found; t = t.parent)
+            int dot = handler.IndexOf('.');
+            if (dot > 0)
+            {
+                Transform root = go.transform;
+                while (root.parent != null)
+                {
+                    root = root.parent;
+                }
+                string type = handler.Substring(0, dot);
+                handler = handler.Substring(dot + 1);
+                found = CallFirst(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), mb => mb.GetType().Name == type), handler);
+            }
+            for (Transform t = go.transform; t != null && !found && dot < 0; t = t.parent)
             {
                 found = CallFirst(t.GetComponents<MonoBehaviour>(), handler);
             }
-            // NGUI buttons may call a handler on an inactive panel of the same UI root.
-            Transform root = go.transform;
-            while (root.parent != null)
-            {
-                root = root.parent;
-            }
-            if (!found && !CallFirst(root.GetComponentsInChildren<MonoBehaviour>(true), handler)
-                && !CallFirst(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), handler))
+            if (!found && (dot > 0 || !CallFirst(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), handler)))
             {
                 Console.WriteLine("error: no handler " + handler);
                 return;
@@ -213,6 +219,10 @@ public static class Commands
             ChouchouData.SaveData d = ChouchouData.Get.Data;
             sb.AppendFormat("save: level {0}, XP {1}, gold {2}, weapon {3}, shield {4}, spells {5}\n", d.Level, d.XP, d.Gold,
                 ShopName(d.Weapon, true), ShopName(d.Shield, false), string.Join(",", Array.ConvertAll(d.Spells, s => string.IsNullOrEmpty(s) ? "-" : s)));
+        }
+        if (MenuManager.Get != null)
+        {
+            sb.Append(MapScene.State());
         }
         if (Game.Get != null && Game.Get.Chouchou != null)
         {

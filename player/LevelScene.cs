@@ -264,7 +264,13 @@ public static class LevelScene
         {
             if (item.Type != ShopItemType.Spell)
             {
-                B.Prefab("EquipmentsPrefabs/" + item.Prefab);
+                // A legendary item's prefab is named after its LegendaryType and carries the effect.
+                GameObject equipment = B.Prefab("EquipmentsPrefabs/" + item.Prefab);
+                LegendaryType legendary;
+                if (System.Enum.TryParse(item.Prefab, out legendary))
+                {
+                    equipment.AddComponent<LegendaryWeapon>().Type = legendary;
+                }
             }
         }
 
@@ -276,6 +282,7 @@ public static class LevelScene
         GameObject ice = B.Prefab("ItemsPrefabs/IceBlock");
         ice.AddComponent<MeshFilter>();
         ice.AddComponent<MeshRenderer>();
+        ice.AddComponent<IceBlockEffect>();
         InGameSpell spell = B.Prefab("Prefabs/InGameSpell").AddComponent<InGameSpell>();
         spell.gameObject.AddComponent<BoxCollider>();
         spell.SpellSprite = spell.gameObject.AddComponent<UISprite>();
@@ -283,11 +290,17 @@ public static class LevelScene
         spell.Lock = Off(B.Sprite("Lock", spell.gameObject).gameObject);
 
         sFrozenGround = EngineHost.NewPrefab("FrozenGround");
+        // Sha'Lu's crystals: each shard holds its crystal (birth, then idle; its mesh) and a birth effect.
         sShaoLuSpellFX = EngineHost.NewPrefab("ShaoLuSpellFX");
+        sShaoLuSpellFX.AddComponent<ShaoLuSpell>();
         for (int i = 0; i < 3; i++)
         {
-            Animation crystal = B.Add<Animation>("Crystal", B.Node("Shard" + i, sShaoLuSpellFX));
-            crystal.clip = Clip("Spin", 1f);
+            GameObject shard = B.Node("Shard" + i, sShaoLuSpellFX);
+            Animation crystal = B.Add<Animation>("Crystal", shard);
+            crystal.AddClip(Clip("CrystalFxBirth", 0.5f), "CrystalFxBirth");
+            crystal.AddClip(Clip("CrystalFxIdle", 1f), "CrystalFxIdle");
+            B.Node("Mesh", crystal.gameObject);
+            B.Node("Birth", shard);
         }
         FadingText text = EngineHost.NewPrefab("FadingText").AddComponent<FadingText>();
         text.Text = B.Add<TextMesh>("Text", text.gameObject);

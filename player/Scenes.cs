@@ -1,6 +1,7 @@
 // The scenes the player knows, by name: Startup, Loading, the map and one per level of chapters.xml.
 using System.Collections.Generic;
 using UnityEngine;
+using Type = Objective.ObjectiveType;
 
 public static class Scenes
 {
@@ -36,14 +37,31 @@ public static class Scenes
         return chapter.Name + "L" + number;
     }
 
-    // A level's objectives, as its Level object in a scene would hold them (the same three for each level).
-    public static List<Objective> Objectives()
+    // A level's objectives, as its Level object holds them on the map and as the intro's FirstLevel (C0L1).
+    public static List<Objective> Objectives(string level)
     {
-        return new List<Objective>
+        switch (level)
         {
-            new Objective { Type = Objective.ObjectiveType.Required3Combos, Value = 1, Gold = 10, XP = 10 },
-            new Objective { Type = Objective.ObjectiveType.GoldCount, Value = 3, Gold = 10, XP = 10 },
-            new Objective { Type = Objective.ObjectiveType.KillCount, Value = 1, Gold = 20, XP = 20 },
-        };
+            case "C0L1": return Objectives(O(Type.Required3Combos, 1), O(Type.GoldCount, 3), O(Type.LimitedMoves, 20));
+            case "C0L2": return Objectives(O(Type.SwordCount, 1), O(Type.KillCount, 1), O(Type.Required3Combos, 2));
+            case "C0L3": return Objectives(O(Type.ShieldCount, 1), O(Type.MonsterKill, 1, "Rat"), O(Type.LimitedMoves, 25));
+            case "C1L1": return Objectives(O(Type.JadeCount, 1), O(Type.MonsterKill, 1, "Mononoke"), O(Type.Required3Combos, 2));
+            case "C1L2": return Objectives(O(Type.GoldCount, 3), O(Type.KillCount, 1), O(Type.NoTrap, 1));
+            case "C1L3": return Objectives(O(Type.Required3Combos, 1), O(Type.MonsterKill, 1, "RabbitArcher"), O(Type.KillCount, 2));
+        }
+        return new List<Objective>();
+    }
+
+    // The three objectives of a level, rewarded 10, 10 and 20 gold and XP.
+    private static List<Objective> Objectives(Objective first, Objective second, Objective third)
+    {
+        first.Gold = first.XP = second.Gold = second.XP = 10;
+        third.Gold = third.XP = 20;
+        return new List<Objective> { first, second, third };
+    }
+
+    private static Objective O(Type type, int value, string monster = null)
+    {
+        return new Objective { Type = type, Value = value, NameSpecificMonster = monster };
     }
 }

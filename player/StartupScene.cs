@@ -35,7 +35,7 @@ public static class StartupScene
         chapters.Load();
         intro.FirstLevel = global::Build.Add<Level>(Scenes.LevelName(chapters.ChapterList[0], 1), intro.gameObject);
         intro.FirstLevel.Number = 1;
-        intro.FirstLevel.ObjectiveList = Scenes.Objectives();
+        intro.FirstLevel.ObjectiveList = Scenes.Objectives(intro.FirstLevel.name);
 
         // A click on the panel closes it once the reward is shown.
         DailyReward reward = global::Build.Add<DailyReward>("DailyReward", ui);

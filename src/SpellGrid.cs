@@ -133,7 +133,7 @@ public class SpellGrid : MonoBehaviour
 
 	    iTween.MoveTo(mBookContent.gameObject,
                       iTween.Hash("position", mBookContent.localPosition + WIDTH * Vector3.left, "islocal", true,
-                                  "time", 0.1f, "oncomplete", "TweenedIn"));
+                                  "time", 0.1f, "oncomplete", "TweenedIn", "oncompletetarget", gameObject));
 
 		SpellManager.Get.DeselectedSpell(false);
         FillGrid();

@@ -707,7 +707,7 @@ public class SpellManager : MonoBehaviour
 		if (type == ItemType.Monster || type == ItemType.DistanceMonster)
 		{
 			float damage = mCurrentSpell.Value * ChouchouData.Get.SpellPower;
-			if (mShaoLuCrystalIndex > 1)
+			if (mShaoLuCrystalIndex > 2)
 			{
 				// BONUS FOR THE 3RD CRYSTAL!
 				damage *= 1.5f;

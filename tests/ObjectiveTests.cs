@@ -48,6 +48,12 @@ public class ObjectiveTests : PlayerTest
         return names;
     }
 
+    // Two that the way to the goal completes (a combo of three, three gold) and one it does not.
+    private static Objective[] ComboGoldKill()
+    {
+        return new[] { New(Type.Required3Combos, 1), New(Type.GoldCount, 3), New(Type.KillCount, 1, 20, 20) };
+    }
+
     private static Objective New(Type type, int value, int gold = 10, int xp = 10)
     {
         return new Objective { Type = type, Value = value, Gold = gold, XP = xp };
@@ -102,14 +108,14 @@ public class ObjectiveTests : PlayerTest
         // The daily reward of day 1 was taken just now: its XP bonus lasts five minutes.
         PlayerPrefs.SetString("LastDailyRewardTime", DateTime.Now.Ticks.ToString());
         PlayerPrefs.SetInt("LastDailyReward", 1);
-        Play();
+        Play(ComboGoldKill());
         ToGoal();
 
         // Frame by frame until the buttons show: when gold and XP change in the save.
         List<int> goldFrames = new List<int>(), xpFrames = new List<int>();
         ChouchouData.SaveData save = ChouchouData.Get.Data;
         int gold = save.Gold, xp = save.XP;
-        for (int frame = 0; frame < 600 && !EndLevel.Get.RestartButton.activeSelf; frame++)
+        for (int frame = 0; frame < 600 && !EndLevel.Get.RestartButton.activeInHierarchy; frame++)
         {
             EngineHost.Step();
             if (save.Gold != gold) goldFrames.Add(frame);
@@ -170,7 +176,7 @@ public class ObjectiveTests : PlayerTest
     [Fact]
     public void PauseShowsObjectivesAndAsksBeforeLeaving()
     {
-        Play();
+        Play(ComboGoldKill());
         // The pause button's handler (its NGUI onClick) is on the hidden pause panel.
         PauseMenuHandler pause = PauseMenuHandler.Get;
         pause.Show();
@@ -205,7 +211,7 @@ public class ObjectiveTests : PlayerTest
     [Fact]
     public void ScreenshotOfTheBoardIsSharedToItsPath()
     {
-        Play();
+        Play(ComboGoldKill());
         ToGoal();
         Run("wait 6");
         Assert.Equal(1024, ShareScreenshot.sTexture.width);

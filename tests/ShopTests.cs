@@ -2,28 +2,24 @@
 using System;
 using System.IO;
 using UnityEngine;
-using UnityEngine.SceneManagement;
 using Xunit;
 
 public class ShopTests : PlayerTest
 {
     private static ChouchouData.SaveData Data { get { return ChouchouData.Get.Data; } }
 
-    // Starts the game, sets the save up, goes to the map and opens the shop.
+    // A returning player goes to the map, chooses the first chapter, sets the save up and opens the shop from the top bar.
     private void OpenShop(int gold, Action<ChouchouData.SaveData> setup = null)
     {
-        MapShop.RegisterAssets();
         Start();
+        Data.SawIntro = true;
+        Run("click Intro/SkipButton OnSkip", "wait 3", "click Chapters/Chapter0/Texture", "wait 0.5");
         Data.Gold = gold;
         if (setup != null)
         {
             setup(Data);
         }
-        EngineHost.RegisterScene("ShopScratch", () => { new GameObject("Menu").AddComponent<MenuManager>(); MapShop.Build(); });
-        SceneManager.LoadScene("ShopScratch");
-        EngineHost.RunFor(0.5f);
-        ShopTabs.Get.Show(false);
-        EngineHost.RunFor(0.5f);
+        Run("click TopBar/Buttons/ShopButton GoToShop", "wait 0.5");
     }
 
     private static string Text(string path)
@@ -83,7 +79,7 @@ public class ShopTests : PlayerTest
     [Fact]
     public void UpgradeNeedsGoldHidesAtTheLastAndInfoListsStatRanges()
     {
-        OpenShop(50, d => { d.WeaponUpgrade = 4; d.Shield = 2; });
+        OpenShop(50, d => { d.WeaponUpgrade = 4; d.Shield = ShopItems.Get.Shields.Count - 1; });
         Run("click Weapon/Upgrade/Button OnClickUpgrade", "click Shield/Upgrade/Button OnClickUpgrade");
         Assert.Equal(new[] { 50, 4, 0 }, new[] { Data.Gold, Data.WeaponUpgrade, Data.ShieldUpgrade });
         Assert.Null(Commands.Find("Shield/Unlock/Button"));
@@ -98,7 +94,7 @@ public class ShopTests : PlayerTest
         Assert.Equal("5 - 10", Text("ItemsPopup/Grid/ITEM_SW1/Stats"));
         Assert.Equal("18 - 23", Text("ItemsPopup/Grid/ITEM_SW3/Stats"));
         Run("click ItemsPopup/CloseButton Close", "click Shield/InfoButton OnClickInfo");
-        Assert.Equal(new[] { "ITEM_SH1", "ITEM_SH2", "ITEM_SH3" }, Array.ConvertAll(Commands.Find("ItemsPopup/Grid").GetComponentsInChildren<PopUpItem>(), p => p.name));
+        Assert.Equal(ShopItems.Get.Shields.ConvertAll(i => i.Name), Array.ConvertAll(Commands.Find("ItemsPopup/Grid").GetComponentsInChildren<PopUpItem>(), p => p.name));
         Assert.Equal("2 - 7", Text("ItemsPopup/Grid/ITEM_SH1/Stats"));
     }
 

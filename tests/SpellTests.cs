@@ -1,41 +1,279 @@
-using System;
-using System.IO;
+// Spells in play, the spell book and the legendary equipment: a new player is given spells and equipment in the save
+// (as the shop does) and plays a level as the game loads it; slots and the book are clicked, target squares are tapped
+// on screen (the main camera turns the tap into a ray onto the highlight tile).
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class SpellTests : PlayerTest
 {
-    // Screen point of a board square (x, z) through the main camera.
-    private static string TapAt(Vector2 pos)
+    // A board for spells that hit several targets: the hero at (2,2), three Mononokes two squares away, (0,0) free.
+    private const string BOARD = "Jade,Coin,Mononoke,Coin,Jade;Sword,Shield,Jade,Shield,Sword;Mononoke,Coin,Chouchou,Coin,Mononoke;"
+        + "Sword,Shield,Jade,Shield,Sword;,Coin,Sword,Coin,Jade";
+
+    private static Chouchou Hero { get { return Game.Get.Chouchou; } }
+
+    // C0L1 through the intro's Skip; another level as the map loads it.
+    private void Play(string level, int weapon, int shield, params string[] spells)
     {
-        Vector3 v = Camera.main.WorldToViewportPoint(new Vector3(pos.x, 0f, pos.y));
-        return string.Format(System.Globalization.CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x * Screen.width, v.y * Screen.height);
+        Start(1f);
+        ChouchouData.SaveData save = ChouchouData.Get.Data;
+        save.Weapon = weapon;
+        save.Shield = shield;
+        save.Items.AddRange(spells);
+        save.Spells = spells.Concat(Enumerable.Repeat("", 5)).Take(5).ToArray();
+        if (level == "C0L1")
+        {
+            Run("click Intro/SkipButton OnSkip");
+        }
+        else
+        {
+            Global.Get.SetCurrentLevel(Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel);
+            Global.Get.CurrentLevel.Level = level;
+            Loading.Get.LoadLevel(level);
+        }
+        Run("wait 2", "tap 320 568", "wait 0.5");
+    }
+
+    private void PlayBoard(string spell)
+    {
+        string[] rows = BOARD.Split(';');
+        string xml = "<LevelData><Squares>", items = "<Items>";
+        for (int y = 0; y < 5; y++)
+        {
+            string[] names = rows[4 - y].Split(',');
+            for (int x = 0; x < 5; x++)
+            {
+                xml += "<string>" + x + "|0|" + y + "|0</string>";
+                items += names[x] == "" ? "" : "<string>" + x + "|0|" + y + "|" + names[x] + "</string>";
+            }
+        }
+        EngineHost.RegisterAsset("Levels/Board", new TextAsset(xml + "</Squares>" + items + "</Items></LevelData>"));
+        EngineHost.RegisterScene("Board", () => LevelScene.Build("Board"));
+        Play("Board", 0, 0, spell);
+    }
+
+    private static string Tap(float x, float z)
+    {
+        Vector3 v = Camera.main.WorldToViewportPoint(new Vector3(x, 0f, z));
+        return string.Format(CultureInfo.InvariantCulture, "tap {0:0} {1:0}", v.x * Screen.width, v.y * Screen.height);
+    }
+
+    private void Cast(int slot, float x, float z)
+    {
+        Run("click Spells/Spell" + slot + "/Button", Tap(x, z), "wait 1");
+    }
+
+    private static Item At(int x, int y)
+    {
+        Item item;
+        Game.Get.ItemsByPos.TryGetValue(Game.GetKey(new Vector2(x, y)), out item);
+        return item;
+    }
+
+    private static HighlightTile[] Tiles()
+    {
+        return Object.FindObjectsOfType<HighlightTile>();
+    }
+
+    // ---- casting ----
+
+    [Fact]
+    public void SlotSelectsWithEnoughManaAndATapOnAnActiveSquareCasts()
+    {
+        Play("C0L1", 0, 0, "SPELL_FIREBOLT", "SPELL_FROSTBLAST");
+        Monster rat = (Monster)At(2, 3);
+        Run("click Spells/Spell0/Button");
+        Assert.Equal(SpellName.SPELL_FIREBOLT, SpellManager.Get.SelectedSpell.Name);
+        Assert.True(Tiles().Length > 1);
+        Assert.Equal(new Vector3(2f, 0.02f, 3f), Tiles().Single(t => t.Pulse).transform.localPosition);
+
+        Run(Tap(2, 1));
+        Assert.Equal(15, Hero.Mana);
+        Run(Tap(2, 3));
+        Assert.True(SpellManager.Get.Casting);
+        Assert.Equal(10, Hero.Mana);
+        Assert.Equal(10f, rat.HP);
+        Run("wait 1");
+        Assert.Equal(10f - 8 * ChouchouData.Get.SpellPower, rat.HP, 3);
+
+        Run("click Spells/Spell1/Button");
+        Assert.Null(SpellManager.Get.SelectedSpell);
+        Run("click Spells/Spell0/Button", "click Spells/Spell0/Button");
+        Assert.Null(SpellManager.Get.SelectedSpell);
+        Run("click Spells/Spell0/Button", "key LeftArrow");
+        Assert.Null(SpellManager.Get.SelectedSpell);
+        Assert.Empty(Tiles());
+    }
+
+    // C0L1: the hero at (2,0), a sword at (2,1), a coin at (2,2), the rat (10 HP, attack 2) at (2,3).
+    [Theory]
+    [InlineData("SPELL_HEAL")]
+    [InlineData("SPELL_SHIELD")]
+    [InlineData("SPELL_ICE")]
+    [InlineData("SPELL_FIREBOLT")]
+    [InlineData("SPELL_PUSH")]
+    [InlineData("SPELL_KB")]
+    public void SpellActsOnItsTarget(string spell)
+    {
+        Play("C0L1", 0, 0, spell, "SPELL_ICE");
+        Item sword = At(2, 1), coin = At(2, 2);
+        Monster rat = (Monster)At(2, 3);
+        switch (spell)
+        {
+            case "SPELL_HEAL":
+                Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
+                Assert.True(Hero.HP < 25f);
+                Cast(0, 2, 2);
+                Assert.Equal(ChouchouData.Get.Data.HP, Hero.HP);
+                break;
+            case "SPELL_SHIELD":
+                Cast(0, 2, 0);
+                Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
+                Assert.Equal(5f, rat.HP);
+                Assert.Equal(25f, Hero.HP);
+                break;
+            case "SPELL_ICE":
+                Cast(0, 2, 3);
+                Assert.Equal(ItemType.IceBlock, rat.Type);
+                Assert.NotNull(rat.transform.Find("IceBlock"));
+                Run("wait 4");
+                Assert.Equal(ItemType.IceBlock, rat.Type);
+                Run("wait 1");
+                Assert.Equal(ItemType.Monster, rat.Type);
+                Assert.Null(rat.transform.Find("IceBlock"));
+                break;
+            case "SPELL_FIREBOLT":
+                Cast(1, 2, 3);
+                Cast(0, 2, 3);
+                Assert.Equal(ItemType.Monster, rat.Type);
+                Assert.Equal(10f, rat.HP);
+                break;
+            case "SPELL_PUSH":
+                Cast(0, 2, 1);
+                Assert.Same(coin, At(2, 1));
+                Assert.Same(sword, At(2, 2));
+                break;
+            case "SPELL_KB":
+                Cast(0, 2, 3);
+                Assert.Equal("Coin", At(2, 3).Name);
+                Assert.False(rat.gameObject.activeSelf);
+                break;
+        }
     }
 
     [Fact]
-    public void Scratch()
+    public void FireballExplodesABarrel()
     {
-        TextWriter old = Console.Out;
-        StringWriter sw = new StringWriter();
-        Console.SetOut(sw);
-        try
+        Play("C0L3", 0, 0, "SPELL_FIREBALL");
+        Item barrel = At(1, 3);
+        Assert.Equal("Baril", barrel.Name);
+        Run("click Spells/Spell0/Button", Tap(1, 3));
+        for (int i = 0; i < 60 && !barrel.Killed; i++)
         {
-            Start(1f);
-            ChouchouData.Get.Data.Items.AddRange(new[] { "SPELL_FIREBOLT", "SPELL_ICE", "SPELL_KB" });
-            ChouchouData.Get.Data.Spells = new[] { "SPELL_HEAL", "SPELL_FIREBOLT", "SPELL_ICE", "SPELL_KB", "" };
-            Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5", "state");
-            Console.WriteLine("hero " + TapAt(Game.Get.Chouchou.Pos) + " rat " + TapAt(new Vector2(2, 3)));
-            Run("click Spells/Spell1/Button", "wait 0.2");
-            Console.WriteLine("selected " + SpellManager.Get.SelectedSpell?.Name + " tiles " + UnityEngine.Object.FindObjectsOfType<HighlightTile>().Count(t => t.gameObject.activeInHierarchy));
-            Run(TapAt(new Vector2(2, 3)), "wait 1", "state");
-            Console.WriteLine("casting " + SpellManager.Get.Casting);
-            Run(TapAt(new Vector2(2, 3)), "wait 1", "state");
+            EngineHost.Step();
         }
-        finally
+        Assert.True(barrel.Killed);
+    }
+
+    // Frost blast hits every Mononoke (15 HP) in range; Sha'Lu's three crystals hit one each, the third half as hard again.
+    [Theory]
+    [InlineData("SPELL_FROSTBLAST")]
+    [InlineData("SPELL_SL")]
+    public void SpellHitsEveryTargetAround(string spell)
+    {
+        PlayBoard(spell);
+        Monster[] monsters = { (Monster)At(2, 4), (Monster)At(0, 2), (Monster)At(4, 2) };
+        Run("click Spells/Spell0/Button", Tap(2, spell == "SPELL_SL" ? 4 : 2), "wait 3");
+        float hit = 10 * ChouchouData.Get.SpellPower;
+        if (spell == "SPELL_SL")
         {
-            Console.SetOut(old);
-            File.WriteAllText("/tmp/h15/scratch.txt", sw.ToString());
+            Assert.Equal(3.5f * hit, monsters.Sum(m => m.MaxHP - m.HP), 3);
         }
+        else
+        {
+            Assert.All(monsters, m => Assert.Equal(15f - hit, m.HP, 3));
+        }
+    }
+
+    // ---- the spell book ----
+
+    private static UISpell Slot(int i)
+    {
+        return GameUI.Get.Spells.transform.GetChild(i).GetChild(0).GetComponent<UISpell>();
+    }
+
+    private static string[] Book()
+    {
+        return GameUI.Get.SpellGrid.Grid.transform.Cast<Transform>().Select(t => t.name).ToArray();
+    }
+
+    [Fact]
+    public void BookPausesListsOwnedSpellsByCategoryAndEquipsIntoTheFirstSlot()
+    {
+        Play("C0L1", 0, 0, "SPELL_HEAL");
+        ChouchouData.Get.Data.Items.AddRange(new[] { "SPELL_FIREBOLT", "SPELL_ICE" });
+        Run("click SpellsToggle", "wait 0.5");
+        Assert.Equal(SpellGrid.State.Open, GameUI.Get.SpellGrid.CurrentState);
+        Assert.True(Game.Get.GamePaused);
+        Assert.Equal(new[] { "SPELL_HEAL", "SPELL_FIREBOLT", "SPELL_ICE" }, Book());
+
+        // The category's toggle flips, and its change calls the book's UpdateCategory.
+        Run("click Book/Attack", "click Book/Attack UpdateCategory");
+        Assert.Equal(new[] { "SPELL_FIREBOLT" }, Book());
+        Run("click Grid/SPELL_FIREBOLT");
+        Assert.Equal(new[] { "SPELL_FIREBOLT", "SPELL_HEAL" }, ChouchouData.Get.Data.Spells);
+        Assert.Equal(SpellName.SPELL_FIREBOLT, Slot(0).CurrentSpell.Name);
+        Assert.Equal(SpellName.SPELL_HEAL, Slot(1).CurrentSpell.Name);
+        Run("click Grid/SPELL_FIREBOLT");
+        Assert.Equal(new[] { "SPELL_HEAL" }, ChouchouData.Get.Data.Spells);
+        Assert.False(Slot(1).transform.parent.gameObject.activeSelf);
+
+        Run("click SpellsToggle", "wait 0.5");
+        Assert.Equal(SpellGrid.State.Closed, GameUI.Get.SpellGrid.CurrentState);
+        Assert.False(Game.Get.GamePaused);
+    }
+
+    // ---- legendary equipment: weapon and shield 3 of ShopItems are King Bling's, 4 Sha'Lu's ----
+
+    [Fact]
+    public void KingBlingSwordAndShieldAddGoldOnCoinCombos()
+    {
+        Play("C0L1", 3, 3, "SPELL_HEAL");
+        Run("key RightArrow", "wait 1");
+        Assert.Equal(3 + 2, Game.Get.GoldCount);
+    }
+
+    [Fact]
+    public void ShaLuSwordBreaksAnIcedMonsterWithDoubleDamage()
+    {
+        Play("C0L1", 4, 0, "SPELL_ICE");
+        Monster rat = (Monster)At(2, 3);
+        Run("key UpArrow", "wait 1", "key UpArrow", "wait 1");
+        Cast(0, 2, 3);
+        Run("key UpArrow", "wait 2");
+        Assert.Equal(ItemType.Monster, rat.Type);
+        Assert.Equal(10f - 2 * Hero.Attack, rat.HP);
+    }
+
+    // The rat strikes back once a try; about half of the blows freeze it, so the level restarts until one did.
+    [Fact]
+    public void ShaLuShieldMayFreezeTheAttacker()
+    {
+        Play("C0L1", 0, 4, "SPELL_HEAL");
+        Monster rat = null;
+        for (int i = 0; i < 30 && (rat == null || rat.Type != ItemType.IceBlock); i++)
+        {
+            if (i > 0)
+            {
+                Loading.Get.LoadLevel("C0L1");
+                Run("wait 2", "tap 320 568", "wait 0.5");
+            }
+            rat = (Monster)At(2, 3);
+            Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
+        }
+        Assert.Equal(ItemType.IceBlock, rat.Type);
+        Assert.True(Hero.HP < 25f);
     }
 }

@@ -281,9 +281,14 @@ namespace UnityEngine
             }
         }
 
+        // Raised by Reset: plugin stand-ins forget the listeners and callbacks of the old run.
+        public static event Action Resetting;
+
         // Destroys everything and forgets scenes, assets, prefs, timers and input, for a fresh start.
         public static void Reset()
         {
+            if (Resetting != null)
+                Resetting();
             sPendingDestroys.Clear();
             foreach (GameObject go in sObjects.ToArray())
                 if (go.mTransform.mParent == null)

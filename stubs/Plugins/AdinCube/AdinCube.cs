@@ -10,6 +10,17 @@ public static class AdinCube
     private static readonly List<Action> sPending = new List<Action>();
     private static AdinCubeCallbacks sCallbacks;
 
+    // A fresh engine is a fresh app: the old run's listeners and callbacks are gone.
+    static AdinCube()
+    {
+        EngineHost.Resetting += () =>
+        {
+            sPending.Clear();
+            AdinCubeRewardedEventManager.Clear();
+            AdinCubeInterstitialEventManager.Clear();
+        };
+    }
+
     // The stand-in needs no key.
     public static void SetAndroidAppKey(string key)
     {
@@ -109,6 +120,7 @@ public static class AdinCubeRewardedEventManager
     internal static void RaiseAdCompleted() { if (OnAdCompleted != null) OnAdCompleted(); }
     internal static void RaiseAdHidden() { if (OnAdHidden != null) OnAdHidden(); }
     internal static void RaiseError(string error) { if (OnError != null) OnError(error); }
+    internal static void Clear() { OnAdFetched = OnAdCompleted = OnAdHidden = null; OnFetchError = OnError = null; }
 }
 
 public static class AdinCubeInterstitialEventManager
@@ -116,4 +128,5 @@ public static class AdinCubeInterstitialEventManager
     public static event Action OnAdHidden;
 
     internal static void RaiseAdHidden() { if (OnAdHidden != null) OnAdHidden(); }
+    internal static void Clear() { OnAdHidden = null; }
 }

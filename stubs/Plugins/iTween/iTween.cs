@@ -29,6 +29,7 @@ public class iTween : MonoBehaviour
     private bool mOrientToPath;
     private string mOnComplete;
     private object mOnCompleteParams;
+    private GameObject mOnCompleteTarget;
 
     public static Hashtable Hash(params object[] args)
     {
@@ -45,7 +46,8 @@ public class iTween : MonoBehaviour
         MoveTo(target, Hash("position", position, "time", time));
     }
 
-    // Keys: position or path, islocal, time, easetype (a name or an EaseType), orienttopath, oncomplete, oncompleteparams.
+    // Keys: position or path, islocal, time, easetype (a name or an EaseType), orienttopath, oncomplete, oncompleteparams,
+    // oncompletetarget (the object the message goes to; the moved one by default).
     public static void MoveTo(GameObject target, Hashtable args)
     {
         Launch(target, Kind.Move, args, "position");
@@ -89,6 +91,7 @@ public class iTween : MonoBehaviour
         tween.mOrientToPath = a["orienttopath"] is bool && (bool)a["orienttopath"];
         tween.mOnComplete = a["oncomplete"] as string;
         tween.mOnCompleteParams = a["oncompleteparams"];
+        tween.mOnCompleteTarget = a["oncompletetarget"] as GameObject ?? target;
     }
 
     private Vector3 Current()
@@ -141,7 +144,7 @@ public class iTween : MonoBehaviour
             Destroy(this);
             if (mOnComplete != null)
             {
-                gameObject.SendMessage(mOnComplete, mOnCompleteParams, SendMessageOptions.DontRequireReceiver);
+                mOnCompleteTarget.SendMessage(mOnComplete, mOnCompleteParams, SendMessageOptions.DontRequireReceiver);
             }
         }
     }

@@ -1,0 +1,42 @@
+// Analytics: a level's first completion (not a replay) is logged to Unity Analytics and to Facebook with the level and its time.
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class AnalyticsTests : PlayerTest
+{
+    private void ToGoal()
+    {
+        Run("key RightArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1",
+            "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key LeftArrow", "wait 10");
+    }
+
+    [Fact]
+    public void FirstLevelCompletionIsLogged()
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        float time = 0f;
+        Console.SetOut(output);
+        try
+        {
+            Start(1f);
+            Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5");
+            ToGoal();
+            time = Game.Get.TimeSpent;
+            Run("click EndLevel/RestartButton RestartLevel", "wait 1", "tap 320 568", "wait 0.5");
+            ToGoal();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        string log = output.ToString();
+        Assert.Single(Regex.Matches(log, @"\[Analytics\] LevelComplete \{Level=1,Name=C0L1\}"));
+        Match fb = Regex.Match(log, @"\[Facebook\] event LevelComplete (\S+) \{Level: 1, Name: C0L1\}");
+        Assert.True(fb.Success && time > 5f);
+        Assert.Equal(time, float.Parse(fb.Groups[1].Value), 2);
+        Assert.Single(Regex.Matches(log, @"\[Facebook\] event LevelComplete"));
+    }
+}
