@@ -77,6 +77,18 @@ public static class LevelScene
             goal.DoorAnimation.AddClip(Clip("OpenGate", 1f), "OpenGate");
             Off(B.Node("Rays_door", goal.DoorAnimation.gameObject));
         }
+
+        // A generator over the top square of each column but the goal's drops the level's items there (no rates of its own).
+        foreach (IGrouping<float, SquareData> column in squares.GroupBy(s => s.Pos.x))
+        {
+            Vector3 top = column.OrderBy(s => s.Pos.z).Last().Pos;
+            if (free.Length == 0 || top != free[0].Pos)
+            {
+                Generator generator = B.Add<Generator>("Generator", map);
+                generator.transform.localPosition = top + Vector3.forward;
+                generator.ItemRates = new List<ItemRate>();
+            }
+        }
     }
 
     private static void BuildUI()
@@ -95,6 +107,9 @@ public static class LevelScene
         UIGameInfo attack = Info("Attack", hud, UIGameInfo.LabelType.Att);
         UIGameInfo defense = Info("Defense", hud, UIGameInfo.LabelType.Def);
         UIGameInfo mana = Info("Mana", hud, UIGameInfo.LabelType.Mana);
+        Info("XP", hud, UIGameInfo.LabelType.XP);
+        Info("Level", hud, UIGameInfo.LabelType.ChouchouLevel);
+        B.DailyRewardsDisplayPanel(hud);
 
         // The spell book: its content (child 0) slides in; InGameSpell finds the scroll view above the grid.
         SpellGrid grid = B.Add<SpellGrid>("SpellGrid", hud);
@@ -229,7 +244,8 @@ public static class LevelScene
 
     private static UIGameInfo Info(string name, GameObject parent, UIGameInfo.LabelType type)
     {
-        UIWidget widget = type == UIGameInfo.LabelType.HP ? (UIWidget)B.Sprite(name, parent) : B.Label(name, parent);
+        bool bar = type == UIGameInfo.LabelType.HP || type == UIGameInfo.LabelType.XP;
+        UIWidget widget = bar ? (UIWidget)B.Sprite(name, parent) : B.Label(name, parent);
         UIGameInfo info = widget.gameObject.AddComponent<UIGameInfo>();
         info.Type = type;
         info.FxLocation = B.Sprite("Icon", widget.gameObject).transform;
@@ -305,6 +321,7 @@ public static class LevelScene
         FadingText text = EngineHost.NewPrefab("FadingText").AddComponent<FadingText>();
         text.Text = B.Add<TextMesh>("Text", text.gameObject);
         text.Sprite = B.Add<SpriteRenderer>("Icon", text.gameObject);
+        text.gameObject.AddComponent<Animation>().clip = Clip("Fade", 1f);
         sFadingText = text.gameObject;
 
         // One pool per effect, in FX order. A particle effect turns itself off when played out; highlights are tiles to tap.

@@ -92,7 +92,7 @@ public class ChestRewardAction : TriggerAction
         {
             mUpperChest = mChest.transform.Find("Top");
             mChest.SetActive(true);
-            return true;
+            return false;
         }
 
         mCurrentTimer += Time.deltaTime;

@@ -80,7 +80,7 @@ public class EndAnimationKingBling : TriggerAction
         Game.Get.TakeScreenshot();
 
         MessageBox.Get.Close += HandleClose;
-        MessageBox.Get.Show(Messages[0].TextId, MessageBox.Icon.KingBling);
+        MessageBox.Get.Show(Messages[0].TextId, MessageBox.Icon.KingBling, true);
         
         
     }
@@ -91,7 +91,7 @@ public class EndAnimationKingBling : TriggerAction
 
         if(mCurrentText < Messages.Count)
         {
-            MessageBox.Get.Show(Messages[mCurrentText].TextId, Messages[mCurrentText].Icon);
+            MessageBox.Get.Show(Messages[mCurrentText].TextId, Messages[mCurrentText].Icon, true);
         }
         else
         {

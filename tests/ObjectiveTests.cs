@@ -96,7 +96,7 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(1, Game.Get.KillCount);
         Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 0.5");
         Assert.True(Game.Get.InputDisabled);
-        Assert.True(Commands.Find("Map/Door/Rays_door") != null);
+        Assert.NotNull(Commands.Find("Map/Door/Rays_door"));
         Assert.False(EndLevel.Get.gameObject.activeSelf);
         Run("wait 1");
         Assert.True(EndLevel.Get.gameObject.activeSelf);
@@ -150,13 +150,20 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(26, ChouchouData.Get.Data.Gold);
         Assert.Equal(22, ChouchouData.Get.Data.XP);
 
+        // The map shows the level completed (chapter 0's first level keeps only its first star) and opens the next.
         Run("click EndLevel/HomeButton OnClickNext");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
+        Level[] levels = UnityEngine.Object.FindObjectsOfType<Level>().Where(l => l.name.StartsWith("C0")).OrderBy(l => l.name).ToArray();
+        Assert.Equal(Level.Status.Completed, levels[0].LevelStatus);
+        Assert.Equal(1, levels[0].GetComponentInChildren<LevelInfo>().Stars.Count(star => star.enabled));
+        Assert.Equal(Level.Status.Open, levels[1].LevelStatus);
+        Assert.Same(levels[1], LevelMenuHandler.Get.currentLevel);
     }
 
     [Fact]
     public void DefeatShowsGameOverAndSaves()
     {
+        // A save whose hero has 1 HP: the rat's blow back kills him.
         Start(1f);
         ChouchouData.Get.Data.HP = 1;
         Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5", "key RightArrow", "wait 1", "key UpArrow", "wait 1",
@@ -177,10 +184,8 @@ public class ObjectiveTests : PlayerTest
     public void PauseShowsObjectivesAndAsksBeforeLeaving()
     {
         Play(ComboGoldKill());
-        // The pause button's handler (its NGUI onClick) is on the hidden pause panel.
         PauseMenuHandler pause = PauseMenuHandler.Get;
-        pause.Show();
-        EngineHost.Step();
+        Run("click HUD/PauseButton PauseMenuHandler.Show");
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Game.Get.GamePaused && pause.gameObject.activeSelf);
         Assert.False(GameUI.Get.gameObject.activeSelf);
@@ -193,8 +198,7 @@ public class ObjectiveTests : PlayerTest
         Assert.True(GameUI.Get.gameObject.activeSelf);
         Assert.False(pause.gameObject.activeSelf || Game.Get.InputDisabled);
 
-        pause.Show();
-        Run("click PauseMenu/RestartButton RestartLevel");
+        Run("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/RestartButton RestartLevel");
         Assert.Equal(TextManager.Get.RequestText("CONFIRM_RESTART_LEVEL"), YesNoDialog.Get.Message.text);
         Run("click YesNoDialog/Panel/No OnNo", "wait 0.5");
         Assert.Equal("C0L1", SceneManager.GetActiveScene().name);
@@ -203,8 +207,7 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(1f, Time.timeScale);
 
         Run("tap 320 568", "wait 0.5");
-        PauseMenuHandler.Get.Show();
-        Run("click PauseMenu/HomeButton GoLevelSelection", "click YesNoDialog/Panel/Yes OnYes");
+        Run("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/HomeButton GoLevelSelection", "click YesNoDialog/Panel/Yes OnYes");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
     }
 

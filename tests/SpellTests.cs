@@ -177,7 +177,8 @@ public class SpellTests : PlayerTest
         Assert.True(barrel.Killed);
     }
 
-    // Frost blast hits every Mononoke (15 HP) in range; Sha'Lu's three crystals hit one each, the third half as hard again.
+    // Frost blast hits every Mononoke (15 HP) in range; Sha'Lu's three crystals strike those in range (the first the tapped
+    // one, then any), the third half as hard again.
     [Theory]
     [InlineData("SPELL_FROSTBLAST")]
     [InlineData("SPELL_SL")]

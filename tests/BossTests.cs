@@ -1,0 +1,331 @@
+// Cutscenes and the two bosses: the designer's rigs are added to a level as its scene would hold them (inside the
+// scene's build), then the level is played through the player's commands.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class BossTests : PlayerTest
+{
+    private GameObject mMap, mUI;
+
+    // The level's scene as the player builds it, plus the designer's objects under "Map" and "UI Root".
+    private void Level(string name, Action place)
+    {
+        EngineHost.RegisterScene(name, () =>
+        {
+            LevelScene.Build(name);
+            mMap = GameObject.Find("Map");
+            mUI = GameObject.Find("UI Root");
+            place();
+        });
+    }
+
+    // A new player skips the start screen's intro and lands in the first level, C0L1.
+    private void PlayFirstLevel()
+    {
+        Start();
+        Run("wait 1", "click Intro/PlayButton OnClickPlay", "click Intro/SkipButton OnSkip", "wait 2");
+    }
+
+    private static GameObject Node(string name, GameObject parent, float x = 0f, float z = 0f, bool active = true)
+    {
+        GameObject go = Build.Node(name, parent);
+        go.transform.localPosition = new Vector3(x, 0f, z);
+        go.SetActive(active);
+        return go;
+    }
+
+    private static Animation Anim(GameObject go, string clip, float length, WrapMode wrap = WrapMode.Default)
+    {
+        Animation animation = go.AddComponent<Animation>();
+        animation.clip = new AnimationClip { name = clip, length = length, wrapMode = wrap };
+        animation.AddClip(animation.clip, clip);
+        return animation;
+    }
+
+    // A cutscene: its camera path (seconds long) and the dialogs its path's event shows.
+    private static CutsceneAction Cutscene(GameObject parent, float seconds, bool pingPong, params string[] dialogs)
+    {
+        GameObject go = Node("Cutscene", parent);
+        CameraPathAnimator path = go.AddComponent<CameraPathAnimator>();
+        path.duration = seconds;
+        path.animationMode = pingPong ? CameraPathAnimator.AnimationModes.PingPong : CameraPathAnimator.AnimationModes.Once;
+        CutsceneAction cutscene = go.AddComponent<CutsceneAction>();
+        cutscene.PingPong = pingPong;
+        cutscene.Dialogs = new List<CutsceneMessage>();
+        foreach (string id in dialogs)
+        {
+            cutscene.Dialogs.Add(new CutsceneMessage { TextId = id, Icon = MessageBox.Icon.ShaoLu });
+        }
+        return cutscene;
+    }
+
+    // What an event point of a camera path does (the stand-in path has none): calls a method of its target by name.
+    private static void PathEvent(MonoBehaviour target, string method, params object[] args)
+    {
+        target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
+            null, Array.ConvertAll(args, a => a.GetType()), null).Invoke(target, args);
+    }
+
+    // What the commands print (the game's log and sounds).
+    private string Printed(params string[] lines)
+    {
+        TextWriter console = Console.Out;
+        StringWriter printed = new StringWriter();
+        Console.SetOut(printed);
+        try
+        {
+            Run(lines);
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        Console.Write(printed.ToString());
+        return printed.ToString();
+    }
+
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void IntroCutsceneAndBalloonPlayOutOrAreSkipped(bool skip)
+    {
+        IntroAction intro = null;
+        CutsceneAction cutscene = null;
+        GoalShip balloon = null;
+        Level("C0L1", () =>
+        {
+            intro = Node("IntroCamera", mMap).AddComponent<IntroAction>();
+            Anim(intro.gameObject, "Intro", 4f);
+            intro.gameObject.AddComponent<Camera>().enabled = false;
+            intro.Egg = Node("Egg", mMap, 2f, 0f, false);
+            intro.Egg.transform.localScale = Vector3.zero;
+            Anim(intro.Egg, "Egg_Hatch", 1f);
+            intro.Bang = Node("Bang", mMap, 2f, 0f, false);
+            intro.LightFx = Node("LightFx", mMap, 2f, 0f, false);
+            intro.IntroLight = Node("IntroLight", mMap, active: false);
+            intro.MainLight = Node("MainLight", mMap);
+            intro.SkipButton = Build.Button("IntroSkip", mUI);
+            intro.SkipButton.SetActive(false);
+            cutscene = Cutscene(mMap, 3f, false, "FIGHT_SL_4", "FIGHT_SL_5");
+            intro.NextAction = cutscene;
+            cutscene.NextAction = Build.Add<TriggerMusic>("Music", mMap);
+            ((TriggerMusic)cutscene.NextAction).MusicClip = Sound.MusicClip.BossFight;
+
+            balloon = Node("Balloon", mMap, 3f, 0f).AddComponent<GoalShip>();
+            balloon.GetComponent<BoxCollider>().isTrigger = true;
+            balloon.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
+            balloon.gameObject.AddComponent<Camera>().enabled = false;
+            Node("Flag", balloon.gameObject);
+            balloon.CameraAnimation = Anim(Node("BalloonCamera", balloon.gameObject), "Balloon_Camera", 3f);
+            balloon.ShipAnimation = Anim(Node("Ship", mMap, 3f, 0f), "Balloon_Fly", 2f);
+            balloon.ShipPosition = Node("Basket", balloon.ShipAnimation.gameObject).transform;
+            balloon.SkipButton = Build.Button("BalloonSkip", mUI);
+            balloon.SkipButton.SetActive(false);
+        });
+        PlayFirstLevel();
+        // The intro (2 s in): the egg has burst, the hero is not born yet; no HUD, no input.
+        Assert.True(intro.Egg.activeSelf && intro.Bang.activeSelf && intro.SkipButton.activeSelf && intro.IntroLight.activeSelf);
+        Assert.False(Game.Get.Chouchou.gameObject.activeSelf || GameUI.Get.gameObject.activeSelf);
+        Assert.True(Game.Get.InputDisabled);
+        string printed;
+        if (skip)
+        {
+            printed = Printed("click IntroSkip SkipCutscene", "wait 0.5", "click SkipCutscene");
+        }
+        else
+        {
+            Run("wait 0.5");
+            Assert.True(Game.Get.Chouchou.gameObject.activeSelf);
+            Assert.False(Game.Get.CutscenePlaying);
+            // The intro's end hands on to the cutscene: its path plays, the skip button shows, HUD and input stay off.
+            Run("wait 1.6");
+            Assert.False(intro.Egg.activeSelf || intro.SkipButton.activeSelf || GameUI.Get.gameObject.activeSelf);
+            Assert.True(Game.Get.CutscenePlaying && SkipCutscene.Get.gameObject.activeSelf && Game.Get.InputDisabled);
+            // At its event the path waits for the dialogs.
+            Run("wait 1");
+            PathEvent(cutscene, "ShowDialog", 2);
+            Run("wait 3");
+            Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
+            Run("click MessageBox OnClickCloseButton", "wait 1");
+            Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);
+            printed = Printed("click MessageBox OnClickCloseButton", "wait 1.5");
+            Assert.True(Game.Get.CutscenePlaying);
+            printed += Printed("wait 0.6");
+        }
+        // Its end hands on to the next action and gives back HUD and input.
+        Assert.Contains("playlist BossFight", printed);
+        Assert.False(Game.Get.CutscenePlaying || Game.Get.InputDisabled || SkipCutscene.Get.gameObject.activeSelf || MessageBox.Get.IsVisible());
+        Assert.True(Game.Get.Chouchou.gameObject.activeSelf && GameUI.Get.gameObject.activeSelf);
+
+        // With an objective done (under 20 moves), the balloon takes off, gives its spell and ends the chapter.
+        Run("tap 320 568", "key RightArrow", "wait 1");
+        Assert.True(balloon.SkipButton.activeSelf && Game.Get.InputDisabled && Global.Get.ContentComplete);
+        Assert.False(GameUI.Get.gameObject.activeSelf);
+        Assert.Contains("SPELL_FIREBOLT", ChouchouData.Get.Data.Items);
+        if (skip)
+        {
+            Run("click BalloonSkip SkipCutScene");
+        }
+        else
+        {
+            Run("wait 3.5");
+            Assert.Same(balloon.ShipPosition, Game.Get.Chouchou.transform.parent);
+            Assert.False(EndLevel.Get.gameObject.activeSelf);
+            Run("wait 1");
+        }
+        Assert.True(EndLevel.Get.gameObject.activeSelf);
+        Assert.False(balloon.SkipButton.activeSelf);
+    }
+
+    // The map's part: the level with its objectives in Global, then the load; the tap starts play.
+    private void PlayLevel(string name, params Objective[] objectives)
+    {
+        Start();
+        Run("wait 1");
+        Level level = null;
+        EngineHost.BuildObjects(() => { level = Build.Add<Level>(name, null); level.Number = 1; level.ObjectiveList = new List<Objective>(objectives); });
+        Global.Get.SetCurrentLevel(level);
+        Loading.Get.LoadLevel(name);
+        Run("wait 2", "tap 320 568", "wait 0.5");
+    }
+
+    // A trigger zone on a square of its own below the board (the designer's cube).
+    private ColliderTrigger Zone(float x, float z, TriggerAction action)
+    {
+        Node("Square", mMap.transform.Find("background").gameObject, x, z);
+        ColliderTrigger zone = Node("Zone", mMap, x, z).AddComponent<ColliderTrigger>();
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
+        zone.Action = action;
+        return zone;
+    }
+
+    // An item the designer puts on a square of its own.
+    private GameObject Item(string name, float x, float z)
+    {
+        Node("Square", mMap.transform.Find("background").gameObject, x, z);
+        GameObject item = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ItemsPrefabs/" + name));
+        item.transform.parent = mMap.transform;
+        item.transform.localPosition = new Vector3(x, 0f, z);
+        item.AddComponent<EditorItem>().Name = name;
+        item.AddComponent<DynamicItems>();
+        return item;
+    }
+
+    // A launcher of King Bling: its looping launch clip, the rocket on it, the cart and three effects; the falling rocket.
+    private Launcher Launcher(float x)
+    {
+        Launcher launcher = Node("Launcher", mMap, x, 9f).AddComponent<Launcher>();
+        Anim(launcher.gameObject, "KB_RocketLaunch", 2.5f, WrapMode.Loop);
+        launcher.Rocket = Node("Rocket", launcher.gameObject);
+        launcher.Respawn = Node("Cart", launcher.gameObject, active: false);
+        launcher.LaunchFx = new List<GameObject> { Node("Smoke", launcher.gameObject), Node("Fire", launcher.gameObject), Node("Trail", launcher.gameObject) };
+        launcher.Obj = EngineHost.NewPrefab("RocketDown").AddComponent<RocketDown>();
+        launcher.Obj.Height = 10f;
+        launcher.Obj.Delay = 1f;
+        launcher.Obj.EaseType = iTween.EaseType.easeInQuad;
+        launcher.Obj.Damage = 2;
+        return launcher;
+    }
+
+    // A lever (a hit item on a square of its own, with its switch animation) that sets off the next action.
+    private TriggerHitItem Lever(float x, float z, TriggerAction next)
+    {
+        GameObject go = Item("HitItem", x, z);
+        go.AddComponent<HitItem>();
+        Anim(Node("Model", go), "Lever_Switch", 0.5f);
+        TriggerHitItem lever = go.AddComponent<TriggerHitItem>();
+        lever.AnimationName = "Lever_Switch";
+        lever.NextAction = next;
+        return lever;
+    }
+
+    // The hero's rocket launcher aimed at King Bling.
+    private TriggerRocketLaunch RocketAt(GameObject target)
+    {
+        TriggerRocketLaunch launcher = Node("HeroLauncher", mMap, 5f, 0f).AddComponent<TriggerRocketLaunch>();
+        Anim(launcher.gameObject, "Launch", 1f);
+        launcher.TopLauncher = Node("Top", launcher.gameObject).transform;
+        launcher.Projectile = Node("Rocket", launcher.TopLauncher.gameObject);
+        launcher.Projectile.AddComponent<Rocket>().enabled = false;
+        launcher.Target = target.transform;
+        return launcher;
+    }
+
+    static string Dbg(Launcher l)
+    {
+        var f = typeof(Launcher).GetField("mRocketDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        var st = (AnimationState)typeof(Launcher).GetField("mAnimationState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(l);
+        return l.enabled + "/" + (f.GetValue(l) != null) + "/" + l.GetComponent<Animation>().isPlaying + "/" + st.time + "/" + l.Reloaded;
+    }
+
+    [Fact]
+    public void KingBlingFiresRocketsOnPatternsAndDiesAfterThreeHits()
+    {
+        KingBling kb = null;
+        TriggerActionKB fight = null;
+        EndAnimationKingBling end = null;
+        GameObject barrel = null;
+        Level("C0L1", () =>
+        {
+            kb = Node("KingBling", mMap, 2f, 10f).AddComponent<KingBling>();
+            kb.gameObject.AddComponent<Animator>();
+            kb.DelayAttack = 1f;
+            kb.LeftLauncher = Launcher(-2f);
+            kb.RightLauncher = Launcher(6f);
+            fight = kb.gameObject.AddComponent<TriggerActionKB>();
+            fight.Delay = 0.5f;
+            fight.DistanceFightCamera = 12;
+            EndLevelKingBling fade = Build.Add<EndLevelKingBling>("EndLevelKingBling", mMap);
+            fight.ListNextAction = new List<TriggerAction> { Cutscene(mMap, 1f, false), Cutscene(mMap, 1f, false), fade };
+            end = Node("EndCamera", mMap).AddComponent<EndAnimationKingBling>();
+            end.gameObject.AddComponent<Camera>();
+            end.KingBlingPosition = Node("KingBlingPosition", end.gameObject, 1f, 3f).transform;
+            end.ChouchouPosition = Node("ChouchouPosition", end.gameObject, 3f, 3f).transform;
+            end.Messages = new List<TutorialMessage> { new TutorialMessage { TextId = "FIGHT_KB_END_1", Icon = MessageBox.Icon.KingBling },
+                new TutorialMessage { TextId = "FIGHT_KB_END_2", Icon = MessageBox.Icon.Chouchou } };
+            fade.NextAction = end;
+            Zone(2f, -1f, fight);
+            barrel = Item("Baril", 2f, -2f);
+            Lever(1f, -1f, RocketAt(kb.gameObject));
+            Lever(3f, -1f, RocketAt(kb.gameObject));
+            Lever(2f, -3f, RocketAt(kb.gameObject));
+        });
+        Objective objective = new Objective { Type = Objective.ObjectiveType.BossKill, Value = 1, NameSpecificMonster = "KingBling" };
+        PlayLevel("C0L1", objective);
+        // The zone begins the fight; his first rocket comes down on the hero's square and its four neighbours.
+        string printed = Printed("key DownArrow", "wait 3");
+        Assert.Contains("playlist BossFight", printed);
+        Assert.Equal(KingBling.State.One_Rocket, kb.CurrentState);
+        Assert.Single(UnityEngine.Object.FindObjectsOfType<RocketDown>());
+        Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<HighlightTile>().Length);
+        Run("wait 2");
+        Assert.True(Game.Get.Chouchou.HP < 25f);
+        Assert.False(barrel);
+        Assert.Empty(UnityEngine.Object.FindObjectsOfType<HighlightTile>());
+
+        // A lever's rocket hits him: two rockets at a time.
+        Run("key LeftArrow", "wait 5");
+        Assert.Equal(KingBling.State.Two_Rocket, kb.CurrentState);
+        Assert.False(Game.Get.CutscenePlaying);
+        Run("wait 3");
+        Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<RocketDown>().Length);
+        Run("wait 1", "key RightArrow", "wait 5");
+        Assert.Equal(KingBling.State.Two_Rocket_Big, kb.CurrentState);
+        Assert.False(objective.IsCompleted());
+
+        // The third hit kills him; the screen fades to his end animation and its dialogs, then the end screen.
+        Run("key DownArrow", "wait 5", "key DownArrow", "wait 3");
+        Assert.Equal(KingBling.State.Dead, kb.CurrentState);
+        Assert.True(objective.IsCompleted());
+        Run("wait 4");
+        Assert.True(end.gameObject.activeSelf && Game.Get.CutscenePlaying);
+        Assert.Equal(end.KingBlingPosition.position, kb.transform.position);
+        Assert.Equal("[000000]FIGHT_KB_END_1[-]", MessageBox.Get.Message.text);
+        Run("click MessageBox OnClickCloseButton", "wait 1", "click MessageBox OnClickCloseButton", "wait 1");
+        Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);
+    }
+}
