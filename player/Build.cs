@@ -99,6 +99,7 @@ public static class Build
         box.Arrow = Sprite("Arrow", box.gameObject);
         box.Arrow.transform.localPosition = new Vector3(-150f, 0f, 0f);
         box.CloseButton = Button("CloseButton", box.gameObject);
+        box.CloseButton.AddComponent<CloseButton>();
         return box;
     }
 

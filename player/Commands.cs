@@ -99,7 +99,7 @@ public static class Commands
         EngineHost.Step();
     }
 
-    // NGUI's part: OnClick on the object's behaviours, or the handler the button calls: "Method" on the first component
+    // NGUI's part: OnPress(false) and OnClick on the object's behaviours, or the handler the button calls: "Method" on the first component
     // (on the object, its parents, then anywhere active) that has it, or "Type.Method" on that component of the same UI
     // root, active or not.
     private static void Click(string path, string handler)
@@ -118,6 +118,7 @@ public static class Commands
         }
         if (handler == null)
         {
+            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
             foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
             {
                 Call(mb, "OnClick");

@@ -1,5 +1,6 @@
 // A level's scene (blank art): the board's managers under "Map" (Game loads the squares and items of Levels/<name>.xml),
-// the Goal on the square no item holds, the main camera looking down at the board, the HUD and the level's panels.
+// the Goal on the square no item holds, generators over the columns, the main camera looking down at the board, the HUD
+// and the level's panels.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;

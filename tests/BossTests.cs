@@ -255,13 +255,6 @@ public class BossTests : PlayerTest
         return launcher;
     }
 
-    static string Dbg(Launcher l)
-    {
-        var f = typeof(Launcher).GetField("mRocketDown", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        var st = (AnimationState)typeof(Launcher).GetField("mAnimationState", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(l);
-        return l.enabled + "/" + (f.GetValue(l) != null) + "/" + l.GetComponent<Animation>().isPlaying + "/" + st.time + "/" + l.Reloaded;
-    }
-
     [Fact]
     public void KingBlingFiresRocketsOnPatternsAndDiesAfterThreeHits()
     {
@@ -326,6 +319,157 @@ public class BossTests : PlayerTest
         Assert.Equal(end.KingBlingPosition.position, kb.transform.position);
         Assert.Equal("[000000]FIGHT_KB_END_1[-]", MessageBox.Get.Message.text);
         Run("click MessageBox OnClickCloseButton", "wait 1", "click MessageBox OnClickCloseButton", "wait 1");
+        Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);
+    }
+
+    // Runs frames until done holds (at most the given seconds).
+    private void Until(Func<bool> done, float seconds = 10f)
+    {
+        for (float t = 0f; t < seconds && !done(); t += 0.1f)
+        {
+            Run("wait 0.1");
+        }
+        Assert.True(done());
+    }
+
+    // Sha'Lu's rig: the boss (mesh, animator, effects of each phase, his projectile), the crystals that make him fall, a
+    // cutscene per crystal and the last one, each handing on to the fight's next state; the ending with the daughter.
+    // His arena is a corridor off the first row, (5,0) to (12,0), with bushes beside it to land on; the crystals are at its
+    // end, where he hovers four squares left of the hero, over (8,0), and lands on a bush when hit while he throws.
+    private ShaoLu ShaoLuRig(out TriggerActionSL fight, out EndingCutscene ending)
+    {
+        ShaoLu sl = Node("ShaoLu", mMap, 8f, 8f).AddComponent<ShaoLu>();
+        sl.ShaoLuAnimator = Node("Mesh", sl.gameObject, active: false).AddComponent<Animator>();
+        sl.enabled = false;
+        fight = sl.gameObject.AddComponent<TriggerActionSL>();
+        sl.Height = 3f;
+        sl.Range = 4;
+        sl.AttackRange = 4.5f;
+        sl.Damage = 3;
+        sl.AttackCooldown = 5f;
+        sl.DelayOnGround = 10f;
+        sl.Speed = 0.5f;
+        sl.FallTime = 0.5f;
+        sl.DaughterCrystal = Anim(Node("DaughterCrystal", mMap, 8f, 12f), "DaughterCrystal_phase1", 1f);
+        sl.ShaoLuDaughter = Node("Daughter", sl.DaughterCrystal.gameObject);
+        sl.CrystalExplosionFx = Node("CrystalExplosion", sl.DaughterCrystal.gameObject, active: false);
+        sl.Attacks = new GameObject[3];
+        sl.Novas = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            sl.Attacks[i] = EngineHost.NewPrefab("Attack" + i);
+            sl.Novas[i] = EngineHost.NewPrefab("Nova" + i);
+        }
+        sl.Prefab = EngineHost.NewPrefab("ProjectileShaoLu").AddComponent<ProjectileShaoLu>();
+        Build.Node("Shard", sl.Prefab.gameObject);
+        sl.Prefab.Delay = 0.5f;
+        sl.Prefab.Damage = 1;
+        sl.Prefab.TimerIce = 1f;
+        sl.Pipes = new BreakablePipes[0];
+        sl.Cutscenes = new TriggerAction[4];
+        for (int i = 0; i < 4; i++)
+        {
+            sl.Cutscenes[i] = Cutscene(mMap, 1f, i == 3);
+            sl.Cutscenes[i].NextAction = fight;
+        }
+        GameObject ground = mMap.transform.Find("background").gameObject;
+        for (int x = 5; x <= 12; x++)
+        {
+            Node("Square", ground, x, 0f);
+        }
+        for (int x = 7; x <= 9; x++)
+        {
+            Item("Bush", x, 1f);
+            Item("Bush", x, -1f);
+        }
+        Vector2[] crystals = { new Vector2(12f, 1f), new Vector2(13f, 0f), new Vector2(12f, -1f) };
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject crystal = Item("HitItem", crystals[i].x, crystals[i].y);
+            crystal.AddComponent<HitItem>();
+            Anim(Node("Model", crystal), "Crystal_Hit", 0.3f);
+            TriggerHitCrystal hit = crystal.AddComponent<TriggerHitCrystal>();
+            hit.AnimationName = "Crystal_Hit";
+            hit.Index = i;
+            hit.ShaoLu = sl;
+        }
+        ending = Node("Ending", mMap, active: false).AddComponent<EndingCutscene>();
+        ending.DaughterAnimator = Node("Daughter", ending.gameObject).AddComponent<Animator>();
+        ending.KissFx = Node("KissFx", ending.gameObject, active: false);
+        sl.ObjectToActivateEnding = ending.gameObject;
+        sl.ObjectsToDeactivateEnding = new[] { sl.DaughterCrystal.gameObject };
+        return sl;
+    }
+
+    // Presses the key towards x until the hero stands there (he swaps bonuses on his way and waits while frozen).
+    private void WalkTo(float x)
+    {
+        for (int i = 0; i < 40 && Game.Get.Chouchou.Pos.x != x; i++)
+        {
+            Run("key " + (Game.Get.Chouchou.Pos.x < x ? "RightArrow" : "LeftArrow"), "wait 0.3");
+        }
+        Assert.Equal(x, Game.Get.Chouchou.Pos.x);
+    }
+
+    [Fact]
+    public void ShaoLuGoesThroughHisThreePhasesAndTheEndingFollows()
+    {
+        ShaoLu sl = null;
+        TriggerActionSL fight = null;
+        EndingCutscene ending = null;
+        Level("C0L1", () =>
+        {
+            sl = ShaoLuRig(out fight, out ending);
+            Zone(6f, 0f, fight);
+        });
+        Objective objective = new Objective { Type = Objective.ObjectiveType.BossKill, Value = 2, NameSpecificMonster = "ShaoLu" };
+        PlayLevel("C0L1", objective);
+        Chouchou hero = Game.Get.Chouchou;
+        WalkTo(12f);
+        Assert.Equal(ShaoLu.BossFightState.PhaseOne, sl.CurrentState);
+        Assert.True(sl.ShaoLuAnimator.gameObject.activeSelf);
+        // He dashes to four squares beside the hero, in the air, and throws a crystal: it hurts and freezes the hero a while.
+        Until(() => sl.MovingState == ShaoLu.State.Attacking);
+        Assert.True(Vector3.Distance(new Vector3(8f, 3f, 0f), sl.transform.position) < 0.01f);
+        Until(() => hero.Type == ItemType.IceBlock);
+        Assert.True(hero.HP < 25f);
+        Until(() => hero.Type == ItemType.Hero);
+        string[] dialogs = { "[000000]You will not escape my crystals![-]", "[000000]Enough! Feel my true power![-]" };
+        for (int phase = 0; phase < 3; phase++)
+        {
+            // A crystal hit as he throws: he falls on a highlighted zone beside the corridor and stays there, hittable.
+            WalkTo(12f);
+            Until(() => sl.MovingState == ShaoLu.State.Attacking);
+            Run(new[] { "key UpArrow", "key RightArrow", "key DownArrow" }[phase]);
+            Until(() => sl.MovingState == ShaoLu.State.Falling);
+            Assert.NotEmpty(UnityEngine.Object.FindObjectsOfType<HighlightTile>());
+            Until(() => sl.MovingState == ShaoLu.State.OnTheGround);
+            Vector3 at = sl.transform.position;
+            Assert.Equal(ItemType.Hit, Game.Get.ItemsByPos[Game.GetKey(new Vector2(at.x, at.z))].Type);
+            Run("wait 1");
+            WalkTo(at.x);
+            Run(at.z > 0f ? "key UpArrow" : "key DownArrow");
+            // The hit plays the crystal's cutscene, then the next phase's dialog (the last one goes to the final cutscene).
+            Until(() => Game.Get.CutscenePlaying);
+            if (phase < 2)
+            {
+                Until(() => MessageBox.Get.IsVisible());
+                Assert.Equal(dialogs[phase], MessageBox.Get.Message.text);
+                Run("wait 0.5", "click MessageBox OnClickCloseButton");
+                Assert.Equal(ShaoLu.BossFightState.PhaseTwo + phase, sl.CurrentState);
+            }
+        }
+        Until(() => sl.CurrentState == ShaoLu.BossFightState.Dead);
+        Assert.True(objective.IsCompleted());
+        // The ending: he is gone, the daughter speaks, the end screen shows.
+        Until(() => ending.gameObject.activeSelf && MessageBox.Get.IsVisible());
+        Assert.False(sl.gameObject.activeSelf);
+        Assert.Equal("[000000]Father, stop![-]", MessageBox.Get.Message.text);
+        for (int i = 0; i < 4; i++)
+        {
+            Run("wait 1.5", "click MessageBox OnClickCloseButton");
+        }
+        Run("wait 0.5");
         Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);
     }
 }

@@ -200,7 +200,8 @@ public class MechanismTests : PlayerTest
         Assert.True(GameUI.Get.gameObject.activeSelf);
     }
 
-    // C0L2's chest (4,6) holds the designer's reward; a zone for chest levels plays music while the chest is closed.
+    // In the chest level, C0L2, the designer's chest with its reward is on a square of its own below the hero; a zone for
+    // the chest fires while the chest is closed.
     [Fact]
     public void ChestOpensWhenDestroyedGivesItsRewardAndIsABushOnReplay()
     {
@@ -218,22 +219,21 @@ public class MechanismTests : PlayerTest
             Build.Node("Top", Build.Node("Chest", open.ChestCamera));
             open.ChestCamera.transform.GetChild(0).gameObject.SetActive(false);
             open.ChestCamera.SetActive(false);
-            GameObject chest = Node("Chest", map, 4f, 6f);
+            Square(map, 2f, -1f);
+            GameObject chest = Node("Chest", map, 2f, -1f);
             chest.AddComponent<EditorItem>().Name = "Chest";
             chest.AddComponent<ChestReward>().Action = open;
             Zone(map, 2f, 0f, Music(map), ColliderTrigger.TriggerType.OnExit).Chest = true;
         });
         Start();
         PlayLevel("C0L2", 2);
-        // The hero goes up column 4, fighting the rat on the way, into the chest.
-        string printed = Printed("key RightArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5",
-            "key RightArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5",
-            "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5", "key UpArrow", "wait 1.5");
+        string printed = Printed("key DownArrow", "wait 0.5");
         Assert.Contains("playlist BossFight", printed);
         Assert.Contains("play SFX_Event_OpenChest", printed);
-        Assert.Equal(new Vector2(4, 6), Game.Get.Chouchou.Pos);
         Assert.True(open.ChestCamera.activeSelf && open.Item.activeSelf);
-        Assert.Equal(145f, Vector3.Angle(Vector3.forward, open.ChestCamera.transform.Find("Chest/Top").forward), 1);   // the lid opened
+        Assert.False(MessageBox.Get.IsVisible());   // while the lid opens
+        Run("wait 1");
+        Assert.Equal(145f, Vector3.Angle(Vector3.forward, open.ChestCamera.transform.Find("Chest/Top").forward), 1);
         Assert.Equal("[000000]You found 50 gold in the chest![-]", MessageBox.Get.Message.text);
         Assert.True(Game.Get.InputDisabled);
         Assert.True(ChouchouData.Get.FindLevelProgress(2).OpenedChest);
@@ -243,10 +243,10 @@ public class MechanismTests : PlayerTest
         Assert.Equal(50, ChouchouData.Get.Data.Gold);
         Assert.Contains("ITEM_SW2", ChouchouData.Get.Data.Items);
 
-        EndLevel.Get.RestartLevel();
-        printed = Printed("wait 2", "tap 320 568", "wait 0.5", "key RightArrow", "wait 1.5");
-        Assert.Equal("Bush", Game.Get.ItemsByPos[Game.GetKey(new Vector2(4, 6))].Name);
-        Assert.DoesNotContain("playlist BossFight", printed);
+        printed = Printed("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/RestartButton RestartLevel", "click YesNoDialog/Panel/Yes OnYes", "wait 2", "tap 320 568", "wait 0.5");
+        Assert.Equal("Bush", Game.Get.ItemsByPos[Game.GetKey(new Vector2(2, -1))].Name);
+        Assert.Equal("Bush", Game.Get.ItemsByPos[Game.GetKey(new Vector2(4, 6))].Name);   // the level file's chest too
+        Assert.DoesNotContain("playlist BossFight", printed + Printed("key DownArrow", "wait 1"));
     }
 
     [Theory]

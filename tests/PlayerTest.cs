@@ -12,6 +12,7 @@ public abstract class PlayerTest : IDisposable
 
     protected PlayerTest()
     {
+        EngineHost.RandomSeed = 1;
         EngineHost.Reset();
         Player.Setup(DataPath);
     }

@@ -60,6 +60,7 @@ namespace UnityEngine
         public static float DeltaTime = 1f / 60f;
         public static int ScreenWidth = 640, ScreenHeight = 1136;
         public static bool QuitRequested;
+        public static int? RandomSeed; // set by tests so that each run draws the same numbers after Reset
 
         // ---- state ----
         internal static readonly List<GameObject> sObjects = new List<GameObject>();
@@ -287,6 +288,7 @@ namespace UnityEngine
         // Destroys everything and forgets scenes, assets, prefs, timers and input, for a fresh start.
         public static void Reset()
         {
+            Random.sRandom = RandomSeed.HasValue ? new System.Random(RandomSeed.Value) : new System.Random();
             if (Resetting != null)
                 Resetting();
             sPendingDestroys.Clear();

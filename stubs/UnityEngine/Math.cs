@@ -228,7 +228,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        private static System.Random sRandom = new System.Random();
+        internal static System.Random sRandom = new System.Random();
         public static int Range(int min, int max) { return max > min ? sRandom.Next(min, max) : min; }
         public static float Range(float min, float max) { return min + (max - min) * (float)(sRandom.Next(0, 16777217) / 16777216.0); }
         public static Vector3 insideUnitSphere
