@@ -35,7 +35,7 @@ namespace UnityEngine
             return m;
         }
 
-        // A method with no parameter (or one, when oneParam) declared on the type or a base class.
+        // A method with no parameter (or one, preferred when oneParam) declared on the type or a base class.
         public static MethodInfo FindMethod(Type type, string name, bool oneParam)
         {
             string key = type.AssemblyQualifiedName + ":" + name + oneParam;
@@ -45,7 +45,7 @@ namespace UnityEngine
             for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.DeclaredOnly | BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
                     if (m.Name == name && !m.IsGenericMethod && (m.GetParameters().Length == 0 || (oneParam && m.GetParameters().Length == 1)))
-                        if (found == null || m.GetParameters().Length == 0)
+                        if (found == null || (m.GetParameters().Length == 1) == oneParam)
                             found = m;
             sMethods[key] = found;
             return found;

@@ -164,7 +164,7 @@ namespace UnityEngine
             {
                 if (!(c is MonoBehaviour) || !Alive(c))
                     continue;
-                MethodInfo m = Messages.FindMethod(c.GetType(), methodName, true);
+                MethodInfo m = Messages.FindMethod(c.GetType(), methodName, value != null) ?? Messages.FindMethod(c.GetType(), methodName, true);
                 if (m == null)
                     continue;
                 any = true;
