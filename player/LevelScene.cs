@@ -360,6 +360,7 @@ public static class LevelScene
                 BoxCollider box = go.AddComponent<BoxCollider>();
                 box.center = 0.5f * Vector3.up;
                 box.size = 0.5f * Vector3.one;
+                go.AddComponent<Rigidbody>();
                 EquipItemsOnMesh equip = go.AddComponent<EquipItemsOnMesh>();
                 GameObject model = Model<ChouchouAnim>("CHOUCHOU_T_Position", go);
                 equip.ShieldJoint = B.Node("ShieldJoint", model);

@@ -15,11 +15,8 @@ public class AnalyticsTests : PlayerTest
     [Fact]
     public void FirstLevelCompletionIsLogged()
     {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
         float time = 0f;
-        Console.SetOut(output);
-        try
+        string log = Printed(() =>
         {
             Start(1f);
             Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5");
@@ -27,12 +24,7 @@ public class AnalyticsTests : PlayerTest
             time = Game.Get.TimeSpent;
             Run("click EndLevel/RestartButton RestartLevel", "wait 1", "tap 320 568", "wait 0.5");
             ToGoal();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        string log = output.ToString();
+        });
         Assert.Single(Regex.Matches(log, @"\[Analytics\] LevelComplete \{Level=1,Name=C0L1\}"));
         Match fb = Regex.Match(log, @"\[Facebook\] event LevelComplete (\S+) \{Level: 1, Name: C0L1\}");
         Assert.True(fb.Success && time > 5f);

@@ -69,24 +69,6 @@ public class BossTests : PlayerTest
             null, Array.ConvertAll(args, a => a.GetType()), null).Invoke(target, args);
     }
 
-    // What the commands print (the game's log and sounds).
-    private string Printed(params string[] lines)
-    {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
-        {
-            Run(lines);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Console.Write(printed.ToString());
-        return printed.ToString();
-    }
-
     [Theory]
     [InlineData(false)]
     [InlineData(true)]

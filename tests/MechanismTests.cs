@@ -36,24 +36,6 @@ public class MechanismTests : PlayerTest
         Run("wait 2", "tap 320 568", "wait 0.5");
     }
 
-    // What the commands print (the game's log and sounds).
-    private string Printed(params string[] lines)
-    {
-        TextWriter console = Console.Out;
-        StringWriter printed = new StringWriter();
-        Console.SetOut(printed);
-        try
-        {
-            Run(lines);
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        Console.Write(printed.ToString());
-        return printed.ToString();
-    }
-
     private static GameObject Node(string name, GameObject parent, float x, float z, float height = 0f)
     {
         GameObject go = Build.Node(name, parent);
@@ -367,6 +349,7 @@ public class MechanismTests : PlayerTest
         {
             log = EngineHost.NewPrefab("Log").AddComponent<SlidingObject>();
             log.Width = 1;
+            log.gameObject.AddComponent<Rigidbody>();
             Build.Add<BoxCollider>("Collider", log.gameObject).isTrigger = true;
             log.transform.GetChild(0).gameObject.AddComponent<SlidingObjectCollider>().SlidingObject = log;
             log.Object = Build.Node("Model", log.gameObject);

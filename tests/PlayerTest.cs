@@ -33,6 +33,28 @@ public abstract class PlayerTest : IDisposable
         }
     }
 
+    // What the game prints (its log, sounds, addresses and ads) while the action runs.
+    protected static string Printed(Action action)
+    {
+        TextWriter console = Console.Out;
+        StringWriter output = new StringWriter();
+        Console.SetOut(output);
+        try
+        {
+            action();
+        }
+        finally
+        {
+            Console.SetOut(console);
+        }
+        return output.ToString();
+    }
+
+    protected string Printed(params string[] lines)
+    {
+        return Printed(() => Run(lines));
+    }
+
     public void Dispose()
     {
         EngineHost.Reset();

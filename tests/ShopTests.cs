@@ -32,23 +32,6 @@ public class ShopTests : PlayerTest
         return Serialization.FromFile<ChouchouData.SaveData>(Path.Combine(DataPath, "SaveData.xml"));
     }
 
-    // Runs the commands and returns what they printed.
-    private string Output(params string[] lines)
-    {
-        TextWriter old = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            Run(lines);
-        }
-        finally
-        {
-            Console.SetOut(old);
-        }
-        return output.ToString();
-    }
-
     [Theory]
     [InlineData("Weapon")]
     [InlineData("Shield")]
@@ -131,7 +114,7 @@ public class ShopTests : PlayerTest
         Assert.NotNull(Commands.Find("Shop/PopUp/Equipment"));
         Assert.Null(Commands.Find("Shop/PopUp/Spells"));
 
-        Assert.Contains("SFX_Simlish_Cat_Short", Output("click Cat"));
+        Assert.Contains("SFX_Simlish_Cat_Short", Printed("click Cat"));
         Assert.True(Commands.Find("Cat").transform.localScale.x > 1.05f);
         Run("wait 0.5");
         Assert.Equal(1f, Commands.Find("Cat").transform.localScale.x, 3);
@@ -143,7 +126,7 @@ public class ShopTests : PlayerTest
         OpenShop(10);
         Run("click AddGold");
         Assert.Equal("Watch a video to earn 25 coins?", Text("PopUpWatchVideo/Label"));
-        string output = Output("click WatchButton PlayAd", "wait 0.1");
+        string output = Printed("click WatchButton PlayAd", "wait 0.1");
         Assert.Equal(35, Saved().Gold);
         Assert.Contains("[Analytics] RewardedVideo", output);
         int mute = output.IndexOf("[Sound] mute"), reward = output.IndexOf("Gold reward: 25"), unmute = output.IndexOf("[Sound] unmute");
@@ -156,7 +139,7 @@ public class ShopTests : PlayerTest
     {
         OpenShop(100);
         Run("click BuyGold ShowInAppPurchases");
-        Assert.Contains("refused", Output("click InAppPurchases/Product0"));
+        Assert.Contains("refused", Printed("click InAppPurchases/Product0"));
         Assert.Equal(100, Data.Gold);
         Run("click Weapon/Upgrade/Button OnClickUpgrade");
         Assert.Equal(0, Data.Gold);

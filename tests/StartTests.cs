@@ -29,22 +29,6 @@ public class StartTests : PlayerTest
         Start();
     }
 
-    private static string Printed(Action action)
-    {
-        TextWriter console = Console.Out;
-        StringWriter output = new StringWriter();
-        Console.SetOut(output);
-        try
-        {
-            action();
-        }
-        finally
-        {
-            Console.SetOut(console);
-        }
-        return output.ToString();
-    }
-
     private static void StepUntil(Func<bool> done)
     {
         for (int i = 0; i < 300 && !done(); i++)

@@ -1,4 +1,4 @@
-// Part of the stand-in for Unity's engine: box colliders, raycasts, trigger messages, 2D point tests and layers.
+// Part of the stand-in for Unity's engine: box colliders, rigidbodies, raycasts, trigger messages, 2D point tests and layers.
 using System;
 using System.Collections.Generic;
 
@@ -93,6 +93,9 @@ namespace UnityEngine
         }
     }
 
+    // Only marks a moving body: trigger messages need one on either collider's object or a parent.
+    public class Rigidbody : Component { }
+
     public class BoxCollider : Collider
     {
         public Vector3 center = Vector3.zero;
@@ -147,6 +150,8 @@ namespace UnityEngine
                 {
                     Collider a = live[i], b = live[j];
                     if (!(a.isTrigger || b.isTrigger) || a.gameObject == b.gameObject || !a.Overlaps(b))
+                        continue;
+                    if (a.GetComponentInParent<Rigidbody>() == null && b.GetComponentInParent<Rigidbody>() == null)
                         continue;
                     (int, int) key = a.mInstanceID < b.mInstanceID ? (a.mInstanceID, b.mInstanceID) : (b.mInstanceID, a.mInstanceID);
                     now.Add(key);
