@@ -45,13 +45,17 @@ public class BossTests : PlayerTest
         return animation;
     }
 
-    // A cutscene: its camera path (seconds long) and the dialogs its path's event shows.
+    // A cutscene: its camera path (seconds long) and the dialogs its path's event point shows one second in.
     private static CutsceneAction Cutscene(GameObject parent, float seconds, bool pingPong, params string[] dialogs)
     {
         GameObject go = Node("Cutscene", parent);
         CameraPathAnimator path = go.AddComponent<CameraPathAnimator>();
         path.duration = seconds;
         path.animationMode = pingPong ? CameraPathAnimator.AnimationModes.PingPong : CameraPathAnimator.AnimationModes.Once;
+        if (dialogs.Length > 0)
+        {
+            path.eventPoints.Add(new CameraPathAnimator.EventPoint { time = 1f, message = "ShowDialog", argument = dialogs.Length });
+        }
         CutsceneAction cutscene = go.AddComponent<CutsceneAction>();
         cutscene.PingPong = pingPong;
         cutscene.Dialogs = new List<CutsceneMessage>();
@@ -60,13 +64,6 @@ public class BossTests : PlayerTest
             cutscene.Dialogs.Add(new CutsceneMessage { TextId = id, Icon = MessageBox.Icon.ShaoLu });
         }
         return cutscene;
-    }
-
-    // What an event point of a camera path does (the stand-in path has none): calls a method of its target by name.
-    private static void PathEvent(MonoBehaviour target, string method, params object[] args)
-    {
-        target.GetType().GetMethod(method, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic,
-            null, Array.ConvertAll(args, a => a.GetType()), null).Invoke(target, args);
     }
 
     [Theory]
@@ -127,9 +124,7 @@ public class BossTests : PlayerTest
             Assert.False(intro.Egg.activeSelf || intro.SkipButton.activeSelf || GameUI.Get.gameObject.activeSelf);
             Assert.True(Game.Get.CutscenePlaying && SkipCutscene.Get.gameObject.activeSelf && Game.Get.InputDisabled);
             // At its event the path waits for the dialogs.
-            Run("wait 1");
-            PathEvent(cutscene, "ShowDialog", 2);
-            Run("wait 3");
+            Run("wait 4");
             Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
             Run("click MessageBox OnClickCloseButton", "wait 1");
             Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);

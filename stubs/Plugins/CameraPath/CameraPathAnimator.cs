@@ -1,6 +1,8 @@
-// Stands in for the Camera Path animator: times a run along the path (the camera is not moved) and
-// raises AnimationFinishedEvent at the end, or AnimationPingPongEvent at each end in ping-pong mode.
+// Stands in for the Camera Path animator: times a run along the path (the camera is not moved), sends
+// the messages of its event points as the run passes them (as a scene sets them), and raises
+// AnimationFinishedEvent at the end, or AnimationPingPongEvent at each end in ping-pong mode.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class CameraPathAnimator : MonoBehaviour
@@ -9,6 +11,16 @@ public class CameraPathAnimator : MonoBehaviour
 
     public AnimationModes animationMode = AnimationModes.Once;
     public float duration = 10f; // seconds for one run along the path
+
+    [Serializable]
+    public class EventPoint
+    {
+        public float time; // seconds into the run
+        public string message;
+        public int argument;
+    }
+
+    public List<EventPoint> eventPoints = new List<EventPoint>();
 
     public event Action AnimationFinishedEvent;
     public event Action AnimationPingPongEvent;
@@ -38,7 +50,15 @@ public class CameraPathAnimator : MonoBehaviour
         {
             return;
         }
+        float last = mTime;
         mTime += Time.deltaTime;
+        foreach (EventPoint point in eventPoints)
+        {
+            if (point.time > last && point.time <= mTime)
+            {
+                gameObject.SendMessage(point.message, point.argument);
+            }
+        }
         if (mTime < duration)
         {
             return;
