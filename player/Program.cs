@@ -24,7 +24,7 @@ public static class Program
         Player.Start();
         TextReader input = script != null ? new StreamReader(script) : Console.In;
         string line;
-        while ((line = input.ReadLine()) != null && !EngineHost.QuitRequested)
+        while ((line = input.ReadLine()) != null)
         {
             if (line.Trim().Length > 0 && !Commands.Execute(line.Trim()))
             {

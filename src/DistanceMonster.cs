@@ -74,7 +74,7 @@ public class DistanceMonster : Monster {
 			UpdateShoot ();
 		}
 		else {
-			if (Game.Get.Chouchou.HP > 0 && Range > 0) {
+			if (Game.Get.Chouchou.HP > 0 && Range > 0 && !IsMoving) {
 				Game.Get.ReachedPos -= new Game.EventHandler(CheckDistanceAttack);
 				enabled = WithinRangeDistanceAttack ();
 				if (enabled) {

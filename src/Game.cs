@@ -129,7 +129,7 @@ public class Game : MonoBehaviour
     public Dictionary<int, Item> ItemsByPos { get { return mItemsByPos; } }
     public Dictionary<int, int> BackgroundItemsByPos { get { return mBackgroundItemsByPos; } }
 
-    public long RemainingRewardTime { get { return mLastDailyRewardTime + (long)DailyReward.REWARD_LENGTH[mLastRewardDay] * 60L * 1000L * 10000L - DateTime.Now.Ticks; } }
+    public long RemainingRewardTime { get { return mLastDailyRewardTime + (long)DailyReward.REWARD_LENGTH[Mathf.Min(mLastRewardDay, DailyReward.REWARD_LENGTH.Length - 1)] * 60L * 1000L * 10000L - DateTime.Now.Ticks; } }
 
     void Awake()
     {
@@ -1416,7 +1416,7 @@ public class Game : MonoBehaviour
                     SwordCount += countExtra;
                     mHero.Attack += countExtra;
                     GameUI.Get.ShowFadingText(countExtra, GameUI.Icon.Attack, GetTextScale(items.Count));
-                    switch (countExtra)
+                    switch (items.Count - 2)
                     {
                         case 1:
                             Sound.Get.Play3D("SFX_Combo_SwordsX3", items[0].transform.localPosition);
@@ -1441,7 +1441,7 @@ public class Game : MonoBehaviour
                     ShieldCount += countExtra;
                     mHero.Defense += countExtra;
                     GameUI.Get.ShowFadingText(countExtra, GameUI.Icon.Defense, GetTextScale(items.Count));
-                    switch (countExtra)
+                    switch (items.Count - 2)
                     {
                         case 1:
                             Sound.Get.Play3D("SFX_Combo_ShieldX3", items[0].transform.localPosition);
@@ -1466,7 +1466,7 @@ public class Game : MonoBehaviour
                     JadeCount += countExtra;
                     mHero.Mana += countExtra;
                     GameUI.Get.ShowFadingText(countExtra, GameUI.Icon.Mana, GetTextScale(items.Count));
-                    switch (countExtra)
+                    switch (items.Count - 2)
                     {
                         case 1:
                             Sound.Get.Play3D("SFX_Combo_JadeX3", items[0].transform.localPosition);

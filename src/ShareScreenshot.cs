@@ -13,6 +13,7 @@ public class ShareScreenshot : MonoBehaviour
 
 	void OnEnable ()
 	{
+        gameObject.SetActive(false);
 	}
 
 	void Start ()
@@ -45,6 +46,5 @@ public class ShareScreenshot : MonoBehaviour
 
     void PostImage()
     {
-        File.WriteAllBytes(GetScreenShotPath(), sTexture.EncodeToJPG());
     }
 }

@@ -652,9 +652,9 @@ public class SpellManager : MonoBehaviour
 		float heal = Mathf.Max(Chouchou.MaxHP / 20.0f, mCurrentSpell.Value * ChouchouData.Get.SpellPower);
 		Chouchou.HP += heal;
 
-		if (Chouchou.HP > ChouchouData.Get.Data.HP)
+		if (Chouchou.HP > Chouchou.MaxHP)
 		{
-			Chouchou.HP = ChouchouData.Get.Data.HP;
+			Chouchou.HP = Chouchou.MaxHP;
 		}
 	}
 
@@ -663,9 +663,9 @@ public class SpellManager : MonoBehaviour
 		float heal = Mathf.Max(Chouchou.MaxHP / 10.0f, mCurrentSpell.Value * ChouchouData.Get.SpellPower);
 		Chouchou.HP += heal;
 
-		if (Chouchou.HP > ChouchouData.Get.Data.HP)
+		if (Chouchou.HP > Chouchou.MaxHP)
 		{
-			Chouchou.HP = ChouchouData.Get.Data.HP;
+			Chouchou.HP = Chouchou.MaxHP;
 		}
 	}
 

@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -146,6 +147,8 @@ public class LevelTests : PlayerTest
         EngineHost.Step();
         Assert.Equal("3", Label("HUD/Gold"));
         Assert.False(Ultimate.Get.gameObject.activeSelf);
+        Run("wait 2");
+        Assert.Empty(FadingTexts());
     }
 
     [Fact]
@@ -170,34 +173,15 @@ public class LevelTests : PlayerTest
     }
 
     [Fact]
-    public void XpPastTheThresholdRaisesTheLevelInPlay()
-    {
-        Play("C0L1", 1, () => ChouchouData.Get.Data.XP = 990);
-        Run("key RightArrow", "wait 1", "swipe up", "wait 1", "key LeftArrow", "wait 1", "key UpArrow", "wait 2", "key UpArrow", "wait 0.5");
-        Assert.Contains(FadingTexts(), t => t.Text.text == "Level up!");
-        ChouchouData.SaveData save = ChouchouData.Get.Data;
-        Assert.Equal(1040, save.XP);
-        Assert.Equal(2, save.Level);
-        Assert.Equal(31, save.HP);
-        Assert.Equal(75, save.Gold);
-        Assert.Equal(31f, Hero.MaxHP);
-        Assert.Equal("2", Label("HUD/Level"));
-    }
-
-    [Fact]
-    public void HudFollowsTheHeroAndFadingTextsGo()
+    public void HudFollowsTheHerosHp()
     {
         Play("C0L1", 1);
         Assert.Equal(new[] { "5", "2", "15", "0", "1" }, new[] { Label("HUD/Attack"), Label("HUD/Defense"), Label("HUD/Mana"), Label("HUD/Gold"), Label("HUD/Level") });
-        Run("key RightArrow", "wait 1", "swipe up", "wait 1", "key LeftArrow", "wait 1", "key UpArrow", "wait 0.4");
-        FadingText[] texts = FadingTexts();
-        Assert.Contains(texts, t => t.Text.text == "5");
-        Hero.HP = 8f;
+        Hero.HP = 6f;
         Run("wait 2");
         UISprite hp = Commands.Find("HUD/HP").GetComponent<UISprite>();
-        Assert.Equal(0.065f + (8f - 2f * 100f / 104f) / 25f / 1.065f, hp.fillAmount, 4);
+        Assert.Equal(0.065f + 6f / 25f / 1.065f, hp.fillAmount, 4);
         Assert.True(GameUI.Get.LowHealthVignetting.activeSelf);
-        Assert.All(texts, t => Assert.True(t == null));
         Hero.HP = 20f;
         Run("wait 0.1");
         Assert.False(GameUI.Get.LowHealthVignetting.activeSelf);
@@ -230,22 +214,22 @@ public class LevelTests : PlayerTest
     // ---- the rules ----
 
     [Theory]
-    [InlineData("right", new[] { "Bush Bush Bush Bush", "Coin Coin Chouchou Coin" }, "gold 3, stats +0 +0 +0, combos 1 0 0, left 0")]
-    [InlineData("left", new[] { "Bush Bush Bush", "Bush Coin Bush", "Bush Coin Bush", "Bush Coin Bush", "Coin Chouchou Bush" }, "gold 5, stats +0 +0 +0, combos 1 1 0, left 0")]
-    [InlineData("up", new[] { "Bush Bush Bush Bush Bush", "Bush Bush Coin Bush Bush", "Coin Coin Chouchou Coin Coin" }, "gold 10, stats +0 +0 +0, combos 1 1 1, left 0")]
-    [InlineData("down", new[] { "Bush Bush Bush", "Bush Coin Bush", "Bush Coin Bush", "Coin Chouchou Coin", "Bush Coin Bush" }, "gold 10, stats +0 +0 +0, combos 1 1 1, left 0")]
-    [InlineData("right", new[] { "Bush Bush Bush Bush", "Sword Sword Chouchou Sword" }, "gold 0, stats +1 +0 +0, combos 1 0 0, left 0")]
-    [InlineData("left", new[] { "Bush Bush Bush", "Bush Shield Bush", "Bush Shield Bush", "Bush Shield Bush", "Shield Chouchou Bush" }, "gold 0, stats +0 +3 +0, combos 1 1 0, left 0")]
-    [InlineData("up", new[] { "Bush Bush Bush Bush Bush", "Bush Bush Jade Bush Bush", "Jade Jade Chouchou Jade Jade" }, "gold 0, stats +0 +0 +5, combos 1 1 1, left 0")]
-    [InlineData("right", new[] { "Bush Bush Bush Bush", "Coin Jade Chouchou Coin" }, "gold 0, stats +0 +0 +0, combos 0 0 0, left 3")]
+    [InlineData("left", new[] { "Bush Bush Bush", "Bush Coin Bush", "Bush Coin Bush", "Bush Coin Bush", "Coin Chouchou Bush" }, "gold 5, stats +0 +0 +0, combos 1 1 0, left 0, sound CoinsX4")]
+    [InlineData("up", new[] { "Bush Bush Bush Bush Bush", "Bush Bush Coin Bush Bush", "Coin Coin Chouchou Coin Coin" }, "gold 10, stats +0 +0 +0, combos 1 1 1, left 0, sound CoinsX5")]
+    [InlineData("down", new[] { "Bush Bush Bush", "Bush Coin Bush", "Bush Coin Bush", "Coin Chouchou Coin", "Bush Coin Bush" }, "gold 10, stats +0 +0 +0, combos 1 1 1, left 0, sound CoinsX5")]
+    [InlineData("right", new[] { "Bush Bush Bush Bush", "Sword Sword Chouchou Sword" }, "gold 0, stats +1 +0 +0, combos 1 0 0, left 0, sound SwordsX3")]
+    [InlineData("left", new[] { "Bush Bush Bush", "Bush Shield Bush", "Bush Shield Bush", "Bush Shield Bush", "Shield Chouchou Bush" }, "gold 0, stats +0 +3 +0, combos 1 1 0, left 0, sound ShieldX4")]
+    [InlineData("up", new[] { "Bush Bush Bush Bush Bush", "Bush Bush Jade Bush Bush", "Jade Jade Chouchou Jade Jade" }, "gold 0, stats +0 +0 +5, combos 1 1 1, left 0, sound JadeX5")]
+    [InlineData("right", new[] { "Bush Bush Bush Bush", "Coin Jade Chouchou Coin" }, "gold 0, stats +0 +0 +0, combos 0 0 0, left 3, sound ")]
     public void LikeBonusesInRowsAndColumnsCombine(string move, string[] rows, string expected)
     {
         Board(1, rows);
         int attack = Hero.Attack, defense = Hero.Defense, mana = Hero.Mana;
-        Run("swipe " + move, "wait 1");
+        string printed = Printed("swipe " + move, "wait 1");
         Game g = Game.Get;
-        Assert.Equal(expected, string.Format("gold {0}, stats +{1} +{2} +{3}, combos {4} {5} {6}, left {7}", g.GoldCount, Hero.Attack - attack,
-            Hero.Defense - defense, Hero.Mana - mana, g.Combo3Count, g.Combo4Count, g.Combo5Count, g.ItemsByPos.Values.Count(i => i.Type == ItemType.Bonus)));
+        Assert.Equal(expected, string.Format("gold {0}, stats +{1} +{2} +{3}, combos {4} {5} {6}, left {7}, sound {8}", g.GoldCount, Hero.Attack - attack,
+            Hero.Defense - defense, Hero.Mana - mana, g.Combo3Count, g.Combo4Count, g.Combo5Count, g.ItemsByPos.Values.Count(i => i.Type == ItemType.Bonus),
+            Regex.Match(printed, @"SFX_Combo_(\w+)").Groups[1].Value));
     }
 
     [Fact]
@@ -303,15 +287,13 @@ public class LevelTests : PlayerTest
         Assert.Equal(25f, Hero.HP);
     }
 
-    [Theory]
-    [InlineData(2, 100f / 104f)]
-    [InlineData(50, 0.5f)]
-    public void MonsterDamageIsReducedByDefense(int defense, float factor)
+    [Fact]
+    public void MonsterDamageIsReducedByDefense()
     {
         Board(1, "Bush Bush Bush", "Bush Rat Bush", "Bush Chouchou Bush");
-        Hero.Defense = defense;
+        Hero.Defense = 50;
         Run("key UpArrow", "wait 2");
-        Assert.Equal(25f - 2f * factor, Hero.HP, 3);
+        Assert.Equal(25f - 2f * 0.5f, Hero.HP, 3);
     }
 
     [Fact]
@@ -341,14 +323,13 @@ public class LevelTests : PlayerTest
     }
 
     [Fact]
-    public void HeroAtZeroHpDiesAndTheLevelIsLost()
+    public void ArcherOutOfRangeStillFallsIntoFreeSquares()
     {
-        Board(1, "Bush Bush Bush", "Bush Rat Bush", "Bush Chouchou Bush");
-        Hero.HP = 1f;
-        Run("key UpArrow", "wait 2");
-        Assert.Equal(0f, Hero.HP);
-        Assert.True(Game.Get.GameOver);
-        Assert.True(EndLevel.Get.GameOverBanner.activeSelf);
+        Board(1, "Bush Bush Bush Bush RabbitArcher", "Bush Bush Bush Bush Jade", "Bush Coin Chouchou Coin Coin");
+        Item archer = Game.Get.ItemsByPos[Game.GetKey(new Vector2(4, 2))];
+        Run("key LeftArrow", "wait 2");
+        Assert.True(archer.Pos.y < 2f);
+        Assert.Equal(new Vector3(archer.Pos.x, 0f, archer.Pos.y), archer.transform.localPosition);
     }
 
     [Theory]

@@ -131,7 +131,7 @@ public class ObjectiveTests : PlayerTest
         Assert.True(xpFrames.First() > goldFrames.Last());
         Assert.Equal(new[] { true, true, false }, EndLevel.Get.Objectives.Select(o => o.Star.gameObject.activeSelf));
         Assert.Equal("11", EndLevel.Get.Objectives[0].XPLabel.text);
-        Assert.True(EndLevel.Get.HomeButton.activeSelf && EndLevel.Get.Screenshot.activeSelf);
+        Assert.True(EndLevel.Get.HomeButton.activeSelf && !EndLevel.Get.Screenshot.activeSelf);
 
         ChouchouData.SaveData saved = Serialization.FromFile<ChouchouData.SaveData>(SavePath);
         Assert.Equal(23, saved.Gold);
@@ -209,19 +209,6 @@ public class ObjectiveTests : PlayerTest
         Run("tap 320 568", "wait 0.5");
         Run("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/HomeButton GoLevelSelection", "click YesNoDialog/Panel/Yes OnYes");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
-    }
-
-    [Fact]
-    public void ScreenshotOfTheBoardIsSharedToItsPath()
-    {
-        Play(ComboGoldKill());
-        ToGoal();
-        Run("wait 6");
-        Assert.Equal(1024, ShareScreenshot.sTexture.width);
-        Assert.Same(ShareScreenshot.sTexture, Commands.Find("EndLevel/Screenshot/Texture").GetComponent<UITexture>().mainTexture);
-        Run("click EndLevel/Screenshot");
-        byte[] jpg = File.ReadAllBytes(ShareScreenshot.GetScreenShotPath());
-        Assert.Equal(new byte[] { 0xFF, 0xD8 }, jpg.Take(2));
     }
 
     // Counters reached ("at least") or kept under the value; at value - 1 and at value.

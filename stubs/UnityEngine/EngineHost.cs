@@ -59,7 +59,6 @@ namespace UnityEngine
         public static string ResourcesPath = Path.GetFullPath(Path.Combine("Assets", "Resources"));
         public static float DeltaTime = 1f / 60f;
         public static int ScreenWidth = 640, ScreenHeight = 1136;
-        public static bool QuitRequested;
         public static int? RandomSeed; // set by tests so that each run draws the same numbers after Reset
 
         // ---- state ----
@@ -131,15 +130,8 @@ namespace UnityEngine
         public static void ReleaseMouse(int button) { Input.sPendingUp[button] = true; }
         public static void PressKey(KeyCode key) { Input.sPendingKeysDown.Add(key); }
         public static void ReleaseKey(KeyCode key) { Input.sPendingKeysUp.Add(key); }
-        public static void SetAxis(string axisName, float value) { Input.sPendingAxes[axisName] = value; }
 
         // ---- frames ----
-        public static void Step(int frames)
-        {
-            for (int i = 0; i < frames; i++)
-                Step();
-        }
-
         public static void RunFor(float seconds)
         {
             int frames = (int)Math.Ceiling(seconds / DeltaTime - 1e-4);
@@ -307,7 +299,6 @@ namespace UnityEngine
             sDeferred.Clear();
             sDefer = 0;
             sFixedAccumulator = 0f;
-            QuitRequested = false;
             SceneManagement.SceneManager.sActive = new SceneManagement.Scene("");
             Time.Reset();
             Input.Reset();

@@ -57,7 +57,6 @@ namespace UnityEngine
         internal static bool[] sPendingDown = new bool[3], sPendingUp = new bool[3];
         internal static HashSet<KeyCode> sKeys = new HashSet<KeyCode>(), sKeysDown = new HashSet<KeyCode>(), sKeysUp = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> sPendingKeysDown = new HashSet<KeyCode>(), sPendingKeysUp = new HashSet<KeyCode>();
-        internal static Dictionary<string, float> sAxes = new Dictionary<string, float>(), sPendingAxes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get { return sMousePosition; } }
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && sHeld[button]; }
@@ -67,11 +66,10 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
         public static bool anyKey { get { return sKeys.Count > 0 || Array.IndexOf(sHeld, true) >= 0; } }
 
-        // Axes set by the host last for one frame (the game reads only the scroll wheel).
+        // The game reads only the scroll wheel, which the host has not.
         public static float GetAxis(string axisName)
         {
-            float v;
-            return sAxes.TryGetValue(axisName, out v) ? v : 0f;
+            return 0f;
         }
 
         internal static void BeginFrame()
@@ -89,8 +87,6 @@ namespace UnityEngine
             sKeys.ExceptWith(sKeysUp);
             sPendingKeysDown = new HashSet<KeyCode>();
             sPendingKeysUp = new HashSet<KeyCode>();
-            sAxes = sPendingAxes;
-            sPendingAxes = new Dictionary<string, float>();
         }
 
         internal static void Reset()
@@ -100,7 +96,6 @@ namespace UnityEngine
             sPendingUp = new bool[3];
             sPendingKeysDown.Clear();
             sPendingKeysUp.Clear();
-            sPendingAxes.Clear();
             sKeys.Clear();
             BeginFrame();
             sHeld = new bool[3];
@@ -127,12 +122,6 @@ namespace UnityEngine
         }
 
         public static void OpenURL(string url) { Console.WriteLine("[OpenURL] " + url); }
-
-        public static void Quit()
-        {
-            Console.WriteLine("[Quit]");
-            EngineHost.QuitRequested = true;
-        }
 
         public static void LoadLevel(string name) { SceneManagement.SceneManager.LoadScene(name); }
     }

@@ -14,7 +14,6 @@ namespace com.amazon.device.iap.cpt
     public static class AmazonIap
     {
         public static event Action<List<ProductData>> ProductDataReceived;
-        public static event Action<string> PurchaseFailed;
 
         public static void GetProductData(string[] skus)
         {
@@ -29,7 +28,6 @@ namespace com.amazon.device.iap.cpt
         public static void Purchase(string sku)
         {
             Console.WriteLine("[Store] purchase " + sku + " refused: unpaid");
-            if (PurchaseFailed != null) PurchaseFailed(sku);
         }
     }
 }

@@ -21,7 +21,6 @@ namespace DarkTonic.MasterAudio
 
     public class PlaySoundResult
     {
-        public bool SoundPlayed;
         public SoundGroupVariation ActingVariation;
     }
 
@@ -29,9 +28,7 @@ namespace DarkTonic.MasterAudio
     {
         internal static readonly List<SoundGroupVariation> sLoops = new List<SoundGroupVariation>();
         private static bool sMuted;
-        private static string sPlaylist;
 
-        public static float MasterVolumeLevel = 1f;
         public static float PlaylistMasterVolume = 1f;
 
         internal static void Print(string text)
@@ -50,8 +47,8 @@ namespace DarkTonic.MasterAudio
             {
                 sLoops.Add(variation);
             }
-            Print(string.Format("play {0} volume {1:0.##}{2}{3}", group, volume * MasterVolumeLevel, where, loop ? " loop" : ""));
-            return new PlaySoundResult { SoundPlayed = true, ActingVariation = variation };
+            Print(string.Format("play {0} volume {1:0.##}{2}{3}", group, volume, where, loop ? " loop" : ""));
+            return new PlaySoundResult { ActingVariation = variation };
         }
 
         public static PlaySoundResult PlaySound(string group, float volume = 1f, bool loop = false)
@@ -89,29 +86,9 @@ namespace DarkTonic.MasterAudio
             Console.WriteLine("[Sound] unmute");
         }
 
-        public static void StartPlaylist(string playlist)
-        {
-            ChangePlaylistByName(playlist);
-        }
-
         public static void ChangePlaylistByName(string playlist)
         {
-            sPlaylist = playlist;
             Print(string.Format("playlist {0} volume {1:0.##}", playlist, PlaylistMasterVolume));
-        }
-
-        public static void StopPlaylist()
-        {
-            if (sPlaylist != null)
-            {
-                Print("stop playlist " + sPlaylist);
-                sPlaylist = null;
-            }
-        }
-
-        public static void TriggerPlaylistClip(string clip)
-        {
-            Print(string.Format("music {0} volume {1:0.##}", clip, PlaylistMasterVolume));
         }
     }
 }

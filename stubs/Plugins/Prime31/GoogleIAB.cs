@@ -1,5 +1,4 @@
-// Stands in for Prime31's Google Play billing plugin. The store answers unpaid: init reports billing
-// supported, a query returns the asked products with no price, and every purchase fails.
+// Stands in for Prime31's Google Play billing plugin. The store answers unpaid: a query returns the asked products with no price, and every purchase fails.
 using System;
 using System.Collections.Generic;
 
@@ -11,20 +10,15 @@ public class GoogleSkuInfo
 
 public static class GoogleIABManager
 {
-    public static event Action billingSupportedEvent;
     public static event Action<List<GoogleSkuInfo>> queryInventorySucceededEvent;
-    public static event Action<string> purchaseFailedEvent;
 
-    internal static void RaiseBillingSupported() { if (billingSupportedEvent != null) billingSupportedEvent(); }
     internal static void RaiseQuerySucceeded(List<GoogleSkuInfo> skus) { if (queryInventorySucceededEvent != null) queryInventorySucceededEvent(skus); }
-    internal static void RaisePurchaseFailed(string error) { if (purchaseFailedEvent != null) purchaseFailedEvent(error); }
 }
 
 public static class GoogleIAB
 {
     public static void init(string publicKey)
     {
-        GoogleIABManager.RaiseBillingSupported();
     }
 
     public static void queryInventory(string[] skus)
@@ -40,6 +34,5 @@ public static class GoogleIAB
     public static void purchaseProduct(string sku)
     {
         Console.WriteLine("[Store] purchase " + sku + " refused: unpaid");
-        GoogleIABManager.RaisePurchaseFailed("purchase of " + sku + " refused: unpaid");
     }
 }
