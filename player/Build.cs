@@ -49,13 +49,32 @@ public static class Build
         return Add<UITexture>(name, parent);
     }
 
-    // A button node: a sprite, a collider for the touch and a UIButton; handlers are the caller's components.
+    // A button node: a sprite, a collider for the touch and a UIButton (OnClick wires its On Click list).
     public static GameObject Button(string name, GameObject parent)
     {
         GameObject go = Sprite(name, parent).gameObject;
         go.AddComponent<BoxCollider>();
         go.AddComponent<UIButton>();
         return go;
+    }
+
+    // Adds target's method to the button's On Click list.
+    public static GameObject OnClick(GameObject button, MonoBehaviour target, string method)
+    {
+        button.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
+        return button;
+    }
+
+    // A slider node whose On Value Change calls target's method with the slider's value.
+    public static UISlider Slider(string name, GameObject parent, MonoBehaviour target, string method)
+    {
+        GameObject go = Sprite(name, parent).gameObject;
+        go.AddComponent<BoxCollider>();
+        UISlider slider = go.AddComponent<UISlider>();
+        EventDelegate changed = new EventDelegate(target, method);
+        changed.parameters = new[] { new EventDelegate.Parameter(slider, "value") };
+        slider.onChange.Add(changed);
+        return slider;
     }
 
     // The loading overlay every scene holds (Loading.Get is the latest one awake); the "Loading" scene's copy loads.
@@ -88,6 +107,8 @@ public static class Build
     {
         MessageBox box = Add<MessageBox>("MessageBox", parent);
         box.gameObject.AddComponent<BoxCollider>();
+        box.gameObject.AddComponent<UIButton>();
+        OnClick(box.gameObject, box, nameof(box.OnClickCloseButton));
         box.Textures = new List<Texture2D>();
         for (int i = 1; i < System.Enum.GetValues(typeof(MessageBox.Icon)).Length; i++)
         {
@@ -103,14 +124,14 @@ public static class Build
         return box;
     }
 
-    // The yes/no question box: click YesNoDialog/Panel/Yes OnYes (or No OnNo).
+    // The yes/no question box: click YesNoDialog/Panel/Yes (or No).
     public static YesNoDialog YesNoPanel(GameObject parent)
     {
         YesNoDialog dialog = Add<YesNoDialog>("YesNoDialog", parent);
         dialog.Panel = Node("Panel", dialog.gameObject);
         dialog.Message = Label("Message", dialog.Panel);
-        dialog.YesLabel = Label("Label", Button("Yes", dialog.Panel));
-        dialog.NoLabel = Label("Label", Button("No", dialog.Panel));
+        dialog.YesLabel = Label("Label", OnClick(Button("Yes", dialog.Panel), dialog, nameof(dialog.OnYes)));
+        dialog.NoLabel = Label("Label", OnClick(Button("No", dialog.Panel), dialog, nameof(dialog.OnNo)));
         return dialog;
     }
 }

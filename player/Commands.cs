@@ -1,16 +1,13 @@
-// The player's input commands: frames, keys, touches, NGUI clicks and a printout of the game's state.
+// The player's input commands: frames, keys, touches, NGUI clicks and drags and a printout of the game's state.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
-using System.Reflection;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
 public static class Commands
 {
-    private const BindingFlags ANY = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
-
     // Runs one command line; false on quit.
     public static bool Execute(string line)
     {
@@ -34,10 +31,13 @@ public static class Commands
                     Swipe(words[1]);
                     return true;
                 case "tap":
-                    Tap(float.Parse(words[1], CultureInfo.InvariantCulture), float.Parse(words[2], CultureInfo.InvariantCulture));
+                    Tap(Point(words, 1));
                     return true;
                 case "click":
-                    Click(words[1], words.Length > 2 ? words[2] : null);
+                    Click(words[1]);
+                    return true;
+                case "drag":
+                    Drag(words[1], Point(words, 2), Point(words, 4));
                     return true;
                 case "state":
                     Console.Write(State());
@@ -90,101 +90,76 @@ public static class Commands
         EngineHost.Step();
     }
 
-    private static void Tap(float x, float y)
+    private static Vector3 Point(string[] words, int i)
     {
-        EngineHost.SetMousePosition(new Vector3(x, y, 0f));
+        return new Vector3(float.Parse(words[i], CultureInfo.InvariantCulture), float.Parse(words[i + 1], CultureInfo.InvariantCulture), 0f);
+    }
+
+    private static void Tap(Vector3 point)
+    {
+        EngineHost.SetMousePosition(point);
         EngineHost.PressMouse(0);
         EngineHost.Step();
         EngineHost.ReleaseMouse(0);
         EngineHost.Step();
     }
 
-    // NGUI's part: OnPress(false) and OnClick on the object's behaviours, or the handler the button calls: "Method" on the first component
-    // (on the object, its parents, then anywhere active) that has it, or "Type.Method" on that component of the same UI
-    // root, active or not.
-    private static void Click(string path, string handler)
+    // NGUI's part for the user's tap on the object: OnPress(true), OnPress(false) and OnClick to its behaviours (a button runs
+    // its On Click list, a toggle or slider its On Value Change).
+    private static void Click(string path)
     {
-        GameObject go = Find(path);
+        GameObject go = Touched(path);
         if (go == null)
         {
-            Console.WriteLine("error: no active object " + path);
             return;
         }
-        Collider col = go.GetComponent<Collider>();
-        if (col != null && !col.enabled)
-        {
-            Console.WriteLine("error: " + path + " is disabled");
-            return;
-        }
-        if (handler == null)
-        {
-            go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-            foreach (MonoBehaviour mb in go.GetComponents<MonoBehaviour>())
-            {
-                Call(mb, "OnClick");
-            }
-        }
-        else
-        {
-            bool found = false;
-            int dot = handler.IndexOf('.');
-            if (dot > 0)
-            {
-                Transform root = go.transform;
-                while (root.parent != null)
-                {
-                    root = root.parent;
-                }
-                string type = handler.Substring(0, dot);
-                handler = handler.Substring(dot + 1);
-                found = CallFirst(Array.FindAll(root.GetComponentsInChildren<MonoBehaviour>(true), mb => mb.GetType().Name == type), handler);
-            }
-            for (Transform t = go.transform; t != null && !found && dot < 0; t = t.parent)
-            {
-                found = CallFirst(t.GetComponents<MonoBehaviour>(), handler);
-            }
-            if (!found && (dot > 0 || !CallFirst(UnityEngine.Object.FindObjectsOfType<MonoBehaviour>(), handler)))
-            {
-                Console.WriteLine("error: no handler " + handler);
-                return;
-            }
-        }
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnClick", null, SendMessageOptions.DontRequireReceiver);
         // The click ends with the button's release.
         EngineHost.ReleaseMouse(0);
         EngineHost.Step();
     }
 
-    private static bool CallFirst(MonoBehaviour[] behaviours, string method)
+    // NGUI's part for a touch on the object moved from one screen point to another over three frames: OnPress, OnDragStart,
+    // OnDrag each frame with the move, OnDragEnd and the release.
+    private static void Drag(string path, Vector3 from, Vector3 to)
     {
-        foreach (MonoBehaviour mb in behaviours)
+        GameObject go = Touched(path);
+        if (go == null)
         {
-            if (Call(mb, method))
-            {
-                return true;
-            }
+            return;
         }
-        return false;
+        EngineHost.SetMousePosition(from);
+        go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnDragStart", null, SendMessageOptions.DontRequireReceiver);
+        for (int i = 1; i <= 3; i++)
+        {
+            EngineHost.SetMousePosition(Vector3.Lerp(from, to, i / 3f));
+            go.SendMessage("OnDrag", (Vector2)((to - from) / 3f), SendMessageOptions.DontRequireReceiver);
+            EngineHost.Step();
+        }
+        go.SendMessage("OnDragEnd", null, SendMessageOptions.DontRequireReceiver);
+        go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+        EngineHost.Step();
     }
 
-    private static bool Call(MonoBehaviour mb, string method)
+    // The active object at path whose collider, if any, takes touches.
+    private static GameObject Touched(string path)
     {
-        for (Type t = mb.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+        GameObject go = Find(path);
+        if (go == null)
         {
-            MethodInfo m = t.GetMethod(method, ANY | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-            if (m != null)
-            {
-                try
-                {
-                    m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, null, null);
-                }
-                catch (Exception e)
-                {
-                    Debug.LogException(e);
-                }
-                return true;
-            }
+            Console.WriteLine("error: no active object " + path);
+            return null;
         }
-        return false;
+        Collider col = go.GetComponent<Collider>();
+        if (col != null && !col.enabled)
+        {
+            Console.WriteLine("error: " + path + " is disabled");
+            return null;
+        }
+        return go;
     }
 
     // By path from a root (GameObject.Find), else the first active object whose path ends with it.

@@ -123,7 +123,9 @@ public static class LevelScene
         grid.Categories = new List<UIToggle>();
         for (SpellType t = SpellType.Attack; t <= SpellType.Utility; t++)
         {
-            grid.Categories.Add(B.Add<UIToggle>(t.ToString(), book));
+            UIToggle category = B.Add<UIToggle>(t.ToString(), book);
+            category.onChange.Add(new EventDelegate(grid, nameof(grid.UpdateCategory)));
+            grid.Categories.Add(category);
         }
         grid.BuyButton = B.Button("BuyButton", book);
         grid.PriceLabel = B.Label("Price", grid.BuyButton);
@@ -202,10 +204,12 @@ public static class LevelScene
         B.Label("Value", end.Gold).gameObject.AddComponent<UIGameInfo>().Type = UIGameInfo.LabelType.EndLevelGold;
         end.Opacity = B.Sprite("Opacity", panel).gameObject;
         end.RedBar = Off(B.Sprite("RedBar", panel).gameObject);
+        // Next has no field of its own: it shows with the bar when the tally ends.
+        B.OnClick(B.Button("NextButton", end.RedBar), end, nameof(end.OnClickNext));
         end.Screenshot = B.Button("Screenshot", panel);
         end.Screenshot.AddComponent<ShareScreenshot>().Texture = B.Texture("Texture", end.Screenshot);
-        end.RestartButton = B.Button("RestartButton", panel);
-        end.HomeButton = B.Button("HomeButton", panel);
+        end.RestartButton = B.OnClick(B.Button("RestartButton", panel), end, nameof(end.RestartLevel));
+        end.HomeButton = B.OnClick(B.Button("HomeButton", panel), end, nameof(end.OnClickHome));
 
         PauseMenuHandler pause = B.Add<PauseMenuHandler>("PauseMenu", ui);
         panel = pause.gameObject;
@@ -220,11 +224,12 @@ public static class LevelScene
             icon.StarButton = B.Button("StarButton", icon.gameObject);
             pause.ObjectivesIcons.Add(icon);
         }
-        pause.SFXVolume = B.Add<UISlider>("SFXVolume", panel);
-        pause.MusicVolume = B.Add<UISlider>("MusicVolume", panel);
-        B.Button("ResumeButton", panel);
-        B.Button("RestartButton", panel);
-        B.Button("HomeButton", panel);
+        pause.SFXVolume = B.Slider("SFXVolume", panel, pause, nameof(pause.ChangeSFXVolume));
+        pause.MusicVolume = B.Slider("MusicVolume", panel, pause, nameof(pause.ChangeMusicVolume));
+        B.OnClick(B.Button("ResumeButton", panel), pause, nameof(pause.Resume));
+        B.OnClick(B.Button("RestartButton", panel), pause, nameof(pause.RestartLevel));
+        B.OnClick(B.Button("HomeButton", panel), pause, nameof(pause.GoLevelSelection));
+        B.OnClick(ui.transform.Find("HUD/PauseButton").gameObject, pause, nameof(pause.Show));
 
         LevelUp levelUp = B.Add<LevelUp>("LevelUp", ui);
         levelUp.LevelUpAnim = Off(B.Sprite("LevelUpAnim", levelUp.gameObject).gameObject);

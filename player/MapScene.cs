@@ -1,5 +1,5 @@
 // The "Map3D" scene (blank art): the chapter and tutorial managers, the loading overlay, the message and yes/no boxes and
-// the menus under "Menus" (MenuManager, with LevelMenuHandler beside it so the top bar's buttons reach it on every menu):
+// the menus under "Menus" (MenuManager, with LevelMenuHandler beside it):
 // the top bar, chapter selection (a panel per chapter), level selection (a UIChapter per chapter holding its Level
 // objects, the info bar with the objectives and Play), options, credits, and the shop (MapShop).
 using System.Collections.Generic;
@@ -27,7 +27,7 @@ public static class MapScene
         B.YesNoPanel(ui);
         GameObject root = B.Node("Menus", ui);
 
-        // The top bar: click TopBar/Buttons/BackButton GoBack, .../OptionsButton GoToOptions, .../ShopButton GoToShop.
+        // The top bar: click TopBar/Buttons/BackButton, .../OptionsButton, .../ShopButton (wired below, once their handlers are there).
         GameObject bar = B.Add<TopBar>("TopBar", root).gameObject;
         GameObject buttons = B.Node("Buttons", bar);
         foreach (string name in new[] { "BackButton", "ShopButton", "OptionsButton" })
@@ -72,6 +72,9 @@ public static class MapScene
         // Level selection: click LevelSelection/C0/C0L2 to choose a level, InfoBar/Play to play it.
         GameObject levelMenu = B.Node("LevelSelection", root);
         LevelMenuHandler levels = root.AddComponent<LevelMenuHandler>();
+        B.OnClick(buttons.transform.Find("BackButton").gameObject, menu, nameof(menu.GoBack));
+        B.OnClick(buttons.transform.Find("ShopButton").gameObject, levels, nameof(levels.GoToShop));
+        B.OnClick(buttons.transform.Find("OptionsButton").gameObject, levels, nameof(levels.GoToOptions));
         levels.Chapters = new List<GameObject>();
         foreach (Chapter chapter in data.ChapterList)
         {
@@ -95,17 +98,22 @@ public static class MapScene
         gate.ObjectsToDisable = B.Node("Content", gate.gameObject);
         gate.ErrorAd = Off(B.Node("ErrorAd", gate.gameObject));
 
-        // Options: tap at a height and x, then click Options/SFX (or Music); click Options/<button> <handler>.
+        // Options: tap at an x, then click Options/SFX (or Music) to set it there; click Options/<button>.
         GameObject options = B.Node("Options", root);
         OptionMenuHandler handler = options.AddComponent<OptionMenuHandler>();
-        handler.SFXVolume = Slider("SFX", options, handler.ChangeSFXVolume);
-        handler.MusicVolume = Slider("Music", options, handler.ChangeMusicVolume);
-        foreach (string name in new[] { "Review", "Contact", "CreditsButton", "Facebook", "Save1", "Save2", "Save3", "EULA", "Privacy" })
-        {
-            B.Button(name, options);
-        }
+        handler.SFXVolume = B.Slider("SFX", options, handler, nameof(handler.ChangeSFXVolume));
+        handler.MusicVolume = B.Slider("Music", options, handler, nameof(handler.ChangeMusicVolume));
+        B.OnClick(B.Button("Review", options), handler, nameof(handler.Review));
+        B.OnClick(B.Button("Contact", options), handler, nameof(handler.Contact));
+        B.OnClick(B.Button("CreditsButton", options), handler, nameof(handler.Credits));
+        B.OnClick(B.Button("Facebook", options), handler, nameof(handler.OpenFacebookPage));
+        B.OnClick(B.Button("Save1", options), handler, nameof(handler.LoadCustomSave1));
+        B.OnClick(B.Button("Save2", options), handler, nameof(handler.LoadCustomSave2));
+        B.OnClick(B.Button("Save3", options), handler, nameof(handler.LoadCustomSave3));
+        B.OnClick(B.Button("EULA", options), handler, nameof(handler.ShowEULA));
+        B.OnClick(B.Button("Privacy", options), handler, nameof(handler.ShowPrivacyPolicy));
 
-        // Credits: the text scrolls up; click Credits/Text OnDragStart, move the touch (tap), click Credits/Text OnDrag.
+        // Credits: the text scrolls up; drag Credits/Text to scroll it.
         GameObject credits = B.Node("Credits", root);
         B.Label("Text", credits).gameObject.AddComponent<Credits>().gameObject.AddComponent<BoxCollider>();
 
@@ -149,14 +157,6 @@ public static class MapScene
             info.Chest = B.Sprite("Chest", info.gameObject);
         }
         return map.gameObject;
-    }
-
-    private static UISlider Slider(string name, GameObject parent, System.Action<float> changed)
-    {
-        GameObject go = B.Sprite(name, parent).gameObject;
-        go.AddComponent<BoxCollider>();
-        go.AddComponent<SliderTouch>().Changed = changed;
-        return go.AddComponent<UISlider>();
     }
 
     private static GameObject Off(GameObject go)
@@ -215,19 +215,5 @@ public static class MapScene
             EngineHost.RegisterAsset("ChaptersTextures/" + i, new Texture2D(2, 2));
         }
         MapShop.RegisterAssets();
-    }
-}
-
-// NGUI's part for a slider: a touch sets its value from the touch's x across the screen, then the "On Value Change"
-// method the scene wires is called with it.
-public class SliderTouch : MonoBehaviour
-{
-    public System.Action<float> Changed;
-
-    void OnClick()
-    {
-        UISlider slider = GetComponent<UISlider>();
-        slider.value = Input.mousePosition.x / Screen.width;
-        Changed(slider.value);
     }
 }

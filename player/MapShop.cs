@@ -27,15 +27,16 @@ public static class MapShop
         tabs.EquipmentPopUp = popUp.AddComponent<TweenPosition>();
         tabs.EquipmentPopUp.from = new Vector3(0f, -1200f, 0f);
         tabs.EquipmentPopUp.duration = 0.3f;
-        GameObject tab = B.Button("EquipmentTab", popUp);
+        GameObject tab = B.OnClick(B.Button("EquipmentTab", popUp), tabs, nameof(tabs.OnClickEquipment));
         tabs.EquipmentOn = B.Sprite("On", tab).gameObject;
         tabs.EquipmentOff = B.Sprite("Off", tab).gameObject;
-        tab = B.Button("SpellsTab", popUp);
+        tab = B.OnClick(B.Button("SpellsTab", popUp), tabs, nameof(tabs.OnClickSpells));
         tabs.SpellsOn = B.Sprite("On", tab).gameObject;
         tabs.SpellsOff = B.Sprite("Off", tab).gameObject;
         tabs.Equipment = Off(B.Node("Equipment", popUp));
         tabs.Spells = Off(B.Node("Spells", popUp));
         tabs.PlayButton = B.Button("PlayButton", tabs.gameObject).AddComponent<TweenPosition>();
+        tabs.PlayButton.gameObject.AddComponent<Play>();
         tabs.PlayButton.from = new Vector3(0f, -1200f, 0f);
         tabs.PlayButton.duration = 0.3f;
 
@@ -44,7 +45,7 @@ public static class MapShop
         itemsPopup.Grid = B.Add<UIGrid>("Grid", itemsPopup.gameObject);
         itemsPopup.Grid.arrangement = UIGrid.Arrangement.Vertical;
         itemsPopup.ProgressBar = B.Add<UIProgressBar>("ScrollBar", itemsPopup.gameObject);
-        B.Button("CloseButton", itemsPopup.gameObject);
+        B.OnClick(B.Button("CloseButton", itemsPopup.gameObject), itemsPopup, nameof(itemsPopup.Close));
         Off(itemsPopup.gameObject);
         Upgrade("Weapon", tabs.Equipment, ShopItemType.Weapon, itemsPopup);
         Upgrade("Shield", tabs.Equipment, ShopItemType.Shield, itemsPopup);
@@ -55,19 +56,19 @@ public static class MapShop
 
         B.Button("Cat", popUp).AddComponent<ShopCat>();
 
-        // The gold counter: a video for gold (AddGold), and the in-app panel (click BuyGold ShowInAppPurchases).
+        // The gold counter: a video for gold (AddGold), and the in-app panel (BuyGold).
         GameObject gold = B.Node("Gold", popUp);
         B.Label("Value", gold).gameObject.AddComponent<UIInfo>().Type = UIInfo.LabelType.Gold;
         AddGold add = B.Button("AddGold", gold).AddComponent<AddGold>();
         add.ButtonSprite = add.GetComponent<UISprite>();
         add.ButtonBackgroundSprite = B.Sprite("Background", add.gameObject);
-        B.Button("BuyGold", gold);
+        B.OnClick(B.Button("BuyGold", gold), menu, nameof(menu.ShowInAppPurchases));
 
         // Awake outside the shop, so PopUpWatchVideo.Get is there before the shop first opens.
         PopUpWatchVideo video = B.Add<PopUpWatchVideo>("PopUpWatchVideo", root);
         video.Label = B.Label("Label", video.gameObject);
-        B.Button("WatchButton", video.gameObject);
-        B.Button("CloseButton", video.gameObject);
+        B.OnClick(B.Button("WatchButton", video.gameObject), video, nameof(video.PlayAd));
+        B.OnClick(B.Button("CloseButton", video.gameObject), video, nameof(video.Hide));
 
         // The store's products, in the order of Skus.
         InAppManager store = B.Add<InAppManager>("InAppPurchases", root);
@@ -109,15 +110,15 @@ public static class MapShop
             up.ManaLevels[i] = B.Sprite("ManaLevel" + i, up.ItemTexture.gameObject).gameObject;
             up.NextManaLevels[i] = B.Sprite("ManaLevel" + (i + 1), up.NextItemTexture.gameObject).gameObject;
         }
-        up.UpgradeButton = B.Button("Button", B.Node("Upgrade", go)).GetComponent<UIButton>();
+        up.UpgradeButton = B.OnClick(B.Button("Button", B.Node("Upgrade", go)), up, nameof(up.OnClickUpgrade)).GetComponent<UIButton>();
         up.UpgradePrice = B.Label("Price", up.UpgradeButton.gameObject);
-        up.UnlockButton = B.Button("Button", B.Node("Unlock", go)).GetComponent<UIButton>();
+        up.UnlockButton = B.OnClick(B.Button("Button", B.Node("Unlock", go)), up, nameof(up.OnClickUnlock)).GetComponent<UIButton>();
         up.UnlockPrice = B.Label("Price", up.UnlockButton.gameObject);
         up.Glow = Off(B.Sprite("Glow", go).gameObject);
         up.PopUp = popup;
         if (popup != null)
         {
-            B.Button("InfoButton", go);
+            B.OnClick(B.Button("InfoButton", go), up, nameof(up.OnClickInfo));
         }
     }
 
@@ -146,14 +147,14 @@ public static class MapShop
         row.ItemName = B.Label("Name", row.gameObject);
         row.ItemStats = B.Label("Stats", row.gameObject);
 
-        // A spell card: click its BuyButton (BuyItem).
+        // A spell card: click its BuyButton.
         ShopSpell spell = B.Prefab("Prefabs/Shop/ShopSpell").AddComponent<ShopSpell>();
         GameObject go = spell.gameObject;
         spell.Icon = B.Sprite("Icon", go);
         spell.Title = B.Label("Title", go);
         spell.ManaCost = B.Label("ManaCost", go);
         spell.Description = B.Label("Description", go);
-        spell.BuyButton = B.Button("BuyButton", go);
+        spell.BuyButton = B.OnClick(B.Button("BuyButton", go), spell, nameof(spell.BuyItem));
         spell.Price = B.Label("Price", spell.BuyButton);
         spell.Purchased = B.Sprite("Purchased", go).gameObject;
         spell.Locked = B.Node("Locked", go);

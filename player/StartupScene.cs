@@ -27,10 +27,10 @@ public static class StartupScene
 
         // The intro: Play (shown when the daily reward closes) hides itself; Skip goes on to the first level or the map.
         LoadNextScene intro = global::Build.Add<LoadNextScene>("Intro", ui);
-        intro.PlayButton = global::Build.Button("PlayButton", intro.gameObject);
+        intro.PlayButton = global::Build.OnClick(global::Build.Button("PlayButton", intro.gameObject), intro, nameof(intro.OnClickPlay));
         intro.PlayButton.SetActive(false);
-        global::Build.Button("SkipButton", intro.gameObject);
-        global::Build.Button("FacebookButton", intro.gameObject);
+        global::Build.OnClick(global::Build.Button("SkipButton", intro.gameObject), intro, nameof(intro.OnSkip));
+        global::Build.OnClick(global::Build.Button("FacebookButton", intro.gameObject), intro, nameof(intro.OpenFacebookPage));
         ChaptersData chapters = new ChaptersData();
         chapters.Load();
         intro.FirstLevel = global::Build.Add<Level>(Scenes.LevelName(chapters.ChapterList[0], 1), intro.gameObject);

@@ -19,10 +19,10 @@ public class AnalyticsTests : PlayerTest
         string log = Printed(() =>
         {
             Start(1f);
-            Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5");
+            Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
             ToGoal();
             time = Game.Get.TimeSpent;
-            Run("click EndLevel/RestartButton RestartLevel", "wait 1", "tap 320 568", "wait 0.5");
+            Run("click EndLevel/RestartButton", "wait 1", "tap 320 568", "wait 0.5");
             ToGoal();
         });
         Assert.Single(Regex.Matches(log, @"\[Analytics\] LevelComplete \{Level=1,Name=C0L1\}"));

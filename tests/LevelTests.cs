@@ -20,7 +20,7 @@ public class LevelTests : PlayerTest
         }
         if (level == "C0L1")
         {
-            Run("click Intro/SkipButton OnSkip");
+            Run("click Intro/SkipButton");
         }
         else
         {
@@ -221,9 +221,9 @@ public class LevelTests : PlayerTest
         Assert.Equal(25f, Hero.HP);
         Assert.True(Hero.transform.Find("CHOUCHOU_T_Position").gameObject.activeSelf);
         Assert.Contains(TextManager.Get.RequestText("TUTO_C1L4_1"), MessageBox.Get.Message.text);
-        Run("click MessageBox OnClickCloseButton", "wait 0.5");
+        Run("click MessageBox", "wait 0.5");
         Assert.Contains(TextManager.Get.RequestText("TUTO_C1L4_2"), MessageBox.Get.Message.text);
-        Run("click MessageBox OnClickCloseButton", "wait 0.5");
+        Run("click MessageBox", "wait 0.5");
         Assert.True(ChouchouData.Get.HasSeenTutorial(TutorialManager.Tutorial.ULTIMATE));
     }
 

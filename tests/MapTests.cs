@@ -18,7 +18,7 @@ public class MapTests : PlayerTest, IDisposable
         File.WriteAllText(Path.Combine(DataPath, "SaveData.xml"), xml);
         Console.SetOut(mOut);
         Start(1f);
-        Run("click Intro/SkipButton OnSkip", "wait 3");
+        Run("click Intro/SkipButton", "wait 3");
     }
 
     private static T Find<T>(string path) where T : Component
@@ -98,16 +98,16 @@ public class MapTests : PlayerTest, IDisposable
         TopBar bar = TopBar.Get;
         Assert.False(Shown(bar.BackButton));
         Assert.False(Shown(bar.ShopButton));
-        Run("key Escape", "click TopBar/Buttons/OptionsButton GoToOptions", "click Options/CreditsButton Credits");
+        Run("key Escape", "click TopBar/Buttons/OptionsButton", "click Options/CreditsButton");
         Assert.Equal(MenuManager.MenuType.Credits, MenuManager.Get.CurrentMenu);
         Assert.True(Shown(bar.BackButton));
         Assert.False(Shown(bar.OptionsButton));
         Transform text = Commands.Find("Credits/Text").transform;
-        Run("wait 1", "tap 100 100", "click Credits/Text OnDragStart", "tap 100 400", "click Credits/Text OnDrag");
+        Run("wait 1", "drag Credits/Text 100 100 100 400");
         Assert.InRange(text.localPosition.y, 400f, 420f);
         Run("key Escape");
         Assert.Equal(MenuManager.MenuType.Options, MenuManager.Get.CurrentMenu);
-        Run("click TopBar/Buttons/BackButton GoBack", "key Escape");
+        Run("click TopBar/Buttons/BackButton", "key Escape");
         Assert.Equal(MenuManager.MenuType.ChapterSelection, MenuManager.Get.CurrentMenu);
         Run("click Chapters/Chapter0/Texture");
         Assert.True(Shown(bar.ShopButton));
@@ -117,11 +117,11 @@ public class MapTests : PlayerTest, IDisposable
     public void OptionsReachSoundPrefsDialogsAndSaves()
     {
         ToMap("0");
-        Run("click TopBar/Buttons/OptionsButton GoToOptions", "tap 160 500", "click Options/SFX", "tap 480 500", "click Options/Music");
+        Run("click TopBar/Buttons/OptionsButton", "tap 160 500", "click Options/SFX", "tap 480 500", "click Options/Music");
         Assert.Equal(0.25f, Sound.Get.GetSFXVolume());
         Assert.Equal(0.75f, Sound.Get.GetMusicVolume());
-        Run("click Options/Review Review", "click YesNoDialog/Panel/Yes OnYes", "click Options/Contact Contact", "click YesNoDialog/Panel/Yes OnYes",
-            "click Options/Facebook OpenFacebookPage", "click Options/EULA ShowEULA", "click Options/Save2 LoadCustomSave2");
+        Run("click Options/Review", "click YesNoDialog/Panel/Yes", "click Options/Contact", "click YesNoDialog/Panel/Yes",
+            "click Options/Facebook", "click Options/EULA", "click Options/Save2");
         string printed = mOut.ToString();
         Assert.Contains("[OpenURL] market://", printed);
         Assert.Contains("[OpenURL] mailto:", printed);
@@ -139,9 +139,9 @@ public class MapTests : PlayerTest, IDisposable
         Assert.True(YesNoDialog.Get.Panel.activeSelf);
         Assert.Equal("Do you like the game?", YesNoDialog.Get.Message.text);
         Assert.False(Shown(TopBar.Get.OptionsButton));
-        Run("click YesNoDialog/Panel/Yes OnYes");
+        Run("click YesNoDialog/Panel/Yes");
         Assert.Equal("Would you give us five stars?", YesNoDialog.Get.Message.text);
-        Run("click YesNoDialog/Panel/Yes OnYes");
+        Run("click YesNoDialog/Panel/Yes");
         Assert.Contains("[OpenURL] market://", mOut.ToString());
         Assert.True(Shown(TopBar.Get.OptionsButton));
         Run("click Chapters/Chapter0/Texture", "key Escape");
@@ -153,7 +153,7 @@ public class MapTests : PlayerTest, IDisposable
     public void FirstLevelFromTheIntroMatchesTheMap()
     {
         Start(1f);
-        Run("click Intro/SkipButton OnSkip");
+        Run("click Intro/SkipButton");
         ChouchouData.LevelProgress intro = Global.Get.CurrentLevel;
         string objectives = string.Join(",", Global.Get.ObjectiveList.Select(o => o.Type + " " + o.Value));
         Run("wait 4");

@@ -18,7 +18,7 @@ public class ObjectiveTests : PlayerTest
         {
             Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel.ObjectiveList = objectives.ToList();
         }
-        Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5");
+        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
     }
 
     // Right (a combo of three coins), up the fourth column and left onto the goal square at the top.
@@ -91,7 +91,7 @@ public class ObjectiveTests : PlayerTest
         Assert.False(EndLevel.Get.gameObject.activeSelf);
 
         // Play goes on: down to the rat, two blows, back up onto the goal.
-        Run("click MessageBox/CloseButton OnClickCloseButton", "key DownArrow", "wait 1", "key DownArrow", "wait 1", "key DownArrow", "wait 1",
+        Run("click MessageBox/CloseButton", "key DownArrow", "wait 1", "key DownArrow", "wait 1", "key DownArrow", "wait 1",
             "key DownArrow", "wait 2", "key DownArrow", "wait 2");
         Assert.Equal(1, Game.Get.KillCount);
         Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 0.5");
@@ -141,7 +141,7 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(new[] { true, true, false }, progress.CompletedObjectives.ToArray());
 
         // Restart replays the level with the two objectives done; the end screen then gives no more rewards.
-        Run("click EndLevel/RestartButton RestartLevel");
+        Run("click EndLevel/RestartButton");
         Assert.Equal(new[] { "Loading", "C0L1" }, Scenes(1f));
         Run("tap 320 568", "wait 0.5");
         Assert.True(Commands.Find("HUD/Objective1/Done").activeSelf);
@@ -151,7 +151,7 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(22, ChouchouData.Get.Data.XP);
 
         // The map shows the level completed (chapter 0's first level keeps only its first star) and opens the next.
-        Run("click EndLevel/HomeButton OnClickNext");
+        Run("click EndLevel/RedBar/NextButton");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
         Level[] levels = UnityEngine.Object.FindObjectsOfType<Level>().Where(l => l.name.StartsWith("C0")).OrderBy(l => l.name).ToArray();
         Assert.Equal(Level.Status.Completed, levels[0].LevelStatus);
@@ -166,7 +166,7 @@ public class ObjectiveTests : PlayerTest
         // A save whose hero has 1 HP: the rat's blow back kills him.
         Start(1f);
         ChouchouData.Get.Data.HP = 1;
-        Run("click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5", "key RightArrow", "wait 1", "key UpArrow", "wait 1",
+        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "key RightArrow", "wait 1", "key UpArrow", "wait 1",
             "key LeftArrow", "wait 1");
         File.Delete(SavePath);
         Run("key UpArrow", "wait 3");
@@ -176,7 +176,7 @@ public class ObjectiveTests : PlayerTest
         Assert.False(EndLevel.Get.XP.activeSelf || EndLevel.Get.Gold.activeSelf || EndLevel.Get.VictoryTitle.activeSelf);
         Assert.True(File.Exists(SavePath));
 
-        Run("click EndLevel/HomeButton OnClickHome");
+        Run("click EndLevel/HomeButton");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
     }
 
@@ -185,7 +185,7 @@ public class ObjectiveTests : PlayerTest
     {
         Play(ComboGoldKill());
         PauseMenuHandler pause = PauseMenuHandler.Get;
-        Run("click HUD/PauseButton PauseMenuHandler.Show");
+        Run("click HUD/PauseButton");
         Assert.Equal(0f, Time.timeScale);
         Assert.True(Game.Get.GamePaused && pause.gameObject.activeSelf);
         Assert.False(GameUI.Get.gameObject.activeSelf);
@@ -193,21 +193,21 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal("ObjKillCount", pause.ObjectivesIcons[2].ObjectiveSprite.spriteName);
         Assert.Equal(Sound.Get.GetMusicVolume(), pause.MusicVolume.value);
 
-        Run("click PauseMenu/ResumeButton Resume");
+        Run("click PauseMenu/ResumeButton");
         Assert.Equal(1f, Time.timeScale);
         Assert.True(GameUI.Get.gameObject.activeSelf);
         Assert.False(pause.gameObject.activeSelf || Game.Get.InputDisabled);
 
-        Run("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/RestartButton RestartLevel");
+        Run("click HUD/PauseButton", "click PauseMenu/RestartButton");
         Assert.Equal(TextManager.Get.RequestText("CONFIRM_RESTART_LEVEL"), YesNoDialog.Get.Message.text);
-        Run("click YesNoDialog/Panel/No OnNo", "wait 0.5");
+        Run("click YesNoDialog/Panel/No", "wait 0.5");
         Assert.Equal("C0L1", SceneManager.GetActiveScene().name);
-        Run("click PauseMenu/RestartButton RestartLevel", "click YesNoDialog/Panel/Yes OnYes");
+        Run("click PauseMenu/RestartButton", "click YesNoDialog/Panel/Yes");
         Assert.Equal(new[] { "Loading", "C0L1" }, Scenes(1f));
         Assert.Equal(1f, Time.timeScale);
 
         Run("tap 320 568", "wait 0.5");
-        Run("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/HomeButton GoLevelSelection", "click YesNoDialog/Panel/Yes OnYes");
+        Run("click HUD/PauseButton", "click PauseMenu/HomeButton", "click YesNoDialog/Panel/Yes");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
     }
 

@@ -13,13 +13,13 @@ public class ShopTests : PlayerTest
     {
         Start();
         Data.SawIntro = true;
-        Run("click Intro/SkipButton OnSkip", "wait 3", "click Chapters/Chapter0/Texture", "wait 0.5");
+        Run("click Intro/SkipButton", "wait 3", "click Chapters/Chapter0/Texture", "wait 0.5");
         Data.Gold = gold;
         if (setup != null)
         {
             setup(Data);
         }
-        Run("click TopBar/Buttons/ShopButton GoToShop", "wait 0.5");
+        Run("click TopBar/Buttons/ShopButton", "wait 0.5");
     }
 
     private static string Text(string path)
@@ -45,7 +45,7 @@ public class ShopTests : PlayerTest
         int price = int.Parse(Text(item + "/Upgrade/Button/Price"));
         int power = int.Parse(Text(item + "/Power"));
 
-        Run("click " + item + "/Upgrade/Button OnClickUpgrade");
+        Run("click " + item + "/Upgrade/Button");
         Assert.Equal(1000 - price, Data.Gold);
         Assert.Equal(new[] { 0, 1 }, levels(Saved()));
         Assert.True(Commands.Find(item + "/Stars/Star0") != null && Commands.Find(item + "/Stars/Star1") == null);
@@ -53,7 +53,7 @@ public class ShopTests : PlayerTest
         Assert.True(stat() > power);
 
         int unlock = int.Parse(Text(item + "/Unlock/Button/Price"));
-        Run("click " + item + "/Unlock/Button OnClickUnlock");
+        Run("click " + item + "/Unlock/Button");
         Assert.Equal(1000 - price - unlock, Saved().Gold);
         Assert.Equal(new[] { 1, 0 }, levels(Saved()));
         Assert.Null(Commands.Find(item + "/Stars/Star0"));
@@ -63,20 +63,20 @@ public class ShopTests : PlayerTest
     public void UpgradeNeedsGoldHidesAtTheLastAndInfoListsStatRanges()
     {
         OpenShop(50, d => { d.WeaponUpgrade = 4; d.Shield = ShopItems.Get.Shields.Count - 1; });
-        Run("click Weapon/Upgrade/Button OnClickUpgrade", "click Shield/Upgrade/Button OnClickUpgrade");
+        Run("click Weapon/Upgrade/Button", "click Shield/Upgrade/Button");
         Assert.Equal(new[] { 50, 4, 0 }, new[] { Data.Gold, Data.WeaponUpgrade, Data.ShieldUpgrade });
         Assert.Null(Commands.Find("Shield/Unlock/Button"));
 
         Data.Gold = 1000;
-        Run("click Weapon/Upgrade/Button OnClickUpgrade");
+        Run("click Weapon/Upgrade/Button");
         Assert.Equal(5, Data.WeaponUpgrade);
         Assert.Null(Commands.Find("Weapon/Upgrade/Button"));
         Assert.NotNull(Commands.Find("Weapon/Unlock/Button"));
 
-        Run("click Weapon/InfoButton OnClickInfo");
+        Run("click Weapon/InfoButton");
         Assert.Equal("5 - 10", Text("ItemsPopup/Grid/ITEM_SW1/Stats"));
         Assert.Equal("18 - 23", Text("ItemsPopup/Grid/ITEM_SW3/Stats"));
-        Run("click ItemsPopup/CloseButton Close", "click Shield/InfoButton OnClickInfo");
+        Run("click ItemsPopup/CloseButton", "click Shield/InfoButton");
         Assert.Equal(ShopItems.Get.Shields.ConvertAll(i => i.Name), Array.ConvertAll(Commands.Find("ItemsPopup/Grid").GetComponentsInChildren<PopUpItem>(), p => p.name));
         Assert.Equal("2 - 7", Text("ItemsPopup/Grid/ITEM_SH1/Stats"));
     }
@@ -85,17 +85,17 @@ public class ShopTests : PlayerTest
     public void SpellsShowLockedOrBuyableAndBuyingNeedsGold()
     {
         OpenShop(200);
-        Run("click SpellsTab OnClickSpells");
+        Run("click SpellsTab");
         Assert.NotNull(Commands.Find("Grid/SPELL_SHIELD/Locked"));
         Assert.Null(Commands.Find("Grid/SPELL_SHIELD/BuyButton"));
 
-        Run("click Grid/SPELL_PUSH/BuyButton BuyItem");
+        Run("click Grid/SPELL_PUSH/BuyButton");
         Assert.Equal(50, Data.Gold);
         Assert.Contains("SPELL_PUSH", Saved().Items);
         Assert.NotNull(Commands.Find("Grid/SPELL_PUSH/Purchased"));
         Assert.Null(Commands.Find("Grid/SPELL_PUSH/BuyButton"));
 
-        Run("click Grid/SPELL_FIREBOLT/BuyButton BuyItem");
+        Run("click Grid/SPELL_FIREBOLT/BuyButton");
         Assert.Equal(50, Data.Gold);
         Assert.DoesNotContain("SPELL_FIREBOLT", Data.Items);
     }
@@ -105,12 +105,12 @@ public class ShopTests : PlayerTest
     {
         OpenShop(0);
         Assert.NotNull(Commands.Find("Shop/PopUp/Equipment"));
-        Run("click SpellsTab OnClickSpells");
+        Run("click SpellsTab");
         Assert.Null(Commands.Find("Shop/PopUp/Equipment"));
         Assert.NotNull(Commands.Find("Shop/PopUp/Spells"));
         Assert.NotNull(Commands.Find("SpellsTab/On"));
         Assert.Null(Commands.Find("EquipmentTab/On"));
-        Run("click EquipmentTab OnClickEquipment");
+        Run("click EquipmentTab");
         Assert.NotNull(Commands.Find("Shop/PopUp/Equipment"));
         Assert.Null(Commands.Find("Shop/PopUp/Spells"));
 
@@ -126,7 +126,7 @@ public class ShopTests : PlayerTest
         OpenShop(10);
         Run("click AddGold");
         Assert.Equal("Watch a video to earn 25 coins?", Text("PopUpWatchVideo/Label"));
-        string output = Printed("click WatchButton PlayAd", "wait 0.1");
+        string output = Printed("click WatchButton", "wait 0.1");
         Assert.Equal(35, Saved().Gold);
         Assert.Contains("[Analytics] RewardedVideo", output);
         int mute = output.IndexOf("[Sound] mute"), reward = output.IndexOf("Gold reward: 25"), unmute = output.IndexOf("[Sound] unmute");
@@ -138,10 +138,10 @@ public class ShopTests : PlayerTest
     public void BuyingGoldIsRefusedAndTheGameGoesOn()
     {
         OpenShop(100);
-        Run("click BuyGold ShowInAppPurchases");
+        Run("click BuyGold");
         Assert.Contains("refused", Printed("click InAppPurchases/Product0"));
         Assert.Equal(100, Data.Gold);
-        Run("click Weapon/Upgrade/Button OnClickUpgrade");
+        Run("click Weapon/Upgrade/Button");
         Assert.Equal(0, Data.Gold);
     }
 }

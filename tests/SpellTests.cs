@@ -25,7 +25,7 @@ public class SpellTests : PlayerTest
         save.Spells = spells.Concat(Enumerable.Repeat("", 5)).Take(5).ToArray();
         if (level == "C0L1")
         {
-            Run("click Intro/SkipButton OnSkip");
+            Run("click Intro/SkipButton");
         }
         else
         {
@@ -221,7 +221,7 @@ public class SpellTests : PlayerTest
         Assert.Equal(new[] { "SPELL_HEAL", "SPELL_FIREBOLT", "SPELL_ICE" }, Book());
 
         // The category's toggle flips, and its change calls the book's UpdateCategory.
-        Run("click Book/Attack", "click Book/Attack UpdateCategory");
+        Run("click Book/Attack");
         Assert.Equal(new[] { "SPELL_FIREBOLT" }, Book());
         Run("click Grid/SPELL_FIREBOLT");
         Assert.Equal(new[] { "SPELL_FIREBOLT", "SPELL_HEAL" }, ChouchouData.Get.Data.Spells);

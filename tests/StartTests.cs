@@ -45,7 +45,7 @@ public class StartTests : PlayerTest
         Assert.Equal(new List<string> { "SPELL_HEAL" }, Saved().Items);
         Assert.False(Saved().SawIntro);
 
-        Run("click SkipButton OnSkip");
+        Run("click SkipButton");
         EngineHost.Step();
         Assert.Equal("Loading", Scene);
         Assert.NotEqual("HINTS", Global.Get.Hint);
@@ -55,7 +55,7 @@ public class StartTests : PlayerTest
         Assert.True(Saved().SawIntro);
 
         Restart();
-        Run("click SkipButton OnSkip", "wait 1");
+        Run("click SkipButton", "wait 1");
         Assert.Equal(Global.MAP, Scene);
     }
 
@@ -170,7 +170,7 @@ public class StartTests : PlayerTest
         // The level's HUD shows the bonuses and the time left (15 minutes for day 3).
         Action withDisplay = () => EngineHost.RegisterScene("C0L1", () => { LevelScene.Build("C0L1"); Build.DailyRewardsDisplayPanel(GameObject.Find("UI Root/HUD")); });
         withDisplay();
-        Run("click SkipButton OnSkip", "wait 1");
+        Run("click SkipButton", "wait 1");
         Assert.Equal(30f, Game.Get.Chouchou.MaxHP, 3);
         Game.Get.GiveXP(10);
         Assert.Equal(11, ChouchouData.Get.Data.XP);

@@ -1,5 +1,8 @@
-// Stand-in for the NGUI UI library: controls and layout (button, progress bar, slider, toggle, grid, scroll view,
-// centring on a child) and the NGUITools helpers.
+// Stand-in for the NGUI UI library: controls and layout (event delegate, button, progress bar, slider, toggle, grid,
+// scroll view, centring on a child) and the NGUITools helpers.
+using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 public static class NGUITools
@@ -29,9 +32,60 @@ public static class NGUITools
     }
 }
 
+// A method the scene names on a target behaviour (a button's On Click, a toggle's or slider's On Value Change), called
+// with its parameters read from an object's property (e.g. a slider's value).
+[Serializable]
+public class EventDelegate
+{
+    [Serializable]
+    public class Parameter
+    {
+        public UnityEngine.Object obj;
+        public string field;
+
+        public Parameter(UnityEngine.Object obj, string field)
+        {
+            this.obj = obj;
+            this.field = field;
+        }
+    }
+
+    public MonoBehaviour target;
+    public string methodName;
+    public Parameter[] parameters = new Parameter[0];
+
+    public EventDelegate(MonoBehaviour target, string methodName)
+    {
+        this.target = target;
+        this.methodName = methodName;
+    }
+
+    public void Execute()
+    {
+        object[] args = Array.ConvertAll(parameters, p => p.obj.GetType().GetProperty(p.field).GetValue(p.obj));
+        MethodInfo m = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+        m.Invoke(target, BindingFlags.DoNotWrapExceptions, null, args, null);
+    }
+
+    public static void Execute(List<EventDelegate> list)
+    {
+        foreach (EventDelegate d in list.ToArray())
+        {
+            d.Execute();
+        }
+    }
+}
+
 public class UIButton : MonoBehaviour
 {
     private string mNormalSprite;
+
+    public List<EventDelegate> onClick = new List<EventDelegate>();
+
+    void OnClick()
+    {
+        EventDelegate.Execute(onClick);
+    }
 
     // A disabled button takes no clicks: its collider is off.
     public bool isEnabled
@@ -77,17 +131,30 @@ public class UIProgressBar : MonoBehaviour
     }
 }
 
+// A touch sets the value from the touch's x across the screen.
 public class UISlider : UIProgressBar
 {
+    public List<EventDelegate> onChange = new List<EventDelegate>();
+
+    void OnPress(bool pressed)
+    {
+        if (pressed)
+        {
+            value = Input.mousePosition.x / Screen.width;
+            EventDelegate.Execute(onChange);
+        }
+    }
 }
 
 public class UIToggle : MonoBehaviour
 {
     public bool value;
+    public List<EventDelegate> onChange = new List<EventDelegate>();
 
     void OnClick()
     {
         value = !value;
+        EventDelegate.Execute(onChange);
     }
 }
 
