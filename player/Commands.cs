@@ -200,6 +200,14 @@ public static class Commands
         {
             sb.Append(MapScene.State());
         }
+        // What the screen shows: the text of each active label, by path.
+        foreach (UILabel label in UnityEngine.Object.FindObjectsOfType<UILabel>())
+        {
+            if (label.enabled && label.text.Length > 0)
+            {
+                sb.AppendLine(PathOf(label.transform) + ": " + label.text);
+            }
+        }
         if (Game.Get != null && Game.Get.Chouchou != null)
         {
             Chouchou hero = Game.Get.Chouchou;

@@ -182,10 +182,6 @@ public static class MapScene
             sb.AppendFormat("{0}{1}: {2}, stars {3}{4}\n", level.name, level == LevelMenuHandler.Get.currentLevel ? " (selected)" : "", level.LevelStatus,
                 System.Array.FindAll(info.Stars, star => star.enabled).Length, info.Chest.enabled ? ", chest" : "");
         }
-        foreach (UILevelObjective objective in Object.FindObjectsOfType<UILevelObjective>())
-        {
-            sb.AppendFormat("objective: {0}{1}\n", objective.ObjLabel.text, objective.Star.enabled ? " (done)" : "");
-        }
         if (OptionMenuHandler.Get.gameObject.activeInHierarchy)
         {
             sb.AppendFormat(CultureInfo.InvariantCulture, "sliders: SFX {0:0.##}, music {1:0.##}\n", OptionMenuHandler.Get.SFXVolume.value, OptionMenuHandler.Get.MusicVolume.value);
@@ -193,10 +189,6 @@ public static class MapScene
         foreach (Credits credits in Object.FindObjectsOfType<Credits>())
         {
             sb.AppendFormat(CultureInfo.InvariantCulture, "credits at {0:0}\n", credits.transform.localPosition.y);
-        }
-        if (YesNoDialog.Get.Panel.activeSelf)
-        {
-            sb.AppendFormat("dialog: {0} [{1}/{2}]\n", YesNoDialog.Get.Message.text, YesNoDialog.Get.YesLabel.text, YesNoDialog.Get.NoLabel.text);
         }
         return sb.ToString();
     }

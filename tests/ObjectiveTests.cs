@@ -192,6 +192,9 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(Game.Get.Objectives.Select(o => o.GetCaption()), pause.Objectives.Select(o => o.Description.text));
         Assert.Equal("ObjKillCount", pause.ObjectivesIcons[2].ObjectiveSprite.spriteName);
         Assert.Equal(Sound.Get.GetMusicVolume(), pause.MusicVolume.value);
+        Assert.Contains("PauseMenu/Objective2/Description: " + Game.Get.Objectives[2].GetCaption(), Commands.State());
+        Run("tap 64 500", "click PauseMenu/SFXVolume");
+        Assert.Equal(0.1f, Sound.Get.GetSFXVolume());
 
         Run("click PauseMenu/ResumeButton");
         Assert.Equal(1f, Time.timeScale);
