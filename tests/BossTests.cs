@@ -86,7 +86,7 @@ public class BossTests : PlayerTest
             intro.LightFx = Node("LightFx", mMap, 2f, 0f, false);
             intro.IntroLight = Node("IntroLight", mMap, active: false);
             intro.MainLight = Node("MainLight", mMap);
-            intro.SkipButton = Build.Button("IntroSkip", mUI);
+            intro.SkipButton = Build.OnClick(Build.Button("IntroSkip", mUI), intro, "SkipCutscene");
             intro.SkipButton.SetActive(false);
             cutscene = Cutscene(mMap, 3f, false, "FIGHT_SL_4", "FIGHT_SL_5");
             intro.NextAction = cutscene;
@@ -101,7 +101,7 @@ public class BossTests : PlayerTest
             balloon.CameraAnimation = Anim(Node("BalloonCamera", balloon.gameObject), "Balloon_Camera", 3f);
             balloon.ShipAnimation = Anim(Node("Ship", mMap, 3f, 0f), "Balloon_Fly", 2f);
             balloon.ShipPosition = Node("Basket", balloon.ShipAnimation.gameObject).transform;
-            balloon.SkipButton = Build.Button("BalloonSkip", mUI);
+            balloon.SkipButton = Build.OnClick(Build.Button("BalloonSkip", mUI), balloon, "SkipCutScene");
             balloon.SkipButton.SetActive(false);
         });
         PlayFirstLevel();
