@@ -1,4 +1,4 @@
-// The chapter map (issue 8): chapters, levels, navigation, options and the review prompt, reached as a returning player.
+// The chapter map: chapters, levels, navigation, options and the review prompt, reached as a returning player.
 using System;
 using System.IO;
 using System.Linq;

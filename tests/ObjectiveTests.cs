@@ -1,4 +1,4 @@
-// Objectives, the goal, the end of a level (victory, defeat), the pause menu and the screenshot, played on C0L1.
+// Objectives, the goal, the end of a level (victory, defeat) and the pause menu, played on C0L1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -103,13 +103,9 @@ public class ObjectiveTests : PlayerTest
     }
 
     [Fact]
-    public void VictoryCountsRewardsSavesAndLeavesThroughLoading()
+    public void VictoryCountsRewardsAndSaves()
     {
-        // The daily reward of day 1 was taken just now: its XP bonus lasts five minutes.
-        PlayerPrefs.SetString("LastDailyRewardTime", DateTime.Now.Ticks.ToString());
-        PlayerPrefs.SetInt("LastDailyReward", 1);
-        Play(ComboGoldKill());
-        ToGoal();
+        Win();
 
         // Frame by frame until the buttons show: when gold and XP change in the save.
         List<int> goldFrames = new List<int>(), xpFrames = new List<int>();
@@ -139,9 +135,24 @@ public class ObjectiveTests : PlayerTest
         Assert.True(progress.Completed);
         Assert.Equal(1, progress.Number);
         Assert.Equal(new[] { true, true, false }, progress.CompletedObjectives.ToArray());
+    }
 
-        // Restart replays the level with the two objectives done; the end screen then gives no more rewards.
-        Run("click EndLevel/RestartButton");
+    // On the goal with the first two objectives done. The daily reward of day 1 was taken just now: its XP bonus lasts
+    // five minutes.
+    private void Win()
+    {
+        PlayerPrefs.SetString("LastDailyRewardTime", DateTime.Now.Ticks.ToString());
+        PlayerPrefs.SetInt("LastDailyReward", 1);
+        Play(ComboGoldKill());
+        ToGoal();
+    }
+
+    // Restart replays the level with the two objectives done; the end screen then gives no more rewards.
+    [Fact]
+    public void RestartAfterVictoryGivesNoRewardTwice()
+    {
+        Win();
+        Run("wait 6", "click EndLevel/RestartButton");
         Assert.Equal(new[] { "Loading", "C0L1" }, Scenes(1f));
         Run("tap 320 568", "wait 0.5");
         Assert.True(Commands.Find("HUD/Objective1/Done").activeSelf);
@@ -149,9 +160,14 @@ public class ObjectiveTests : PlayerTest
         Run("wait 6");
         Assert.Equal(26, ChouchouData.Get.Data.Gold);
         Assert.Equal(22, ChouchouData.Get.Data.XP);
+    }
 
-        // The map shows the level completed (chapter 0's first level keeps only its first star) and opens the next.
-        Run("click EndLevel/RedBar/NextButton");
+    // The map shows the level completed (chapter 0's first level keeps only its first star) and opens the next.
+    [Fact]
+    public void NextAfterVictoryShowsTheLevelCompletedOnTheMap()
+    {
+        Win();
+        Run("wait 6", "click EndLevel/RedBar/NextButton");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
         Level[] levels = UnityEngine.Object.FindObjectsOfType<Level>().Where(l => l.name.StartsWith("C0")).OrderBy(l => l.name).ToArray();
         Assert.Equal(Level.Status.Completed, levels[0].LevelStatus);

@@ -108,59 +108,75 @@ public class SpellTests : PlayerTest
     }
 
     // C0L1: the hero at (2,0), a sword at (2,1), a coin at (2,2), the rat (10 HP, attack 2) at (2,3).
-    [Theory]
-    [InlineData("SPELL_HEAL")]
-    [InlineData("SPELL_SHIELD")]
-    [InlineData("SPELL_ICE")]
-    [InlineData("SPELL_FIREBOLT")]
-    [InlineData("SPELL_PUSH")]
-    [InlineData("SPELL_KB")]
-    public void SpellActsOnItsTarget(string spell)
+    private Monster Rat { get { return (Monster)At(2, 3); } }
+
+    // Under the daily reward's bonus the hero heals up to his raised maximum (30).
+    [Fact]
+    public void HealRestoresHpUpToTheHerosMaximum()
     {
-        Play("C0L1", 0, 0, spell, "SPELL_ICE");
+        PlayerPrefs.SetInt("LastDailyReward", 1);
+        PlayerPrefs.SetString("LastDailyRewardTime", System.DateTime.Now.Ticks.ToString());
+        Play("C0L1", 0, 0, "SPELL_HEAL");
+        Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
+        Assert.True(Hero.HP < 30f);
+        Cast(0, 2, 2);
+        Assert.Equal(30f, Hero.HP, 3);
+    }
+
+    [Fact]
+    public void ShieldTakesTheMonstersBlows()
+    {
+        Play("C0L1", 0, 0, "SPELL_SHIELD");
+        Cast(0, 2, 0);
+        Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
+        Assert.Equal(5f, Rat.HP);
+        Assert.Equal(25f, Hero.HP);
+    }
+
+    [Fact]
+    public void IceFreezesAMonsterForFiveSeconds()
+    {
+        Play("C0L1", 0, 0, "SPELL_ICE");
+        Monster rat = Rat;
+        Cast(0, 2, 3);
+        Assert.Equal(ItemType.IceBlock, rat.Type);
+        Assert.NotNull(rat.transform.Find("IceBlock"));
+        Run("wait 4");
+        Assert.Equal(ItemType.IceBlock, rat.Type);
+        Run("wait 1");
+        Assert.Equal(ItemType.Monster, rat.Type);
+        Assert.Null(rat.transform.Find("IceBlock"));
+    }
+
+    [Fact]
+    public void FireboltThawsAnIcedMonsterWithoutHarm()
+    {
+        Play("C0L1", 0, 0, "SPELL_FIREBOLT", "SPELL_ICE");
+        Monster rat = Rat;
+        Cast(1, 2, 3);
+        Cast(0, 2, 3);
+        Assert.Equal(ItemType.Monster, rat.Type);
+        Assert.Equal(10f, rat.HP);
+    }
+
+    [Fact]
+    public void PushSwapsTheTargetWithTheItemBehindIt()
+    {
+        Play("C0L1", 0, 0, "SPELL_PUSH");
         Item sword = At(2, 1), coin = At(2, 2);
-        Monster rat = (Monster)At(2, 3);
-        switch (spell)
-        {
-            case "SPELL_HEAL":
-                Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
-                Assert.True(Hero.HP < 25f);
-                Cast(0, 2, 2);
-                Assert.Equal(ChouchouData.Get.Data.HP, Hero.HP);
-                break;
-            case "SPELL_SHIELD":
-                Cast(0, 2, 0);
-                Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");
-                Assert.Equal(5f, rat.HP);
-                Assert.Equal(25f, Hero.HP);
-                break;
-            case "SPELL_ICE":
-                Cast(0, 2, 3);
-                Assert.Equal(ItemType.IceBlock, rat.Type);
-                Assert.NotNull(rat.transform.Find("IceBlock"));
-                Run("wait 4");
-                Assert.Equal(ItemType.IceBlock, rat.Type);
-                Run("wait 1");
-                Assert.Equal(ItemType.Monster, rat.Type);
-                Assert.Null(rat.transform.Find("IceBlock"));
-                break;
-            case "SPELL_FIREBOLT":
-                Cast(1, 2, 3);
-                Cast(0, 2, 3);
-                Assert.Equal(ItemType.Monster, rat.Type);
-                Assert.Equal(10f, rat.HP);
-                break;
-            case "SPELL_PUSH":
-                Cast(0, 2, 1);
-                Assert.Same(coin, At(2, 1));
-                Assert.Same(sword, At(2, 2));
-                break;
-            case "SPELL_KB":
-                Cast(0, 2, 3);
-                Assert.Equal("Coin", At(2, 3).Name);
-                Assert.False(rat.gameObject.activeSelf);
-                break;
-        }
+        Cast(0, 2, 1);
+        Assert.Same(coin, At(2, 1));
+        Assert.Same(sword, At(2, 2));
+    }
+
+    [Fact]
+    public void KingBlingSpellTurnsAMonsterIntoACoin()
+    {
+        Play("C0L1", 0, 0, "SPELL_KB");
+        Monster rat = Rat;
+        Cast(0, 2, 3);
+        Assert.Equal("Coin", At(2, 3).Name);
+        Assert.False(rat.gameObject.activeSelf);
     }
 
     [Fact]

@@ -39,7 +39,7 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
-    public void FirstStart_WritesSave_SkipLoadsFirstLevelThroughLoading_ThenTheMap()
+    public void FirstStartWritesTheSaveAndSkipLoadsTheFirstLevelThenTheMap()
     {
         Start();
         Assert.Equal(new List<string> { "SPELL_HEAL" }, Saved().Items);
@@ -60,7 +60,7 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
-    public void UnreadableSave_IsReplacedByFreshSave()
+    public void UnreadableSaveIsReplacedByAFreshSave()
     {
         File.WriteAllText(SavePath, "not a save");
         Start();
@@ -69,7 +69,7 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
-    public void Save_WrittenInOneRun_IsReadByTheNext()
+    public void SaveWrittenInOneRunIsReadByTheNext()
     {
         Start();
         ChouchouData.SaveData data = ChouchouData.Get.Data;
@@ -88,7 +88,7 @@ public class StartTests : PlayerTest
 
     // Chapter 0 loads as a plain scene, chapter 1 through its bundle; the arrived scene's overlay reports and fades out.
     [Fact]
-    public void LoadLevel_FadesIn_GoesThroughLoading_ArrivesAndFadesOut()
+    public void LoadLevelFadesInGoesThroughLoadingArrivesAndFadesOut()
     {
         Start();
         Loading overlay = Loading.Get;
@@ -113,7 +113,7 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
-    public void BundleNotOnThisMachine_DownloadPopupShowsError_ClickGoesToMap()
+    public void BundleNotOnThisMachineShowsTheDownloadErrorAndAClickGoesToTheMap()
     {
         Player.Start();
         LoadScenesAssetBundle.Get.AssetBundleURL = "http://bundles.example:81/AssetBundles/";
@@ -139,7 +139,7 @@ public class StartTests : PlayerTest
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void DailyReward_FirstStartOrMissedDay_RecordsDayZero_ShowsPlay(bool missedDay)
+    public void DailyRewardOnFirstStartOrAfterAMissedDayRecordsDayZero(bool missedDay)
     {
         long before = DateTime.Now.Ticks;
         Start();
@@ -154,7 +154,7 @@ public class StartTests : PlayerTest
     }
 
     [Fact]
-    public void DailyReward_NextDay_GivesReward_ThenBonusInLevelWhileTimeLasts()
+    public void DailyRewardNextDayGivesTheRewardThenABonusInLevelsWhileItsTimeLasts()
     {
         Start();
         string printed = Printed(() => Restart(() => MoveRewardBack(2, 1.5)));
@@ -167,27 +167,38 @@ public class StartTests : PlayerTest
         Assert.NotNull(Commands.Find("PlayButton"));
         Assert.Null(Commands.Find("DailyReward"));
 
-        // The level's HUD shows the bonuses and the time left (15 minutes for day 3).
-        Action withDisplay = () => EngineHost.RegisterScene("C0L1", () => { LevelScene.Build("C0L1"); Build.DailyRewardsDisplayPanel(GameObject.Find("UI Root/HUD")); });
-        withDisplay();
-        Run("click SkipButton", "wait 1");
+        // The level's HUD shows the bonuses and the time left (15 minutes for day 3); the rat gives 50 XP + 10%.
+        Run("click SkipButton", "wait 1", "tap 320 568", "wait 0.5");
         Assert.Equal(30f, Game.Get.Chouchou.MaxHP, 3);
-        Game.Get.GiveXP(10);
-        Assert.Equal(11, ChouchouData.Get.Data.XP);
         Assert.Equal("+20%", Commands.Find("DailyRewardsDisplay/HPBonus").GetComponent<UILabel>().text);
         Assert.StartsWith("14:5", Commands.Find("DailyRewardsDisplay/BonusTimer").GetComponent<UILabel>().text);
+        Run("key RightArrow", "wait 1", "swipe up", "wait 1", "key LeftArrow", "wait 1", "key UpArrow", "wait 2", "key UpArrow", "wait 2");
+        Assert.Equal(55, ChouchouData.Get.Data.XP);
 
         // Once the reward's time is over, a level gives no bonus and hides the display.
-        Restart(() => { withDisplay(); MoveRewardBack(3, 20.0 / (24 * 60)); });
+        Restart(() => MoveRewardBack(3, 20.0 / (24 * 60)));
         Loading.Get.LoadLevel("C0L1");
         Run("wait 1");
         Assert.Equal(25f, Game.Get.Chouchou.MaxHP, 3);
         Assert.Null(Commands.Find("DailyRewardsDisplay"));
     }
 
+    // From the seventh day on the reward keeps the sixth day's length (30 minutes).
+    [Fact]
+    public void DailyRewardPastTheSixthDayKeepsTheLastLength()
+    {
+        Start();
+        Restart(() => MoveRewardBack(6, 1.5));
+        Assert.Equal(7, PlayerPrefs.GetInt("LastDailyReward"));
+        Run("wait 1.5", "click DailyReward", "click SkipButton", "wait 1", "tap 320 568", "wait 0.5");
+        Assert.Equal(30f, Game.Get.Chouchou.HP, 3);
+        Assert.Equal(34, Game.Get.ItemsByPos.Count);
+        Assert.StartsWith("29:5", Commands.Find("DailyRewardsDisplay/BonusTimer").GetComponent<UILabel>().text);
+    }
+
     // Off Android the boot screen shows its message and does not go on.
     [Fact]
-    public void ObbBootScreen_OffAndroid_ShowsMessageAndStays()
+    public void ObbBootScreenOffAndroidShowsItsMessageAndStays()
     {
         EngineHost.RegisterScene("DownloadObb", () => Build.Add<DownloadObbExample>("DownloadObb", null));
         SceneManager.LoadScene("DownloadObb");
