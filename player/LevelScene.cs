@@ -38,6 +38,7 @@ public static class LevelScene
         B.Add<ChapterManager>("ChapterManager", null);
         BuildBoard(levelName);
         BuildUI();
+        LevelRigs.Build(levelName);
     }
 
     // Game with its items and background roots, the item prefabs, the spawn rates and the Goal.
@@ -323,6 +324,7 @@ public static class LevelScene
         text.Text = B.Add<TextMesh>("Text", text.gameObject);
         text.Sprite = B.Add<SpriteRenderer>("Icon", text.gameObject);
         text.gameObject.AddComponent<Animation>().clip = Clip("Fade", 1f);
+        text.GetComponent<Animation>().clip.AddEvent(new AnimationEvent { time = 1f, functionName = "OnTweenDone" });
         sFadingText = text.gameObject;
 
         // One pool per effect, in FX order. A particle effect turns itself off when played out; highlights are tiles to tap.

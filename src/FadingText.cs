@@ -10,8 +10,6 @@ public class FadingText : MonoBehaviour {
 	void Awake(){
 		mTransform = transform;
 		mCameraTransform = Camera.main.transform;
-		// the fade clip's event ends it; the stand-in animation fires no events: at the clip's end
-		Invoke("OnTweenDone", GetComponent<Animation>().clip.length);
 	} 
 
 	void LateUpdate () {

@@ -40,6 +40,7 @@ public class BossTests : PlayerTest
     private static Animation Anim(GameObject go, string clip, float length, WrapMode wrap = WrapMode.Default)
     {
         Animation animation = go.AddComponent<Animation>();
+        animation.playAutomatically = false;
         animation.clip = new AnimationClip { name = clip, length = length, wrapMode = wrap };
         animation.AddClip(animation.clip, clip);
         return animation;

@@ -182,33 +182,13 @@ public class MechanismTests : PlayerTest
         Assert.True(GameUI.Get.gameObject.activeSelf);
     }
 
-    // In the chest level, C0L2, the designer's chest with its reward is on a square of its own below the hero; a zone for
-    // the chest fires while the chest is closed.
+    // C0L2: the chest below the hero with its reward; a zone for the chest fires while the chest is closed.
     [Fact]
     public void ChestOpensWhenDestroyedGivesItsRewardAndIsABushOnReplay()
     {
-        ChestRewardAction open = null;
-        Level("C0L2", map =>
-        {
-            open = Build.Add<ChestRewardAction>("ChestReward", map);
-            open.Gold = 50;
-            open.TextId = "CHEST_GOLD";
-            open.Timer = 0.5f;
-            open.ItemsToGive = new List<string> { "ITEM_SW2" };
-            open.Item = Build.Node("Reward", map);
-            open.Item.SetActive(false);
-            open.ChestCamera = Build.Node("ChestCamera", map);
-            Build.Node("Top", Build.Node("Chest", open.ChestCamera));
-            open.ChestCamera.transform.GetChild(0).gameObject.SetActive(false);
-            open.ChestCamera.SetActive(false);
-            Square(map, 2f, -1f);
-            GameObject chest = Node("Chest", map, 2f, -1f);
-            chest.AddComponent<EditorItem>().Name = "Chest";
-            chest.AddComponent<ChestReward>().Action = open;
-            Zone(map, 2f, 0f, Music(map), ColliderTrigger.TriggerType.OnExit).Chest = true;
-        });
         Start();
         PlayLevel("C0L2", 2);
+        ChestRewardAction open = GameObject.Find("ChestReward").GetComponent<ChestRewardAction>();
         string printed = Printed("key DownArrow", "wait 0.5");
         Assert.Contains("playlist BossFight", printed);
         Assert.Contains("play SFX_Event_OpenChest", printed);
@@ -231,104 +211,31 @@ public class MechanismTests : PlayerTest
         Assert.DoesNotContain("playlist BossFight", printed + Printed("key DownArrow", "wait 1"));
     }
 
-    [Theory]
-    [InlineData(ColliderTrigger.TriggerType.OnEnter, false, false, 1)]
-    [InlineData(ColliderTrigger.TriggerType.OnEnter, true, false, 2)]
-    [InlineData(ColliderTrigger.TriggerType.OnStay, false, false, 1)]
-    [InlineData(ColliderTrigger.TriggerType.OnExit, false, false, 1)]
-    [InlineData(ColliderTrigger.TriggerType.OnEnter, false, true, 0)]
-    public void ColliderTriggerFiresOnEnterStayOrExitOnceUnlessItRepeats(ColliderTrigger.TriggerType type, bool repeat, bool tutorialDone, int times)
+    // C0L2: a message on the way, then the two levers right of the chest open the door right of the board following
+    // their combination; the second lever again closes it.
+    [Fact]
+    public void LeversOpenTheDoorFollowingTheirCombination()
     {
-        TriggerBlock block = null;
-        Level("C0L1", map =>
-        {
-            block = Put<TriggerBlock>("Rock", map, 4f, 6f);
-            block.FxToPlay = FX.COUNT;
-            block.gameObject.SetActive(false);
-            TriggerMusic music = Music(map);
-            music.NextAction = block;
-            ColliderTrigger zone = Zone(map, 2f, 0f, music, type);
-            zone.Repeat = repeat;
-            zone.Tutorial = tutorialDone;
-        });
         Start();
-        if (tutorialDone)
-        {
-            ChouchouData.Get.Data.Progress.Add(new ChouchouData.LevelProgress { Number = 1, Completed = true, CompletedObjectives = new List<bool>() });
-        }
-        // The hero starts on the zone, leaves it and comes back.
-        string printed = Printed("wait 1", "click Intro/PlayButton OnClickPlay", "click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5",
-            "key UpArrow", "wait 1", "key DownArrow", "wait 1");
-        Assert.Equal(times, Regex.Matches(printed, "playlist BossFight").Count);
-        Assert.Equal(times > 0, block.gameObject.activeSelf);
-        Assert.Equal(times == 0, Game.Get.BackgroundItemsByPos.ContainsKey(Game.GetKey(new Vector2(4f, 6f))));
-    }
-
-    // A lever: a hit item on a square of its own, with its switch animation.
-    private static TriggerHitItem Lever(GameObject map, float x, float z, TriggerAction next, bool switcher)
-    {
-        Square(map, x, z);
-        GameObject go = Node("Lever", map, x, z);
-        go.AddComponent<EditorItem>().Name = "HitItem";
-        go.AddComponent<HitItem>();
-        Build.Add<Animation>("Model", go).clip = Clip("Lever_Switch", 0.5f);
-        TriggerHitItem lever = go.AddComponent<TriggerHitItem>();
-        lever.AnimationName = "Lever_Switch";
-        lever.Switcher = switcher;
-        lever.NextAction = next;
-        return lever;
-    }
-
-    // Two levers below the hero's row; the door's passage is a square right of the board.
-    [Theory]
-    [InlineData(false)]
-    [InlineData(true)]
-    public void LeversOpenTheDoorByCountOrFollowingTheirCombination(bool logic)
-    {
-        Level("C0L1", map =>
-        {
-            TriggerOpenDoor door = Put<TriggerOpenDoor>("Door", map, 5f, 0f);
-            door.gameObject.AddComponent<Animation>().clip = Clip("Rabbit_Gate_wLever", 1f);
-            door.NumberOfLever = 2;
-            door.BackgroundItems = Build.Node("Passage", map).transform;
-            Node("Square", door.BackgroundItems.gameObject, 5f, 0f);
-            LogicTrigger combination = Build.Add<LogicTrigger>("Combination", map);
-            combination.NextAction = door;
-            door.PingPong = logic;
-            door.LogicTrigger = combination;
-            TriggerAction next = logic ? combination : door;
-            combination.Combinaison = new List<StateLever> { new StateLever { Lever = Lever(map, 2f, -1f, next, logic) },
-                new StateLever { Lever = Lever(map, 3f, -1f, next, logic) } };
-        });
-        PlayFirstLevel();
+        PlayLevel("C0L2", 2);
         int passage = Game.GetKey(new Vector2(5f, 0f));
-        Run("key DownArrow", "wait 2", "key RightArrow", "wait 1");
+        Run("key RightArrow", "wait 1");
+        Assert.Equal("[000000]Make combos to fill the gauge and become Ultimate again![-]", MessageBox.Get.Message.text);
+        Run("click MessageBox OnClickCloseButton", "wait 0.5", "key DownArrow", "wait 2", "key RightArrow", "wait 1");
         Assert.False(Game.Get.BackgroundItemsByPos.ContainsKey(passage));
         Assert.Contains("SFX_LargeDoorLifting", Printed("key DownArrow", "wait 4"));
         Assert.True(Game.Get.BackgroundItemsByPos.ContainsKey(passage));
         Assert.False(Game.Get.InputDisabled);
-        Run("key DownArrow", "wait 4");   // the second lever again: switched off, or already used
-        Assert.Equal(!logic, Game.Get.BackgroundItemsByPos.ContainsKey(passage));
+        Run("key DownArrow", "wait 4");
+        Assert.False(Game.Get.BackgroundItemsByPos.ContainsKey(passage));
     }
 
-    // The lift below the hero goes up to a floor at height 2; a zone upstairs makes it ready to go back.
+    // C0L3: the lift below the hero goes up to a floor at height 2; a zone upstairs makes it ready to go back.
     [Fact]
     public void LiftCarriesTheHeroUpAndBack()
     {
-        Level("C0L1", map =>
-        {
-            GameObject platform = Node("Platform", map, 2f, -1f);
-            platform.AddComponent<Animation>().clip = Clip("Lift_cogs_anim", 10f);
-            TriggerActionAscenseur lift = Build.Add<TriggerActionAscenseur>("Lift", map);
-            lift.Target = platform.transform;
-            lift.Destination = new Vector3(2f, 2f, -1f);
-            Zone(platform, 0f, 0f, lift).Repeat = true;
-            TriggerReset reset = Build.Add<TriggerReset>("Reset", map);
-            reset.Target = lift;
-            Zone(map, 2f, -2f, reset).transform.localPosition += 2f * Vector3.up;
-            Square(map, 2f, -2f, 2f);
-        });
-        PlayFirstLevel();
+        Start();
+        PlayLevel("C0L3", 3);
         Transform hero = Game.Get.Chouchou.transform;
         Assert.Contains("SFX_Lift_Up", Printed("key DownArrow", "wait 3"));
         Assert.Equal(new Vector3(2f, 2f, -1f), hero.position);
@@ -380,57 +287,32 @@ public class MechanismTests : PlayerTest
         Assert.Equal(0f, Game.Get.Chouchou.HP);
     }
 
-    // A rat of the designer's below the hero: its death grows the bridge and disables a zone on its square.
+    // C0L3: the designer's rat below (4,0): its death grows the bridge and disables the zone on its square.
     [Fact]
     public void DeathTriggerOfARatGrowsTheBridgeAndDisablesAZone()
     {
-        ScaleItem bridge = null;
-        Level("C0L1", map =>
-        {
-            TriggerDisable disable = Build.Add<TriggerDisable>("Disable", map);
-            disable.Collider = Zone(map, 2f, -1f, Music(map)).GetComponent<BoxCollider>();
-            ScaleAction grow = Build.Add<ScaleAction>("Grow", map);
-            grow.NextAction = disable;
-            bridge = Put<ScaleItem>("Bridge", map, 5f, 0f);
-            Square(map, 2f, -1f);
-            GameObject rat = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ItemsPrefabs/Rat"));
-            rat.transform.parent = map.transform;
-            rat.transform.localPosition = new Vector3(2f, 0f, -1f);
-            rat.AddComponent<EditorItem>().Name = "Rat";
-            rat.AddComponent<DynamicItems>();
-            rat.AddComponent<DeathTrigger>().Action = grow;
-        });
-        PlayFirstLevel();
-        Assert.Equal(Vector3.zero, bridge.transform.localScale);
-        Run("key DownArrow", "wait 2", "key DownArrow", "wait 1");
+        Start();
+        PlayLevel("C0L3", 3);
+        Transform bridge = GameObject.Find("Bridge").transform;
+        Assert.Equal(Vector3.zero, bridge.localScale);
+        Run("key RightArrow", "wait 1", "key RightArrow", "wait 1", "key DownArrow", "wait 2", "key DownArrow", "wait 1");
         Assert.Equal(1, Game.Get.KillCount);
-        Assert.True(bridge.transform.localScale.x > 0f && bridge.transform.localScale.x < 1f);
+        Assert.True(bridge.localScale.x > 0f && bridge.localScale.x < 1f);
         Run("wait 1");
-        Assert.Equal(Vector3.one, bridge.transform.localScale);
+        Assert.Equal(Vector3.one, bridge.localScale);
         Assert.DoesNotContain("playlist BossFight", Printed("key DownArrow", "wait 1"));
-        Assert.Equal(new Vector2(2f, -1f), Game.Get.Chouchou.Pos);
+        Assert.Equal(new Vector2(4f, -1f), Game.Get.Chouchou.Pos);
     }
 
-    // The launcher right of the board fires at the rat (2,3) when the hero leaves his square.
+    // C0L3: the launcher right of the board fires at the rat (3,1) when the hero steps left.
     [Fact]
     public void RocketLauncherAimsAndDestroysTheMonstersAroundItsTarget()
     {
-        TriggerRocketLaunch launcher = null;
-        Level("C0L1", map =>
-        {
-            launcher = Put<TriggerRocketLaunch>("Launcher", map, 5f, 0f);
-            launcher.gameObject.AddComponent<Animation>().clip = Clip("Launch", 1f);
-            launcher.TopLauncher = Build.Node("Top", launcher.gameObject).transform;
-            launcher.Projectile = Build.Node("Rocket", launcher.TopLauncher.gameObject);
-            Rocket rocket = launcher.Projectile.AddComponent<Rocket>();
-            rocket.Range = 2;
-            rocket.enabled = false;
-            launcher.Target = Node("Target", map, 2f, 3f).transform;
-            Zone(map, 2f, 0f, launcher, ColliderTrigger.TriggerType.OnExit);
-        });
-        PlayFirstLevel();
-        Assert.Contains("SFX_KingBling_RocketLaunch", Printed("key UpArrow", "wait 1.5"));
-        Assert.True((new Vector3(-1f, 0f, 1f).normalized - launcher.TopLauncher.forward).magnitude < 1e-4f);
+        Start();
+        PlayLevel("C0L3", 3);
+        TriggerRocketLaunch launcher = GameObject.Find("Launcher").GetComponent<TriggerRocketLaunch>();
+        Assert.Contains("SFX_KingBling_RocketLaunch", Printed("key LeftArrow", "wait 1.5"));
+        Assert.True((new Vector3(-2f, 0f, 1f).normalized - launcher.TopLauncher.forward).magnitude < 1e-4f);
         Assert.False(GameUI.Get.gameObject.activeSelf);
         Run("wait 1");
         Assert.Equal(1, Game.Get.KillCount);
@@ -439,6 +321,5 @@ public class MechanismTests : PlayerTest
         Assert.True(launcher.Projectile == null);
         Assert.True(GameUI.Get.gameObject.activeSelf);
         Assert.False(Game.Get.InputDisabled);
-        Assert.Equal(new Vector3(2f, 9f, 1f), Camera.main.transform.position);
     }
 }

@@ -1,4 +1,5 @@
-// Part of the stand-in for Unity's engine: legacy Animation (clips play for their length), Animator, ParticleSystem.
+// Part of the stand-in for Unity's engine: legacy Animation (clips play for their length and send their events),
+// Animator, ParticleSystem.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -7,10 +8,24 @@ namespace UnityEngine
 {
     public enum WrapMode { Default = 0, Once = 1, Clamp = 1, Loop = 2, PingPong = 4, ClampForever = 8 }
 
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public int intParameter;
+    }
+
     public class AnimationClip : Object
     {
         public float length;
         public WrapMode wrapMode;
+        public AnimationEvent[] events = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt)
+        {
+            Array.Resize(ref events, events.Length + 1);
+            events[events.Length - 1] = evt;
+        }
     }
 
     [Serializable]
@@ -29,6 +44,7 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         public WrapMode wrapMode;
+        public bool playAutomatically = true;
         private List<AnimationState> mStates = new List<AnimationState>();
         private List<string> mQueue = new List<string>();
 
@@ -97,13 +113,24 @@ namespace UnityEngine
         // Nothing is posed in the stand-in.
         public void Sample() { }
 
+        private void Start()
+        {
+            if (playAutomatically)
+                Play();
+        }
+
+        // The clip's events the time passes go to the object's behaviours (SendMessage).
         private void Update()
         {
-            foreach (AnimationState s in mStates)
+            foreach (AnimationState s in mStates.ToArray())
             {
                 if (!s.enabled)
                     continue;
+                float last = s.time;
                 s.time += Time.deltaTime * s.speed;
+                foreach (AnimationEvent e in s.clip.events)
+                    if (e.time >= last && (e.time < s.time || s.time >= s.length && e.time >= s.length))
+                        gameObject.SendMessage(e.functionName, e.intParameter, SendMessageOptions.DontRequireReceiver);
                 bool ended = s.speed >= 0 ? s.time >= s.length : s.time <= 0;
                 if (!ended || s.wrapMode == WrapMode.Loop || s.wrapMode == WrapMode.PingPong)
                     continue;
@@ -120,16 +147,24 @@ namespace UnityEngine
         }
     }
 
-    // Keeps the parameters set on it and the state last asked for; no state machine runs.
+    // Keeps the parameters set on it and the state last asked for; no state machine runs. A state's clip (with its
+    // events) is a clip of the parameter's or state's name on an Animation beside it, played when set.
     public class Animator : Behaviour
     {
         [NonSerialized] private Dictionary<string, object> mParameters;
         private string mState;
         private Dictionary<string, object> Parameters { get { return mParameters ?? (mParameters = new Dictionary<string, object>()); } }
 
-        public void SetTrigger(string name) { Parameters[name] = true; }
-        public void SetBool(string name, bool value) { Parameters[name] = value; }
-        public void Play(string stateName, int layer, float normalizedTime) { mState = stateName; }
+        public void SetTrigger(string name) { Parameters[name] = true; PlayClip(name); }
+        public void SetBool(string name, bool value) { Parameters[name] = value; if (value) PlayClip(name); }
+        public void Play(string stateName, int layer, float normalizedTime) { mState = stateName; PlayClip(stateName); }
+
+        private void PlayClip(string name)
+        {
+            Animation animation = GetComponent<Animation>();
+            if (animation != null && animation[name] != null)
+                animation.Play(name);
+        }
     }
 
     // Plays for its duration (for ever when looping); starts on activation when playOnAwake.

@@ -1,5 +1,5 @@
 // Stands in for the Camera Path animator: times a run along the path (the camera is not moved), sends
-// the messages of its event points as the run passes them (as a scene sets them), and raises
+// the messages of its event points (to their target or the path's object) as the run passes them (as a scene sets them), and raises
 // AnimationFinishedEvent at the end, or AnimationPingPongEvent at each end in ping-pong mode.
 using System;
 using System.Collections.Generic;
@@ -18,6 +18,7 @@ public class CameraPathAnimator : MonoBehaviour
         public float time; // seconds into the run
         public string message;
         public int argument;
+        public GameObject target; // none: the path's own object
     }
 
     public List<EventPoint> eventPoints = new List<EventPoint>();
@@ -56,7 +57,7 @@ public class CameraPathAnimator : MonoBehaviour
         {
             if (point.time > last && point.time <= mTime)
             {
-                gameObject.SendMessage(point.message, point.argument);
+                (point.target != null ? point.target : gameObject).SendMessage(point.message, point.argument);
             }
         }
         if (mTime < duration)

@@ -1,0 +1,243 @@
+// The designer's objects of the levels (tutorials, mechanisms, cutscenes, bosses), built into a level's scene as it
+// loads, under "Map" and "UI Root"; the squares they need are in the level's Levels/*.xml. The hero starts at (2,0).
+using System.Collections.Generic;
+using UnityEngine;
+using B = Build;
+
+public static class LevelRigs
+{
+    private static GameObject sMap, sUI;
+
+    public static void Build(string levelName)
+    {
+        sMap = GameObject.Find("Map");
+        sUI = GameObject.Find("UI Root");
+        switch (levelName)
+        {
+            case "C0L2": Chest(); Levers(); break;
+            case "C0L3": Lift(); DeathTrigger(); RocketLauncher(); break;
+        }
+    }
+
+    private static GameObject Node(string name, GameObject parent, float x = 0f, float z = 0f, bool active = true)
+    {
+        GameObject go = B.Node(name, parent);
+        go.transform.localPosition = new Vector3(x, 0f, z);
+        go.SetActive(active);
+        return go;
+    }
+
+    private static Animation Anim(GameObject go, string clip, float length, WrapMode wrap = WrapMode.Default)
+    {
+        Animation animation = go.AddComponent<Animation>();
+        animation.playAutomatically = false;
+        animation.clip = new AnimationClip { name = clip, length = length, wrapMode = wrap };
+        animation.AddClip(animation.clip, clip);
+        return animation;
+    }
+
+    private static void Event(Animation animation, float time, string function)
+    {
+        animation.clip.AddEvent(new AnimationEvent { time = time, functionName = function });
+    }
+
+    // A trigger cube on a square.
+    private static ColliderTrigger Zone(float x, float z, TriggerAction action, ColliderTrigger.TriggerType type = ColliderTrigger.TriggerType.OnEnter)
+    {
+        ColliderTrigger zone = Node("Zone", sMap, x, z).AddComponent<ColliderTrigger>();
+        zone.GetComponent<BoxCollider>().isTrigger = true;
+        zone.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
+        zone.Action = action;
+        zone.Type = type;
+        return zone;
+    }
+
+    // An item the designer puts on a square.
+    private static GameObject Item(string name, float x, float z)
+    {
+        GameObject item = (GameObject)Object.Instantiate(Resources.Load("ItemsPrefabs/" + name));
+        item.transform.parent = sMap.transform;
+        item.transform.localPosition = new Vector3(x, 0f, z);
+        item.AddComponent<EditorItem>().Name = name;
+        item.AddComponent<DynamicItems>();
+        return item;
+    }
+
+    private static TriggerMusic Music()
+    {
+        TriggerMusic music = B.Add<TriggerMusic>("Music", sMap);
+        music.MusicClip = Sound.MusicClip.BossFight;
+        return music;
+    }
+
+    // A lever: a hit item with its switch animation that sets off the next action.
+    private static TriggerHitItem Lever(float x, float z, TriggerAction next, bool switcher = false)
+    {
+        GameObject go = Item("HitItem", x, z);
+        go.AddComponent<HitItem>();
+        Anim(Node("Model", go), "Lever_Switch", 0.5f);
+        TriggerHitItem lever = go.AddComponent<TriggerHitItem>();
+        lever.AnimationName = "Lever_Switch";
+        lever.Switcher = switcher;
+        lever.NextAction = next;
+        return lever;
+    }
+
+    // A cutscene: its camera path (seconds long) and the dialogs its path's event point shows one second in.
+    private static CutsceneAction Cutscene(float seconds, bool pingPong, params string[] dialogs)
+    {
+        GameObject go = Node("Cutscene", sMap);
+        CameraPathAnimator path = go.AddComponent<CameraPathAnimator>();
+        path.duration = seconds;
+        path.animationMode = pingPong ? CameraPathAnimator.AnimationModes.PingPong : CameraPathAnimator.AnimationModes.Once;
+        if (dialogs.Length > 0)
+        {
+            path.eventPoints.Add(new CameraPathAnimator.EventPoint { time = 1f, message = "ShowDialog", argument = dialogs.Length });
+        }
+        CutsceneAction cutscene = go.AddComponent<CutsceneAction>();
+        cutscene.PingPong = pingPong;
+        cutscene.Dialogs = new List<CutsceneMessage>();
+        foreach (string id in dialogs)
+        {
+            cutscene.Dialogs.Add(new CutsceneMessage { TextId = id, Icon = MessageBox.Icon.ShaoLu });
+        }
+        return cutscene;
+    }
+
+    private static void Point(CutsceneAction cutscene, float time, string message, GameObject target = null)
+    {
+        cutscene.GetComponent<CameraPathAnimator>().eventPoints.Add(new CameraPathAnimator.EventPoint { time = time, message = message, target = target });
+    }
+
+    private static TutorialAction Tutorial(TutorialAction next, params TutorialMessage[] messages)
+    {
+        TutorialAction t = B.Add<TutorialAction>("Tutorial", sMap);
+        t.Messages = new List<TutorialMessage>(messages);
+        t.Directions = new List<Vector2>();
+        t.TilesToHighlight = new List<Transform>();
+        t.ItemToHighlight = new List<ItemType>();
+        t.ShowUI = true;
+        t.NextAction = next;
+        return t;
+    }
+
+    // ---- C0L1 ----
+
+    // The hero's birth: the egg grows, bursts, the hero shows; the skip button ends it. It hands on to the tutorial.
+    private static void Intro(TriggerAction next)
+    {
+        IntroAction intro = Node("IntroCamera", sMap).AddComponent<IntroAction>();
+        Anim(intro.gameObject, "Intro", 4f);
+        intro.gameObject.AddComponent<Camera>().enabled = false;
+        intro.Egg = Node("Egg", sMap, 2f, 0f, false);
+        intro.Egg.transform.localScale = Vector3.zero;
+        Anim(intro.Egg, "Egg_Hatch", 1f);
+        intro.Bang = Node("Bang", sMap, 2f, 0f, false);
+        intro.LightFx = Node("LightFx", sMap, 2f, 0f, false);
+        intro.IntroLight = Node("IntroLight", sMap, active: false);
+        intro.MainLight = Node("MainLight", sMap);
+        intro.SkipButton = B.Button("IntroSkip", sUI);
+        intro.SkipButton.SetActive(false);
+        intro.NextAction = next;
+    }
+
+    // The move right (the tile and the rat highlighted), then select the heal spell (the camera looks ahead), cast it on
+    // the hero's square, open the book.
+    private static TutorialAction Tutorials()
+    {
+        TutorialAction book = Tutorial(null, new TutorialMessage { TextId = "SPELL_FIREBOLT" });
+        book.MustToggleSpellList = true;
+        TutorialAction cast = Tutorial(book, new TutorialMessage { TextId = "SPELL_HEAL" });
+        cast.MustCastSpell = SpellName.SPELL_HEAL;
+        TutorialAction select = Tutorial(cast, new TutorialMessage { TextId = "SPELL_HEAL_DESC", TargetUI = GameUI.UITarget.FirstSpell });
+        select.MustSelectSpell = true;
+        select.CameraTarget = Node("Target", sMap, 2f, 4f);
+        TutorialAction move = Tutorial(select, new TutorialMessage { TextId = "TUTO_C1L4_1", Icon = MessageBox.Icon.PaoPao, TargetUI = GameUI.UITarget.HP },
+            new TutorialMessage { TextId = "TUTO_C1L4_2", Icon = MessageBox.Icon.Chouchou });
+        move.ShowUI = false;
+        move.Directions.Add(Game.Right);
+        move.ItemToHighlight.Add(ItemType.Monster);
+        move.TilesToHighlight.Add(Node("Tile", sMap, 3f, 0f).transform);
+        return move;
+    }
+
+    // ---- C0L2 ----
+
+    // The chest below the hero with its reward (shown by the chest camera); leaving the start square while the chest is
+    // closed plays the fight music.
+    private static void Chest()
+    {
+        ChestRewardAction open = B.Add<ChestRewardAction>("ChestReward", sMap);
+        open.Gold = 50;
+        open.TextId = "CHEST_GOLD";
+        open.Timer = 0.5f;
+        open.ItemsToGive = new List<string> { "ITEM_SW2" };
+        open.Item = Node("Reward", sMap, active: false);
+        open.ChestCamera = Node("ChestCamera", sMap, active: false);
+        B.Node("Top", Node("Chest", open.ChestCamera, active: false));
+        GameObject chest = Node("Chest", sMap, 2f, -1f);
+        chest.AddComponent<EditorItem>().Name = "Chest";
+        chest.AddComponent<ChestReward>().Action = open;
+        Zone(2f, 0f, Music(), ColliderTrigger.TriggerType.OnExit).Chest = true;
+    }
+
+    // Two levers right of the chest open the door right of the board, following their combination; a message on the way.
+    private static void Levers()
+    {
+        TriggerOpenDoor door = Node("Door", sMap, 5f, 0f).AddComponent<TriggerOpenDoor>();
+        Anim(door.gameObject, "Rabbit_Gate_wLever", 1f);
+        door.NumberOfLever = 2;
+        door.BackgroundItems = B.Node("Passage", sMap).transform;
+        Node("Square", door.BackgroundItems.gameObject, 5f, 0f);
+        LogicTrigger combination = B.Add<LogicTrigger>("Combination", sMap);
+        combination.NextAction = door;
+        door.PingPong = true;
+        door.LogicTrigger = combination;
+        combination.Combinaison = new List<StateLever> { new StateLever { Lever = Lever(3f, -1f, combination, true) },
+            new StateLever { Lever = Lever(4f, -1f, combination, true) } };
+        Zone(3f, 0f, Tutorial(null, new TutorialMessage { TextId = "TUTO_C1L4_2", Icon = MessageBox.Icon.Chouchou })).Tutorial = true;
+    }
+
+    // ---- C0L3 ----
+
+    // The lift below the hero goes up to a floor at height 2; a zone upstairs makes it ready to go back.
+    private static void Lift()
+    {
+        GameObject platform = Node("Platform", sMap, 2f, -1f);
+        Anim(platform, "Lift_cogs_anim", 10f);
+        TriggerActionAscenseur lift = B.Add<TriggerActionAscenseur>("Lift", sMap);
+        lift.Target = platform.transform;
+        lift.Destination = new Vector3(2f, 2f, -1f);
+        ColliderTrigger onLift = Zone(2f, -1f, lift);
+        onLift.transform.parent = platform.transform;
+        onLift.Repeat = true;
+        TriggerReset reset = B.Add<TriggerReset>("Reset", sMap);
+        reset.Target = lift;
+        Zone(2f, -2f, reset).transform.localPosition += 2f * Vector3.up;
+    }
+
+    // A rat of the designer's below (4,0): its death grows the bridge and disables the zone on its square.
+    private static void DeathTrigger()
+    {
+        TriggerDisable disable = B.Add<TriggerDisable>("Disable", sMap);
+        disable.Collider = Zone(4f, -1f, Music()).GetComponent<BoxCollider>();
+        ScaleAction grow = B.Add<ScaleAction>("Grow", sMap);
+        grow.NextAction = disable;
+        Node("Bridge", sMap, 5f, -1f).AddComponent<ScaleItem>();
+        Item("Rat", 4f, -1f).AddComponent<DeathTrigger>().Action = grow;
+    }
+
+    // The launcher right of the board fires at the rat (3,1) when the hero steps left.
+    private static void RocketLauncher()
+    {
+        TriggerRocketLaunch launcher = Node("Launcher", sMap, 5f, 0f).AddComponent<TriggerRocketLaunch>();
+        Anim(launcher.gameObject, "Launch", 1f);
+        launcher.TopLauncher = Node("Top", launcher.gameObject).transform;
+        launcher.Projectile = Node("Rocket", launcher.TopLauncher.gameObject);
+        Rocket rocket = launcher.Projectile.AddComponent<Rocket>();
+        rocket.Range = 2;
+        rocket.enabled = false;
+        launcher.Target = Node("Target", sMap, 3f, 1f).transform;
+        Zone(1f, 0f, launcher);
+    }
+}
