@@ -16,6 +16,7 @@ public static class LevelRigs
         {
             case "C0L2": Chest(); Levers(); break;
             case "C0L3": Lift(); DeathTrigger(); RocketLauncher(); break;
+            case "C0L4": KingBlingFight(); break;
         }
     }
 
@@ -239,5 +240,66 @@ public static class LevelRigs
         rocket.enabled = false;
         launcher.Target = Node("Target", sMap, 3f, 1f).transform;
         Zone(1f, 0f, launcher);
+    }
+
+    // ---- C0L4 ----
+
+    // A launcher of King Bling: its looping launch clip, the rocket on it, the cart and three effects; the falling rocket.
+    private static Launcher Launcher(float x)
+    {
+        Launcher launcher = Node("Launcher", sMap, x, 9f).AddComponent<Launcher>();
+        Anim(launcher.gameObject, "KB_RocketLaunch", 2.5f, WrapMode.Loop);
+        launcher.Rocket = Node("Rocket", launcher.gameObject);
+        launcher.Respawn = Node("Cart", launcher.gameObject, active: false);
+        launcher.LaunchFx = new List<GameObject> { Node("Smoke", launcher.gameObject), Node("Fire", launcher.gameObject), Node("Trail", launcher.gameObject) };
+        launcher.Obj = EngineHost.NewPrefab("RocketDown").AddComponent<RocketDown>();
+        launcher.Obj.Height = 10f;
+        launcher.Obj.Delay = 1f;
+        launcher.Obj.EaseType = iTween.EaseType.easeInQuad;
+        launcher.Obj.Damage = 2;
+        return launcher;
+    }
+
+    // The hero's rocket launcher aimed at King Bling.
+    private static TriggerRocketLaunch RocketAt(GameObject target)
+    {
+        TriggerRocketLaunch launcher = Node("HeroLauncher", sMap, 5f, 0f).AddComponent<TriggerRocketLaunch>();
+        Anim(launcher.gameObject, "Launch", 1f);
+        launcher.TopLauncher = Node("Top", launcher.gameObject).transform;
+        launcher.Projectile = Node("Rocket", launcher.TopLauncher.gameObject);
+        launcher.Projectile.AddComponent<Rocket>().enabled = false;
+        launcher.Target = target.transform;
+        return launcher;
+    }
+
+    // King Bling above the board laughs as the level starts (the greeting's camera clip); the zone below the hero begins
+    // his fight; three levers below fire the hero's rockets at him; his death fades to his end animation and its dialogs.
+    private static void KingBlingFight()
+    {
+        KingBling kb = Node("KingBling", sMap, 2f, 10f).AddComponent<KingBling>();
+        kb.gameObject.AddComponent<Animator>();
+        kb.DelayAttack = 1f;
+        kb.LeftLauncher = Launcher(-2f);
+        kb.RightLauncher = Launcher(6f);
+        TriggerActionKB fight = kb.gameObject.AddComponent<TriggerActionKB>();
+        fight.Delay = 0.5f;
+        fight.DistanceFightCamera = 12;
+        EndLevelKingBling fade = B.Add<EndLevelKingBling>("EndLevelKingBling", sMap);
+        fight.ListNextAction = new List<TriggerAction> { Cutscene(1f, false), Cutscene(1f, false), fade };
+        EndAnimationKingBling end = Node("EndCamera", sMap).AddComponent<EndAnimationKingBling>();
+        end.gameObject.AddComponent<Camera>();
+        end.KingBlingPosition = Node("KingBlingPosition", end.gameObject, 1f, 3f).transform;
+        end.ChouchouPosition = Node("ChouchouPosition", end.gameObject, 3f, 3f).transform;
+        end.Messages = new List<TutorialMessage> { new TutorialMessage { TextId = "FIGHT_KB_END_1", Icon = MessageBox.Icon.KingBling },
+            new TutorialMessage { TextId = "FIGHT_KB_END_2", Icon = MessageBox.Icon.Chouchou } };
+        fade.NextAction = end;
+        Zone(2f, -1f, fight);
+        Item("Baril", 2f, -2f);
+        Lever(1f, -1f, RocketAt(kb.gameObject));
+        Lever(3f, -1f, RocketAt(kb.gameObject));
+        Lever(2f, -3f, RocketAt(kb.gameObject));
+        TutorialAction greeting = Tutorial(null, new TutorialMessage { TextId = "FIGHT_KB_1", Icon = MessageBox.Icon.KingBling });
+        Event(Anim(greeting.gameObject, "KB_Greeting", 1f), 0.5f, "MakeKBLaugh");
+        Zone(2f, 0f, greeting).Tutorial = true;
     }
 }

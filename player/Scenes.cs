@@ -42,9 +42,10 @@ public static class Scenes
     {
         switch (level)
         {
-            case "C0L1": return Objectives(O(Type.Required3Combos, 1), O(Type.GoldCount, 3), O(Type.LimitedMoves, 20));
+            case "C0L1": return Objectives(O(Type.Required3Combos, 1), O(Type.GoldCount, 3), O(Type.LimitedMoves, 20)).GetRange(0, 1);   // one star (ChapterPanel)
             case "C0L2": return Objectives(O(Type.SwordCount, 1), O(Type.KillCount, 1), O(Type.Required3Combos, 2));
             case "C0L3": return Objectives(O(Type.ShieldCount, 1), O(Type.MonsterKill, 1, "Rat"), O(Type.LimitedMoves, 25));
+            case "C0L4": return Objectives(O(Type.BossKill, 1, "KingBling"), O(Type.GoldCount, 3), O(Type.LimitedMoves, 40));
             case "C1L1": return Objectives(O(Type.JadeCount, 1), O(Type.MonsterKill, 1, "Mononoke"), O(Type.Required3Combos, 2));
             case "C1L2": return Objectives(O(Type.GoldCount, 3), O(Type.KillCount, 1), O(Type.NoTrap, 1));
             case "C1L3": return Objectives(O(Type.Required3Combos, 1), O(Type.MonsterKill, 1, "RabbitArcher"), O(Type.KillCount, 2));

@@ -26,6 +26,7 @@ public class BossTests : PlayerTest
     private void PlayFirstLevel()
     {
         Start();
+        Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel.ObjectiveList.Add(new Objective { Type = Objective.ObjectiveType.LimitedMoves, Value = 20 });
         Run("wait 1", "click Intro/PlayButton OnClickPlay", "click Intro/SkipButton OnSkip", "wait 2");
     }
 
@@ -159,15 +160,16 @@ public class BossTests : PlayerTest
     }
 
     // The map's part: the level with its objectives in Global, then the load; the tap starts play.
-    private void PlayLevel(string name, params Objective[] objectives)
+    private Level PlayLevel(string name, int number, params Objective[] objectives)
     {
         Start();
         Run("wait 1");
         Level level = null;
-        EngineHost.BuildObjects(() => { level = Build.Add<Level>(name, null); level.Number = 1; level.ObjectiveList = new List<Objective>(objectives); });
+        EngineHost.BuildObjects(() => { level = Build.Add<Level>(name, null); level.Number = number; level.ObjectiveList = objectives.Length > 0 ? new List<Objective>(objectives) : Scenes.Objectives(name); });
         Global.Get.SetCurrentLevel(level);
         Loading.Get.LoadLevel(name);
-        Run("wait 2", "tap 320 568", "wait 0.5");
+        Run("wait 2", "tap 320 568");
+        return level;
     }
 
     // A trigger zone on a square of its own below the board (the designer's cube).
@@ -193,81 +195,15 @@ public class BossTests : PlayerTest
         return item;
     }
 
-    // A launcher of King Bling: its looping launch clip, the rocket on it, the cart and three effects; the falling rocket.
-    private Launcher Launcher(float x)
-    {
-        Launcher launcher = Node("Launcher", mMap, x, 9f).AddComponent<Launcher>();
-        Anim(launcher.gameObject, "KB_RocketLaunch", 2.5f, WrapMode.Loop);
-        launcher.Rocket = Node("Rocket", launcher.gameObject);
-        launcher.Respawn = Node("Cart", launcher.gameObject, active: false);
-        launcher.LaunchFx = new List<GameObject> { Node("Smoke", launcher.gameObject), Node("Fire", launcher.gameObject), Node("Trail", launcher.gameObject) };
-        launcher.Obj = EngineHost.NewPrefab("RocketDown").AddComponent<RocketDown>();
-        launcher.Obj.Height = 10f;
-        launcher.Obj.Delay = 1f;
-        launcher.Obj.EaseType = iTween.EaseType.easeInQuad;
-        launcher.Obj.Damage = 2;
-        return launcher;
-    }
-
-    // A lever (a hit item on a square of its own, with its switch animation) that sets off the next action.
-    private TriggerHitItem Lever(float x, float z, TriggerAction next)
-    {
-        GameObject go = Item("HitItem", x, z);
-        go.AddComponent<HitItem>();
-        Anim(Node("Model", go), "Lever_Switch", 0.5f);
-        TriggerHitItem lever = go.AddComponent<TriggerHitItem>();
-        lever.AnimationName = "Lever_Switch";
-        lever.NextAction = next;
-        return lever;
-    }
-
-    // The hero's rocket launcher aimed at King Bling.
-    private TriggerRocketLaunch RocketAt(GameObject target)
-    {
-        TriggerRocketLaunch launcher = Node("HeroLauncher", mMap, 5f, 0f).AddComponent<TriggerRocketLaunch>();
-        Anim(launcher.gameObject, "Launch", 1f);
-        launcher.TopLauncher = Node("Top", launcher.gameObject).transform;
-        launcher.Projectile = Node("Rocket", launcher.TopLauncher.gameObject);
-        launcher.Projectile.AddComponent<Rocket>().enabled = false;
-        launcher.Target = target.transform;
-        return launcher;
-    }
-
+    // C0L4: King Bling laughs at the start; the zone below the hero begins his fight.
     [Fact]
     public void KingBlingFiresRocketsOnPatternsAndDiesAfterThreeHits()
     {
-        KingBling kb = null;
-        TriggerActionKB fight = null;
-        EndAnimationKingBling end = null;
-        GameObject barrel = null;
-        Level("C0L1", () =>
-        {
-            kb = Node("KingBling", mMap, 2f, 10f).AddComponent<KingBling>();
-            kb.gameObject.AddComponent<Animator>();
-            kb.DelayAttack = 1f;
-            kb.LeftLauncher = Launcher(-2f);
-            kb.RightLauncher = Launcher(6f);
-            fight = kb.gameObject.AddComponent<TriggerActionKB>();
-            fight.Delay = 0.5f;
-            fight.DistanceFightCamera = 12;
-            EndLevelKingBling fade = Build.Add<EndLevelKingBling>("EndLevelKingBling", mMap);
-            fight.ListNextAction = new List<TriggerAction> { Cutscene(mMap, 1f, false), Cutscene(mMap, 1f, false), fade };
-            end = Node("EndCamera", mMap).AddComponent<EndAnimationKingBling>();
-            end.gameObject.AddComponent<Camera>();
-            end.KingBlingPosition = Node("KingBlingPosition", end.gameObject, 1f, 3f).transform;
-            end.ChouchouPosition = Node("ChouchouPosition", end.gameObject, 3f, 3f).transform;
-            end.Messages = new List<TutorialMessage> { new TutorialMessage { TextId = "FIGHT_KB_END_1", Icon = MessageBox.Icon.KingBling },
-                new TutorialMessage { TextId = "FIGHT_KB_END_2", Icon = MessageBox.Icon.Chouchou } };
-            fade.NextAction = end;
-            Zone(2f, -1f, fight);
-            barrel = Item("Baril", 2f, -2f);
-            Lever(1f, -1f, RocketAt(kb.gameObject));
-            Lever(3f, -1f, RocketAt(kb.gameObject));
-            Lever(2f, -3f, RocketAt(kb.gameObject));
-        });
-        Objective objective = new Objective { Type = Objective.ObjectiveType.BossKill, Value = 1, NameSpecificMonster = "KingBling" };
-        PlayLevel("C0L1", objective);
-        // The zone begins the fight; his first rocket comes down on the hero's square and its four neighbours.
+        Objective objective = null;
+        Assert.Contains("SFX_KingBling_Laugh", Printed(() => objective = PlayLevel("C0L4", 4).ObjectiveList[0]));
+        Run("click MessageBox OnClickCloseButton", "wait 0.5");
+        KingBling kb = KingBling.Get;
+        // His first rocket comes down on the hero's square and its four neighbours.
         string printed = Printed("key DownArrow", "wait 3");
         Assert.Contains("playlist BossFight", printed);
         Assert.Equal(KingBling.State.One_Rocket, kb.CurrentState);
@@ -275,7 +211,7 @@ public class BossTests : PlayerTest
         Assert.Equal(5, UnityEngine.Object.FindObjectsOfType<HighlightTile>().Length);
         Run("wait 2");
         Assert.True(Game.Get.Chouchou.HP < 25f);
-        Assert.False(barrel);
+        Assert.False(Game.Get.ItemsByPos.ContainsKey(Game.GetKey(new Vector2(2, -2))));   // the barrel
         Assert.Empty(UnityEngine.Object.FindObjectsOfType<HighlightTile>());
 
         // A lever's rocket hits him: two rockets at a time.
@@ -293,6 +229,7 @@ public class BossTests : PlayerTest
         Assert.Equal(KingBling.State.Dead, kb.CurrentState);
         Assert.True(objective.IsCompleted());
         Run("wait 4");
+        EndAnimationKingBling end = UnityEngine.Object.FindObjectsOfType<EndAnimationKingBling>()[0];
         Assert.True(end.gameObject.activeSelf && Game.Get.CutscenePlaying);
         Assert.Equal(end.KingBlingPosition.position, kb.transform.position);
         Assert.Equal("[000000]FIGHT_KB_END_1[-]", MessageBox.Get.Message.text);
@@ -401,7 +338,8 @@ public class BossTests : PlayerTest
             Zone(6f, 0f, fight);
         });
         Objective objective = new Objective { Type = Objective.ObjectiveType.BossKill, Value = 2, NameSpecificMonster = "ShaoLu" };
-        PlayLevel("C0L1", objective);
+        PlayLevel("C0L1", 1, objective);
+        Run("wait 0.5");
         Chouchou hero = Game.Get.Chouchou;
         WalkTo(12f);
         Assert.Equal(ShaoLu.BossFightState.PhaseOne, sl.CurrentState);

@@ -61,7 +61,7 @@ public class MapTests : PlayerTest, IDisposable
     {
         ToMap(save);
         Assert.Equal(shown, mOut.ToString().Contains("[Ad] interstitial shown"));
-        Assert.Equal(shown, mOut.ToString().Contains("Interstitial {Level=6}"));
+        Assert.Equal(shown, mOut.ToString().Contains("Interstitial {Level=7}"));
         Loading.Get.LoadLevel(Global.MAP);
         EngineHost.RunFor(4f);
         Assert.Equal(shown ? 2 : 1, mOut.ToString().Split("[Ad] interstitial shown").Length - 1);
@@ -73,7 +73,7 @@ public class MapTests : PlayerTest, IDisposable
         ToMap("0");
         Run("click Chapters/Chapter0/Texture");
         Level[] levels = Find<UIChapter>("LevelSelection/C0").GetComponentsInChildren<Level>();
-        Assert.Equal(new[] { Level.Status.Completed, Level.Status.Open, Level.Status.Locked }, levels.Select(l => l.LevelStatus));
+        Assert.Equal(new[] { Level.Status.Completed, Level.Status.Open, Level.Status.Locked, Level.Status.Locked }, levels.Select(l => l.LevelStatus));
         Assert.Equal(1, levels[0].GetComponentInChildren<LevelInfo>().Stars.Count(s => s.enabled));
         Assert.True(levels[1].GetComponentInChildren<LevelInfo>().Chest.enabled);
         Assert.Equal("Level 2", LevelMenuHandler.Get.LevelName.text);
