@@ -17,6 +17,7 @@ public static class LevelRigs
             case "C0L2": Chest(); Levers(); break;
             case "C0L3": Lift(); DeathTrigger(); RocketLauncher(); break;
             case "C0L4": KingBlingFight(); break;
+            case "C1L1": RollingLog(); break;
         }
     }
 
@@ -301,5 +302,29 @@ public static class LevelRigs
         TutorialAction greeting = Tutorial(null, new TutorialMessage { TextId = "FIGHT_KB_1", Icon = MessageBox.Icon.KingBling });
         Event(Anim(greeting.gameObject, "KB_Greeting", 1f), 0.5f, "MakeKBLaugh");
         Zone(2f, 0f, greeting).Tutorial = true;
+    }
+
+    // ---- C1L1 ----
+
+    // When the hero leaves his square a log rolls in along row 3, turns down column 2 onto him and rolls off the board;
+    // a big snowball follows.
+    private static void RollingLog()
+    {
+        SlidingObject log = EngineHost.NewPrefab("Log").AddComponent<SlidingObject>();
+        log.Width = 1;
+        log.gameObject.AddComponent<Rigidbody>();
+        B.Add<BoxCollider>("Collider", log.gameObject).isTrigger = true;
+        log.transform.GetChild(0).gameObject.AddComponent<SlidingObjectCollider>().SlidingObject = log;
+        log.Object = B.Node("Model", log.gameObject);
+        GeneratorSlidingObject generator = B.Add<GeneratorSlidingObject>("Generator", sMap);
+        generator.Prefab = log.gameObject;
+        generator.Transform = Node("Start", sMap, -1f, 3f).transform;
+        generator.Transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
+        Node("Turn", sMap, 2f, 3f).AddComponent<TriggerSlidingObject>().transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
+        BigSnowball snowball = Node("Snowball", sMap, 2f, 9f).AddComponent<BigSnowball>();
+        snowball.Speed = 2f;
+        B.Node("Ball", snowball.gameObject);
+        generator.NextAction = snowball;
+        Zone(2f, 0f, generator, ColliderTrigger.TriggerType.OnExit);
     }
 }

@@ -48,20 +48,6 @@ public class MechanismTests : PlayerTest
         return Node(name, parent, x, z).AddComponent<T>();
     }
 
-    // A ground square the designer adds to the board.
-    private static void Square(GameObject map, float x, float z, float height = 0f)
-    {
-        Node("Square", map.transform.Find("background").gameObject, x, z, height);
-    }
-
-    private static AnimationClip Clip(string name, float length)
-    {
-        AnimationClip clip = new AnimationClip();
-        clip.name = name;
-        clip.length = length;
-        return clip;
-    }
-
     // A trigger cube on a square.
     private static ColliderTrigger Zone(GameObject parent, float x, float z, TriggerAction action, ColliderTrigger.TriggerType type = ColliderTrigger.TriggerType.OnEnter)
     {
@@ -247,31 +233,12 @@ public class MechanismTests : PlayerTest
         Assert.Equal(new Vector2(2f, 0f), Game.Get.Chouchou.Pos);
     }
 
-    // A log rolls in along row 3, turns down column 2 onto the hero, then rolls off the board; a big snowball follows.
+    // C1L1: a log rolls in along row 3, turns down column 2 onto the hero, then rolls off the board; a big snowball follows.
     [Fact]
     public void RollingLogTurnsAndHurtsTheHeroThenTheBigSnowballKillsHim()
     {
-        SlidingObject log = null;
-        Level("C0L1", map =>
-        {
-            log = EngineHost.NewPrefab("Log").AddComponent<SlidingObject>();
-            log.Width = 1;
-            log.gameObject.AddComponent<Rigidbody>();
-            Build.Add<BoxCollider>("Collider", log.gameObject).isTrigger = true;
-            log.transform.GetChild(0).gameObject.AddComponent<SlidingObjectCollider>().SlidingObject = log;
-            log.Object = Build.Node("Model", log.gameObject);
-            GeneratorSlidingObject generator = Build.Add<GeneratorSlidingObject>("Generator", map);
-            generator.Prefab = log.gameObject;
-            generator.Transform = Node("Start", map, -1f, 3f).transform;
-            generator.Transform.localRotation = Quaternion.Euler(0f, 90f, 0f);
-            Put<TriggerSlidingObject>("Turn", map, 2f, 3f).transform.localRotation = Quaternion.Euler(-90f, 0f, 0f);
-            BigSnowball snowball = Put<BigSnowball>("Snowball", map, 2f, 9f);
-            snowball.Speed = 2f;
-            Build.Node("Ball", snowball.gameObject);
-            generator.NextAction = snowball;
-            Zone(map, 2f, 0f, generator, ColliderTrigger.TriggerType.OnExit);
-        });
-        PlayFirstLevel();
+        Start();
+        PlayLevel("C1L1", 5);
         Run("key UpArrow", "wait 0.8");
         SlidingObject rolling = UnityEngine.Object.FindObjectsOfType<SlidingObject>()[0];
         Assert.Equal(new Vector3(0f, 0f, -1f), rolling.transform.forward);
