@@ -14,6 +14,7 @@ public static class LevelScene
     private static readonly float[] CLIP_LENGTHS = { 0.3f, 0.6f, 0.4f, 0.6f, 0.5f, 0.6f, 0.6f, 1f, 1.2f };
 
     private static List<FxPool> sFxPools;
+    public static List<FxPool> FxPools { get { return sFxPools; } }
     private static GameObject sFrozenGround;
     private static GameObject sShaoLuSpellFX;
     private static GameObject sFadingText;

@@ -37,6 +37,10 @@ public static class StartupScene
         intro.FirstLevel.Number = 1;
         intro.FirstLevel.ObjectiveList = Scenes.Objectives(intro.FirstLevel.name);
 
+        // The reward box's clip bursts stars (FxManager, CameraShake) and lights its glow through its events.
+        global::Build.Add<FxManager>("FxManager", ui).FxPools = LevelScene.FxPools;
+        global::Build.Add<Camera>("Camera", ui).gameObject.AddComponent<CameraShake>();
+
         // A click on the panel closes it once the reward is shown.
         DailyReward reward = global::Build.Add<DailyReward>("DailyReward", ui);
         reward.gameObject.AddComponent<BoxCollider>();
@@ -50,6 +54,17 @@ public static class StartupScene
         {
             DailyRewardBox box = global::Build.Add<DailyRewardBox>("Day" + (i + 1), reward.Grid.gameObject);
             box.gameObject.AddComponent<Animator>();
+            Animation clip = box.gameObject.AddComponent<Animation>();
+            clip.playAutomatically = false;
+            clip.AddClip(new AnimationClip { name = "RewardAnim", length = reward.AnimTime }, "RewardAnim");
+            clip["RewardAnim"].clip.AddEvent(new AnimationEvent { time = 0.25f, functionName = "DailyRewardPlayFx" });
+            clip["RewardAnim"].clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "ActivateGameobjectsRewards" });
+            box.gameObject.AddComponent<DailyRewardFx>();
+            DailyRewardGlowAndShine glow = box.gameObject.AddComponent<DailyRewardGlowAndShine>();
+            glow.ActivateGlowRewards = global::Build.Sprite("Glow", box.gameObject).gameObject;
+            glow.ActivateGlowRewards.SetActive(false);
+            glow.HighlightRewards = global::Build.Sprite("Highlight", box.gameObject).gameObject;
+            glow.HighlightRewards.SetActive(false);
             box.Index = i;
             box.Day = global::Build.Label("Day", box.gameObject);
             box.Time = global::Build.Label("Time", box.gameObject);

@@ -163,7 +163,9 @@ public class StartTests : PlayerTest
         Assert.Null(Commands.Find("Day3/DoneCheck"));
         Assert.Contains("SFX_Spell_Fireball1_Launch", printed);
         Assert.Null(Commands.Find("PlayButton"));
-        Run("wait 1.5", "click DailyReward");
+        Run("wait 1.5");
+        Assert.True(Commands.Find("Day3/Glow") != null && Commands.Find("Day3/Highlight") != null);
+        Run("click DailyReward");
         Assert.NotNull(Commands.Find("PlayButton"));
         Assert.Null(Commands.Find("DailyReward"));
 
