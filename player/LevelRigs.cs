@@ -18,6 +18,7 @@ public static class LevelRigs
             case "C0L3": Lift(); DeathTrigger(); RocketLauncher(); break;
             case "C0L4": KingBlingFight(); break;
             case "C1L1": RollingLog(); break;
+            case "C1L3": ShaoLuFight(); break;
         }
     }
 
@@ -326,5 +327,78 @@ public static class LevelRigs
         B.Node("Ball", snowball.gameObject);
         generator.NextAction = snowball;
         Zone(2f, 0f, generator, ColliderTrigger.TriggerType.OnExit);
+    }
+
+    // ---- C1L3 ----
+
+    // Sha'Lu's rig: the boss (mesh, animator, effects of each phase, his projectile), the crystals that make him fall, a
+    // cutscene per crystal and the last one, each handing on to the fight's next state; the ending with the daughter.
+    // His arena is a corridor off the first row, (5,0) to (12,0), with bushes beside it to land on; the crystals are at its
+    // end, where he hovers four squares left of the hero, over (8,0), and lands on a bush when hit while he throws.
+    private static void ShaoLuFight()
+    {
+        ShaoLu sl = Node("ShaoLu", sMap, 8f, 8f).AddComponent<ShaoLu>();
+        sl.ShaoLuAnimator = Node("Mesh", sl.gameObject, active: false).AddComponent<Animator>();
+        sl.enabled = false;
+        TriggerActionSL fight = sl.gameObject.AddComponent<TriggerActionSL>();
+        sl.Height = 3f;
+        sl.Range = 4;
+        sl.AttackRange = 4.5f;
+        sl.Damage = 3;
+        sl.AttackCooldown = 5f;
+        sl.DelayOnGround = 10f;
+        sl.Speed = 0.5f;
+        sl.FallTime = 0.5f;
+        sl.DaughterCrystal = Anim(Node("DaughterCrystal", sMap, 8f, 12f), "DaughterCrystal_phase1", 1f);
+        sl.ShaoLuDaughter = Node("Daughter", sl.DaughterCrystal.gameObject);
+        sl.CrystalExplosionFx = Node("CrystalExplosion", sl.DaughterCrystal.gameObject, active: false);
+        sl.Attacks = new GameObject[3];
+        sl.Novas = new GameObject[3];
+        for (int i = 0; i < 3; i++)
+        {
+            sl.Attacks[i] = EngineHost.NewPrefab("Attack" + i);
+            sl.Novas[i] = EngineHost.NewPrefab("Nova" + i);
+        }
+        sl.Prefab = EngineHost.NewPrefab("ProjectileShaoLu").AddComponent<ProjectileShaoLu>();
+        B.Node("Shard", sl.Prefab.gameObject);
+        sl.Prefab.Delay = 0.5f;
+        sl.Prefab.Damage = 1;
+        sl.Prefab.TimerIce = 1f;
+        sl.Pipes = new BreakablePipes[0];
+        sl.Cutscenes = new TriggerAction[4];
+        for (int i = 0; i < 4; i++)
+        {
+            sl.Cutscenes[i] = Cutscene(1f, i == 3);
+            sl.Cutscenes[i].NextAction = fight;
+        }
+        // In a crystal's cutscene he attacks as the camera looks at him, and his daughter's crystal shrinks.
+        for (int i = 0; i < 3; i++)
+        {
+            Point((CutsceneAction)sl.Cutscenes[i], 0.3f, "CutsceneAttack", sl.gameObject);
+            Point((CutsceneAction)sl.Cutscenes[i], 0.6f, "ShrinkCrystal", sl.gameObject);
+        }
+        sl.DaughterCrystal.AddClip(new AnimationClip { name = "DaughterCrystal_phase2", length = 1f }, "DaughterCrystal_phase2");
+        for (int x = 7; x <= 9; x++)
+        {
+            Item("Bush", x, 1f);
+            Item("Bush", x, -1f);
+        }
+        Vector2[] crystals = { new Vector2(12f, 1f), new Vector2(13f, 0f), new Vector2(12f, -1f) };
+        for (int i = 0; i < 3; i++)
+        {
+            GameObject crystal = Item("HitItem", crystals[i].x, crystals[i].y);
+            crystal.AddComponent<HitItem>();
+            Anim(Node("Model", crystal), "Crystal_Hit", 0.3f);
+            TriggerHitCrystal hit = crystal.AddComponent<TriggerHitCrystal>();
+            hit.AnimationName = "Crystal_Hit";
+            hit.Index = i;
+            hit.ShaoLu = sl;
+        }
+        EndingCutscene ending = Node("Ending", sMap, active: false).AddComponent<EndingCutscene>();
+        ending.DaughterAnimator = Node("Daughter", ending.gameObject).AddComponent<Animator>();
+        ending.KissFx = Node("KissFx", ending.gameObject, active: false);
+        sl.ObjectToActivateEnding = ending.gameObject;
+        sl.ObjectsToDeactivateEnding = new[] { sl.DaughterCrystal.gameObject };
+        Zone(6f, 0f, fight);
     }
 }

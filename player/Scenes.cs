@@ -48,7 +48,7 @@ public static class Scenes
             case "C0L4": return Objectives(O(Type.BossKill, 1, "KingBling"), O(Type.GoldCount, 3), O(Type.LimitedMoves, 40));
             case "C1L1": return Objectives(O(Type.JadeCount, 1), O(Type.MonsterKill, 1, "Mononoke"), O(Type.Required3Combos, 2));
             case "C1L2": return Objectives(O(Type.GoldCount, 3), O(Type.KillCount, 1), O(Type.NoTrap, 1));
-            case "C1L3": return Objectives(O(Type.Required3Combos, 1), O(Type.MonsterKill, 1, "RabbitArcher"), O(Type.KillCount, 2));
+            case "C1L3": return Objectives(O(Type.BossKill, 2, "ShaoLu"), O(Type.MonsterKill, 1, "RabbitArcher"), O(Type.KillCount, 2));
         }
         return new List<Objective>();
     }

@@ -247,75 +247,6 @@ public class BossTests : PlayerTest
         Assert.True(done());
     }
 
-    // Sha'Lu's rig: the boss (mesh, animator, effects of each phase, his projectile), the crystals that make him fall, a
-    // cutscene per crystal and the last one, each handing on to the fight's next state; the ending with the daughter.
-    // His arena is a corridor off the first row, (5,0) to (12,0), with bushes beside it to land on; the crystals are at its
-    // end, where he hovers four squares left of the hero, over (8,0), and lands on a bush when hit while he throws.
-    private ShaoLu ShaoLuRig(out TriggerActionSL fight, out EndingCutscene ending)
-    {
-        ShaoLu sl = Node("ShaoLu", mMap, 8f, 8f).AddComponent<ShaoLu>();
-        sl.ShaoLuAnimator = Node("Mesh", sl.gameObject, active: false).AddComponent<Animator>();
-        sl.enabled = false;
-        fight = sl.gameObject.AddComponent<TriggerActionSL>();
-        sl.Height = 3f;
-        sl.Range = 4;
-        sl.AttackRange = 4.5f;
-        sl.Damage = 3;
-        sl.AttackCooldown = 5f;
-        sl.DelayOnGround = 10f;
-        sl.Speed = 0.5f;
-        sl.FallTime = 0.5f;
-        sl.DaughterCrystal = Anim(Node("DaughterCrystal", mMap, 8f, 12f), "DaughterCrystal_phase1", 1f);
-        sl.ShaoLuDaughter = Node("Daughter", sl.DaughterCrystal.gameObject);
-        sl.CrystalExplosionFx = Node("CrystalExplosion", sl.DaughterCrystal.gameObject, active: false);
-        sl.Attacks = new GameObject[3];
-        sl.Novas = new GameObject[3];
-        for (int i = 0; i < 3; i++)
-        {
-            sl.Attacks[i] = EngineHost.NewPrefab("Attack" + i);
-            sl.Novas[i] = EngineHost.NewPrefab("Nova" + i);
-        }
-        sl.Prefab = EngineHost.NewPrefab("ProjectileShaoLu").AddComponent<ProjectileShaoLu>();
-        Build.Node("Shard", sl.Prefab.gameObject);
-        sl.Prefab.Delay = 0.5f;
-        sl.Prefab.Damage = 1;
-        sl.Prefab.TimerIce = 1f;
-        sl.Pipes = new BreakablePipes[0];
-        sl.Cutscenes = new TriggerAction[4];
-        for (int i = 0; i < 4; i++)
-        {
-            sl.Cutscenes[i] = Cutscene(mMap, 1f, i == 3);
-            sl.Cutscenes[i].NextAction = fight;
-        }
-        GameObject ground = mMap.transform.Find("background").gameObject;
-        for (int x = 5; x <= 12; x++)
-        {
-            Node("Square", ground, x, 0f);
-        }
-        for (int x = 7; x <= 9; x++)
-        {
-            Item("Bush", x, 1f);
-            Item("Bush", x, -1f);
-        }
-        Vector2[] crystals = { new Vector2(12f, 1f), new Vector2(13f, 0f), new Vector2(12f, -1f) };
-        for (int i = 0; i < 3; i++)
-        {
-            GameObject crystal = Item("HitItem", crystals[i].x, crystals[i].y);
-            crystal.AddComponent<HitItem>();
-            Anim(Node("Model", crystal), "Crystal_Hit", 0.3f);
-            TriggerHitCrystal hit = crystal.AddComponent<TriggerHitCrystal>();
-            hit.AnimationName = "Crystal_Hit";
-            hit.Index = i;
-            hit.ShaoLu = sl;
-        }
-        ending = Node("Ending", mMap, active: false).AddComponent<EndingCutscene>();
-        ending.DaughterAnimator = Node("Daughter", ending.gameObject).AddComponent<Animator>();
-        ending.KissFx = Node("KissFx", ending.gameObject, active: false);
-        sl.ObjectToActivateEnding = ending.gameObject;
-        sl.ObjectsToDeactivateEnding = new[] { sl.DaughterCrystal.gameObject };
-        return sl;
-    }
-
     // Presses the key towards x until the hero stands there (he swaps bonuses on his way and waits while frozen).
     private void WalkTo(float x)
     {
@@ -329,17 +260,10 @@ public class BossTests : PlayerTest
     [Fact]
     public void ShaoLuGoesThroughHisThreePhasesAndTheEndingFollows()
     {
-        ShaoLu sl = null;
-        TriggerActionSL fight = null;
-        EndingCutscene ending = null;
-        Level("C0L1", () =>
-        {
-            sl = ShaoLuRig(out fight, out ending);
-            Zone(6f, 0f, fight);
-        });
-        Objective objective = new Objective { Type = Objective.ObjectiveType.BossKill, Value = 2, NameSpecificMonster = "ShaoLu" };
-        PlayLevel("C0L1", 1, objective);
+        Objective objective = PlayLevel("C1L3", 7).ObjectiveList[0];
         Run("wait 0.5");
+        ShaoLu sl = ShaoLu.Get;
+        EndingCutscene ending = sl.ObjectToActivateEnding.GetComponent<EndingCutscene>();
         Chouchou hero = Game.Get.Chouchou;
         WalkTo(12f);
         Assert.Equal(ShaoLu.BossFightState.PhaseOne, sl.CurrentState);
@@ -376,6 +300,7 @@ public class BossTests : PlayerTest
             }
         }
         Until(() => sl.CurrentState == ShaoLu.BossFightState.Dead);
+        Assert.True(sl.CrystalExplosionFx.activeSelf);   // the last crystal's cutscene broke his daughter's crystal
         Assert.True(objective.IsCompleted());
         // The ending: he is gone, the daughter speaks, the end screen shows.
         Until(() => ending.gameObject.activeSelf && MessageBox.Get.IsVisible());
