@@ -27,7 +27,7 @@ public class BossTests : PlayerTest
     {
         Start();
         Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel.ObjectiveList.Add(new Objective { Type = Objective.ObjectiveType.LimitedMoves, Value = 20 });
-        Run("wait 1", "click Intro/PlayButton OnClickPlay", "click Intro/SkipButton OnSkip", "wait 2");
+        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2");
     }
 
     private static GameObject Node(string name, GameObject parent, float x = 0f, float z = 0f, bool active = true)
@@ -114,7 +114,7 @@ public class BossTests : PlayerTest
         string printed;
         if (skip)
         {
-            printed = Printed("click IntroSkip SkipCutscene", "wait 0.5", "click SkipCutscene");
+            printed = Printed("click IntroSkip", "wait 0.5", "click SkipCutscene");
         }
         else
         {
@@ -128,9 +128,9 @@ public class BossTests : PlayerTest
             // At its event the path waits for the dialogs.
             Run("wait 4");
             Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
-            Run("click MessageBox OnClickCloseButton", "wait 1");
+            Run("click MessageBox", "wait 1");
             Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);
-            printed = Printed("click MessageBox OnClickCloseButton", "wait 1.5");
+            printed = Printed("click MessageBox", "wait 1.5");
             Assert.True(Game.Get.CutscenePlaying);
             printed += Printed("wait 0.6");
         }
@@ -146,7 +146,7 @@ public class BossTests : PlayerTest
         Assert.Contains("SPELL_FIREBOLT", ChouchouData.Get.Data.Items);
         if (skip)
         {
-            Run("click BalloonSkip SkipCutScene");
+            Run("click BalloonSkip");
         }
         else
         {
@@ -201,7 +201,7 @@ public class BossTests : PlayerTest
     {
         Objective objective = null;
         Assert.Contains("SFX_KingBling_Laugh", Printed(() => objective = PlayLevel("C0L4", 4).ObjectiveList[0]));
-        Run("click MessageBox OnClickCloseButton", "wait 0.5");
+        Run("click MessageBox", "wait 0.5");
         KingBling kb = KingBling.Get;
         // His first rocket comes down on the hero's square and its four neighbours.
         string printed = Printed("key DownArrow", "wait 3");
@@ -233,7 +233,7 @@ public class BossTests : PlayerTest
         Assert.True(end.gameObject.activeSelf && Game.Get.CutscenePlaying);
         Assert.Equal(end.KingBlingPosition.position, kb.transform.position);
         Assert.Equal("[000000]FIGHT_KB_END_1[-]", MessageBox.Get.Message.text);
-        Run("click MessageBox OnClickCloseButton", "wait 1", "click MessageBox OnClickCloseButton", "wait 1");
+        Run("click MessageBox", "wait 1", "click MessageBox", "wait 1");
         Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);
     }
 
@@ -295,7 +295,7 @@ public class BossTests : PlayerTest
             {
                 Until(() => MessageBox.Get.IsVisible());
                 Assert.Equal(dialogs[phase], MessageBox.Get.Message.text);
-                Run("wait 0.5", "click MessageBox OnClickCloseButton");
+                Run("wait 0.5", "click MessageBox");
                 Assert.Equal(ShaoLu.BossFightState.PhaseTwo + phase, sl.CurrentState);
             }
         }
@@ -308,7 +308,7 @@ public class BossTests : PlayerTest
         Assert.Equal("[000000]Father, stop![-]", MessageBox.Get.Message.text);
         for (int i = 0; i < 4; i++)
         {
-            Run("wait 1.5", "click MessageBox OnClickCloseButton");
+            Run("wait 1.5", "click MessageBox");
         }
         Run("wait 0.5");
         Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);

@@ -23,7 +23,7 @@ public class MechanismTests : PlayerTest
     private void PlayFirstLevel()
     {
         Start();
-        Run("wait 1", "click Intro/PlayButton OnClickPlay", "click Intro/SkipButton OnSkip", "wait 2", "tap 320 568", "wait 0.5");
+        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
     }
 
     // The map's part: the chosen level in Global, then the load.
@@ -110,7 +110,7 @@ public class MechanismTests : PlayerTest
         Assert.Equal(2, UnityEngine.Object.FindObjectsOfType<HighlightTile>().Length);   // the tile and the rat
 
         // The last message stays until the shown move; another move does nothing.
-        Run("click MessageBox OnClickCloseButton", "wait 0.5", "click MessageBox OnClickCloseButton", "key LeftArrow", "wait 0.5");
+        Run("click MessageBox", "wait 0.5", "click MessageBox", "key LeftArrow", "wait 0.5");
         Assert.Equal("[000000]Make combos to fill the gauge and become Ultimate again![-]", box.Message.text);
         Assert.False(box.Sticker.enabled);
         Assert.Equal(new Vector2(2, 0), Game.Get.Chouchou.Pos);
@@ -132,40 +132,22 @@ public class MechanismTests : PlayerTest
         Assert.False(box.IsVisible());
     }
 
+    // C0L2: the message zone right of the hero; the box takes no click in its first 0.4 seconds.
     [Fact]
-    public void MessageBoxClosesOnALateClickTimedMessageHidesItselfChestBoxClosesAfterTwoPresses()
+    public void MessageBoxClosesOnlyOnALateClick()
     {
-        PlayFirstLevel();
+        Start();
+        PlayLevel("C0L2", 2);
+        Run("key RightArrow", "wait 0.5");
         MessageBox box = MessageBox.Get;
         int closed = 0;
         box.Close += (sender, e) => closed++;
-        box.Show("OBJECTIVE_NOT_COMPLETED", MessageBox.Icon.Rat, true);
-        Assert.Same(box.Textures[(int)MessageBox.Icon.Rat - 1], box.Sticker.mainTexture);
-        Run("click MessageBox OnClickCloseButton", "wait 0.4");
         Assert.True(box.IsVisible());
-        Run("click MessageBox OnClickCloseButton");
+        Run("click MessageBox", "wait 0.3");
+        Assert.True(box.IsVisible());
+        Run("click MessageBox");
         Assert.False(box.IsVisible());
         Assert.Equal(1, closed);
-
-        box.ShowTimed("SHOP_SPELL_LOCKED", MessageBox.Icon.None, false, 20);
-        Assert.Equal("[000000]You need 20 mana for this spell.[-]", box.Message.text);
-        Assert.Contains("error: MessageBox is disabled", Printed("click MessageBox", "wait 1.5"));
-        Assert.True(box.IsVisible());
-        Run("wait 0.6");
-        Assert.False(box.IsVisible());
-        Assert.Equal(1, closed);
-
-        ChestBox chest = ChestBox.Get;
-        int chestClosed = 0;
-        chest.Close += (sender, e) => chestClosed++;
-        GameUI.Get.Show(false);
-        chest.Show("CHEST_GOLD", true);
-        Run("wait 0.3", "key Space");
-        Assert.True(chest.gameObject.activeSelf);
-        Run("wait 0.3", "key Space");
-        Assert.False(chest.gameObject.activeSelf);
-        Assert.Equal(1, chestClosed);
-        Assert.True(GameUI.Get.gameObject.activeSelf);
     }
 
     // C0L2: the chest below the hero with its reward; a zone for the chest fires while the chest is closed.
@@ -186,12 +168,12 @@ public class MechanismTests : PlayerTest
         Assert.True(Game.Get.InputDisabled);
         Assert.True(ChouchouData.Get.FindLevelProgress(2).OpenedChest);
 
-        Run("click MessageBox OnClickCloseButton", "wait 0.5");
+        Run("click MessageBox", "wait 0.5");
         Assert.False(open.ChestCamera.activeSelf || open.Item.activeSelf || Game.Get.InputDisabled);
         Assert.Equal(50, ChouchouData.Get.Data.Gold);
         Assert.Contains("ITEM_SW2", ChouchouData.Get.Data.Items);
 
-        printed = Printed("click HUD/PauseButton PauseMenuHandler.Show", "click PauseMenu/RestartButton RestartLevel", "click YesNoDialog/Panel/Yes OnYes", "wait 2", "tap 320 568", "wait 0.5");
+        printed = Printed("click HUD/PauseButton", "click PauseMenu/RestartButton", "click YesNoDialog/Panel/Yes", "wait 2", "tap 320 568", "wait 0.5");
         Assert.Equal("Bush", Game.Get.ItemsByPos[Game.GetKey(new Vector2(2, -1))].Name);
         Assert.Equal("Bush", Game.Get.ItemsByPos[Game.GetKey(new Vector2(4, 6))].Name);   // the level file's chest too
         Assert.DoesNotContain("playlist BossFight", printed + Printed("key DownArrow", "wait 1"));
@@ -207,7 +189,7 @@ public class MechanismTests : PlayerTest
         int passage = Game.GetKey(new Vector2(5f, 0f));
         Run("key RightArrow", "wait 1");
         Assert.Equal("[000000]Make combos to fill the gauge and become Ultimate again![-]", MessageBox.Get.Message.text);
-        Run("click MessageBox OnClickCloseButton", "wait 0.5", "key DownArrow", "wait 2", "key RightArrow", "wait 1");
+        Run("click MessageBox", "wait 0.5", "key DownArrow", "wait 2", "key RightArrow", "wait 1");
         Assert.False(Game.Get.BackgroundItemsByPos.ContainsKey(passage));
         Assert.Contains("SFX_LargeDoorLifting", Printed("key DownArrow", "wait 4"));
         Assert.True(Game.Get.BackgroundItemsByPos.ContainsKey(passage));

@@ -147,17 +147,13 @@ namespace UnityEngine
         }
     }
 
-    // Keeps the parameters set on it and the state last asked for; no state machine runs. A state's clip (with its
-    // events) is a clip of the parameter's or state's name on an Animation beside it, played when set.
+    // No state machine runs: a state's clip (with its events) is a clip of the parameter's or state's name on an Animation
+    // beside it, played when set.
     public class Animator : Behaviour
     {
-        [NonSerialized] private Dictionary<string, object> mParameters;
-        private string mState;
-        private Dictionary<string, object> Parameters { get { return mParameters ?? (mParameters = new Dictionary<string, object>()); } }
-
-        public void SetTrigger(string name) { Parameters[name] = true; PlayClip(name); }
-        public void SetBool(string name, bool value) { Parameters[name] = value; if (value) PlayClip(name); }
-        public void Play(string stateName, int layer, float normalizedTime) { mState = stateName; PlayClip(stateName); }
+        public void SetTrigger(string name) { PlayClip(name); }
+        public void SetBool(string name, bool value) { if (value) PlayClip(name); }
+        public void Play(string stateName, int layer, float normalizedTime) { PlayClip(stateName); }
 
         private void PlayClip(string name)
         {
