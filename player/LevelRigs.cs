@@ -364,18 +364,20 @@ public static class LevelRigs
         sl.Prefab.Delay = 0.5f;
         sl.Prefab.Damage = 1;
         sl.Prefab.TimerIce = 1f;
-        sl.Pipes = new BreakablePipes[0];
+        sl.Pipes = new BreakablePipes[3];
         sl.Cutscenes = new TriggerAction[4];
         for (int i = 0; i < 4; i++)
         {
             sl.Cutscenes[i] = Cutscene(1f, i == 3);
             sl.Cutscenes[i].NextAction = fight;
         }
-        // In a crystal's cutscene he attacks as the camera looks at him, and his daughter's crystal shrinks.
+        // In a crystal's cutscene he attacks as the camera looks at him, his daughter's crystal shrinks and the crystal's pipe
+        // breaks.
         for (int i = 0; i < 3; i++)
         {
             Point((CutsceneAction)sl.Cutscenes[i], 0.3f, "CutsceneAttack", sl.gameObject);
             Point((CutsceneAction)sl.Cutscenes[i], 0.6f, "ShrinkCrystal", sl.gameObject);
+            Point((CutsceneAction)sl.Cutscenes[i], 0.9f, "BreakPipe", sl.gameObject);
         }
         sl.DaughterCrystal.AddClip(new AnimationClip { name = "DaughterCrystal_phase2", length = 1f }, "DaughterCrystal_phase2");
         for (int x = 7; x <= 9; x++)
@@ -393,6 +395,10 @@ public static class LevelRigs
             hit.AnimationName = "Crystal_Hit";
             hit.Index = i;
             hit.ShaoLu = sl;
+            sl.Pipes[i] = Node("Pipes", crystal).AddComponent<BreakablePipes>();
+            sl.Pipes[i].Pipes = new[] { Node("Pipe", sl.Pipes[i].gameObject) };
+            sl.Pipes[i].BrokenPipes = new[] { Node("BrokenPipe", sl.Pipes[i].gameObject, active: false) };
+            sl.Pipes[i].FxPositions = new[] { sl.Pipes[i].transform };
         }
         EndingCutscene ending = Node("Ending", sMap, active: false).AddComponent<EndingCutscene>();
         ending.DaughterAnimator = Node("Daughter", ending.gameObject).AddComponent<Animator>();

@@ -301,6 +301,7 @@ public class BossTests : PlayerTest
         }
         Until(() => sl.CurrentState == ShaoLu.BossFightState.Dead);
         Assert.True(sl.CrystalExplosionFx.activeSelf);   // the last crystal's cutscene broke his daughter's crystal
+        Assert.All(sl.Pipes, pipes => Assert.True(pipes.BrokenPipes[0].activeSelf && !pipes.Pipes[0].activeSelf));
         Assert.True(objective.IsCompleted());
         // The ending: he is gone, the daughter speaks, the end screen shows.
         Until(() => ending.gameObject.activeSelf && MessageBox.Get.IsVisible());
