@@ -14,10 +14,12 @@ public static class LevelRigs
         sUI = GameObject.Find("UI Root");
         switch (levelName)
         {
+            case "C0L1": Intro(Tutorials()); break;
             case "C0L2": Chest(); Levers(); break;
             case "C0L3": Lift(); DeathTrigger(); RocketLauncher(); break;
-            case "C0L4": KingBlingFight(); break;
+            case "C0L4": KingBlingFight(); Balloon(4f, 6f); break;
             case "C1L1": RollingLog(); break;
+            case "C1L2": StoryCutscene(); break;
             case "C1L3": ShaoLuFight(); break;
         }
     }
@@ -139,7 +141,7 @@ public static class LevelRigs
         intro.LightFx = Node("LightFx", sMap, 2f, 0f, false);
         intro.IntroLight = Node("IntroLight", sMap, active: false);
         intro.MainLight = Node("MainLight", sMap);
-        intro.SkipButton = B.Button("IntroSkip", sUI);
+        intro.SkipButton = B.OnClick(B.Button("IntroSkip", sUI), intro, "SkipCutscene");
         intro.SkipButton.SetActive(false);
         intro.NextAction = next;
     }
@@ -305,6 +307,21 @@ public static class LevelRigs
         Zone(2f, 0f, greeting).Tutorial = true;
     }
 
+    // The balloon on the top right square takes the hero away once an objective is done: the chapter's end.
+    private static void Balloon(float x, float z)
+    {
+        GoalShip balloon = Node("Balloon", sMap, x, z).AddComponent<GoalShip>();
+        balloon.GetComponent<BoxCollider>().isTrigger = true;
+        balloon.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
+        balloon.gameObject.AddComponent<Camera>().enabled = false;
+        Node("Flag", balloon.gameObject);
+        balloon.CameraAnimation = Anim(Node("BalloonCamera", balloon.gameObject), "Balloon_Camera", 3f);
+        balloon.ShipAnimation = Anim(Node("Ship", sMap, x, z), "Balloon_Fly", 2f);
+        balloon.ShipPosition = Node("Basket", balloon.ShipAnimation.gameObject).transform;
+        balloon.SkipButton = B.OnClick(B.Button("BalloonSkip", sUI), balloon, "SkipCutScene");
+        balloon.SkipButton.SetActive(false);
+    }
+
     // ---- C1L1 ----
 
     // When the hero leaves his square a log rolls in along row 3, turns down column 2 onto him and rolls off the board;
@@ -327,6 +344,20 @@ public static class LevelRigs
         B.Node("Ball", snowball.gameObject);
         generator.NextAction = snowball;
         Zone(2f, 0f, generator, ColliderTrigger.TriggerType.OnExit);
+    }
+
+    // ---- C1L2 ----
+
+    // A step up from the start: the camera flies to Sha'Lu, who shows himself beyond the board and threatens the hero;
+    // the fight music follows.
+    private static void StoryCutscene()
+    {
+        CutsceneAction cutscene = Cutscene(3f, false, "FIGHT_SL_4", "FIGHT_SL_5");
+        cutscene.TargetToActivate = Node("ShaoLu", sMap, 2f, 8f, false);
+        Point(cutscene, 0.5f, "ActivateTarget");
+        Point(cutscene, 2.5f, "DeactivateTarget");
+        cutscene.NextAction = Music();
+        Zone(2f, 1f, cutscene);
     }
 
     // ---- C1L3 ----
@@ -399,6 +430,10 @@ public static class LevelRigs
             sl.Pipes[i].Pipes = new[] { Node("Pipe", sl.Pipes[i].gameObject) };
             sl.Pipes[i].BrokenPipes = new[] { Node("BrokenPipe", sl.Pipes[i].gameObject, active: false) };
             sl.Pipes[i].FxPositions = new[] { sl.Pipes[i].transform };
+            // The crystal's light dies in its cutscene.
+            Crystal light = Node("Light", crystal).AddComponent<Crystal>();
+            light.CrystalAnimation = Anim(light.gameObject, "CrystalFxDeath", 0.5f);
+            Point((CutsceneAction)sl.Cutscenes[i], 0.4f, "PlayDeathAnim", light.gameObject);
         }
         EndingCutscene ending = Node("Ending", sMap, active: false).AddComponent<EndingCutscene>();
         ending.DaughterAnimator = Node("Daughter", ending.gameObject).AddComponent<Animator>();

@@ -6,9 +6,10 @@ using Xunit;
 
 public class AnalyticsTests : PlayerTest
 {
+    // From (3,0), one step right of the start: up the fourth column and left onto the goal at the top.
     private void ToGoal()
     {
-        Run("key RightArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1",
+        Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1",
             "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key LeftArrow", "wait 10");
     }
 
@@ -19,10 +20,13 @@ public class AnalyticsTests : PlayerTest
         string log = Printed(() =>
         {
             Start(1f);
-            Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
+            // The first play: the intro skipped, the tutorial's messages, its move right, its spell and its book.
+            Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "click IntroSkip", "wait 0.5", "click MessageBox",
+                "key RightArrow", "wait 2", "click Spells/Spell0/Button", "wait 2", "tap 320 568", "wait 2",
+                "click HUD/SpellsToggle", "wait 0.5", "click HUD/SpellsToggle", "wait 0.5");
             ToGoal();
             time = Game.Get.TimeSpent;
-            Run("click EndLevel/RestartButton", "wait 1", "tap 320 568", "wait 0.5");
+            Run("click EndLevel/RestartButton", "wait 1", "tap 320 568", "wait 0.5", "click IntroSkip", "key RightArrow", "wait 1");
             ToGoal();
         });
         Assert.Single(Regex.Matches(log, @"\[Analytics\] LevelComplete \{Level=1,Name=C0L1\}"));

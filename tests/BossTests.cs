@@ -1,146 +1,88 @@
-// Cutscenes and the two bosses: the designer's rigs are added to a level as its scene would hold them (inside the
-// scene's build), then the level is played through the player's commands.
+// Cutscenes and the two bosses, played in the player's levels through its commands: the intro in C0L1, the story
+// cutscene in C1L2, the balloon and King Bling in C0L4, Sha'Lu in C1L3.
 using System;
-using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using Xunit;
 
 public class BossTests : PlayerTest
 {
-    private GameObject mMap, mUI;
-
-    // The level's scene as the player builds it, plus the designer's objects under "Map" and "UI Root".
-    private void Level(string name, Action place)
-    {
-        EngineHost.RegisterScene(name, () =>
-        {
-            LevelScene.Build(name);
-            mMap = GameObject.Find("Map");
-            mUI = GameObject.Find("UI Root");
-            place();
-        });
-    }
-
-    // A new player skips the start screen's intro and lands in the first level, C0L1.
-    private void PlayFirstLevel()
-    {
-        Start();
-        Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel.ObjectiveList.Add(new Objective { Type = Objective.ObjectiveType.LimitedMoves, Value = 20 });
-        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2");
-    }
-
-    private static GameObject Node(string name, GameObject parent, float x = 0f, float z = 0f, bool active = true)
-    {
-        GameObject go = Build.Node(name, parent);
-        go.transform.localPosition = new Vector3(x, 0f, z);
-        go.SetActive(active);
-        return go;
-    }
-
-    private static Animation Anim(GameObject go, string clip, float length, WrapMode wrap = WrapMode.Default)
-    {
-        Animation animation = go.AddComponent<Animation>();
-        animation.playAutomatically = false;
-        animation.clip = new AnimationClip { name = clip, length = length, wrapMode = wrap };
-        animation.AddClip(animation.clip, clip);
-        return animation;
-    }
-
-    // A cutscene: its camera path (seconds long) and the dialogs its path's event point shows one second in.
-    private static CutsceneAction Cutscene(GameObject parent, float seconds, bool pingPong, params string[] dialogs)
-    {
-        GameObject go = Node("Cutscene", parent);
-        CameraPathAnimator path = go.AddComponent<CameraPathAnimator>();
-        path.duration = seconds;
-        path.animationMode = pingPong ? CameraPathAnimator.AnimationModes.PingPong : CameraPathAnimator.AnimationModes.Once;
-        if (dialogs.Length > 0)
-        {
-            path.eventPoints.Add(new CameraPathAnimator.EventPoint { time = 1f, message = "ShowDialog", argument = dialogs.Length });
-        }
-        CutsceneAction cutscene = go.AddComponent<CutsceneAction>();
-        cutscene.PingPong = pingPong;
-        cutscene.Dialogs = new List<CutsceneMessage>();
-        foreach (string id in dialogs)
-        {
-            cutscene.Dialogs.Add(new CutsceneMessage { TextId = id, Icon = MessageBox.Icon.ShaoLu });
-        }
-        return cutscene;
-    }
-
+    // The hero's birth: a new player skips the start screen's intro and lands in C0L1, where the hero hatches (2 s in: the
+    // egg has burst, he is not born yet). Played out or skipped, its end hands on to the tutorial's first message.
     [Theory]
     [InlineData(false)]
     [InlineData(true)]
-    public void IntroCutsceneAndBalloonPlayOutOrAreSkipped(bool skip)
+    public void IntroHatchesTheHeroOrIsSkippedThenTheTutorialBegins(bool skip)
     {
-        IntroAction intro = null;
-        CutsceneAction cutscene = null;
-        GoalShip balloon = null;
-        Level("C0L1", () =>
-        {
-            intro = Node("IntroCamera", mMap).AddComponent<IntroAction>();
-            Anim(intro.gameObject, "Intro", 4f);
-            intro.gameObject.AddComponent<Camera>().enabled = false;
-            intro.Egg = Node("Egg", mMap, 2f, 0f, false);
-            intro.Egg.transform.localScale = Vector3.zero;
-            Anim(intro.Egg, "Egg_Hatch", 1f);
-            intro.Bang = Node("Bang", mMap, 2f, 0f, false);
-            intro.LightFx = Node("LightFx", mMap, 2f, 0f, false);
-            intro.IntroLight = Node("IntroLight", mMap, active: false);
-            intro.MainLight = Node("MainLight", mMap);
-            intro.SkipButton = Build.OnClick(Build.Button("IntroSkip", mUI), intro, "SkipCutscene");
-            intro.SkipButton.SetActive(false);
-            cutscene = Cutscene(mMap, 3f, false, "FIGHT_SL_4", "FIGHT_SL_5");
-            intro.NextAction = cutscene;
-            cutscene.NextAction = Build.Add<TriggerMusic>("Music", mMap);
-            ((TriggerMusic)cutscene.NextAction).MusicClip = Sound.MusicClip.BossFight;
-
-            balloon = Node("Balloon", mMap, 3f, 0f).AddComponent<GoalShip>();
-            balloon.GetComponent<BoxCollider>().isTrigger = true;
-            balloon.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
-            balloon.gameObject.AddComponent<Camera>().enabled = false;
-            Node("Flag", balloon.gameObject);
-            balloon.CameraAnimation = Anim(Node("BalloonCamera", balloon.gameObject), "Balloon_Camera", 3f);
-            balloon.ShipAnimation = Anim(Node("Ship", mMap, 3f, 0f), "Balloon_Fly", 2f);
-            balloon.ShipPosition = Node("Basket", balloon.ShipAnimation.gameObject).transform;
-            balloon.SkipButton = Build.OnClick(Build.Button("BalloonSkip", mUI), balloon, "SkipCutScene");
-            balloon.SkipButton.SetActive(false);
-        });
-        PlayFirstLevel();
-        // The intro (2 s in): the egg has burst, the hero is not born yet; no HUD, no input.
+        Start();
+        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2");
+        IntroAction intro = UnityEngine.Object.FindObjectsOfType<IntroAction>()[0];
         Assert.True(intro.Egg.activeSelf && intro.Bang.activeSelf && intro.SkipButton.activeSelf && intro.IntroLight.activeSelf);
-        Assert.False(Game.Get.Chouchou.gameObject.activeSelf || GameUI.Get.gameObject.activeSelf);
+        Assert.False(Game.Get.Chouchou.gameObject.activeSelf || GameUI.Get.gameObject.activeSelf || MessageBox.Get.IsVisible());
         Assert.True(Game.Get.InputDisabled);
-        string printed;
         if (skip)
         {
-            printed = Printed("click IntroSkip", "wait 0.5", "click SkipCutscene");
+            Run("click IntroSkip");
         }
         else
         {
             Run("wait 0.5");
-            Assert.True(Game.Get.Chouchou.gameObject.activeSelf);
-            Assert.False(Game.Get.CutscenePlaying);
-            // The intro's end hands on to the cutscene: its path plays, the skip button shows, HUD and input stay off.
+            Assert.True(Game.Get.Chouchou.gameObject.activeSelf && intro.SkipButton.activeSelf);
             Run("wait 1.6");
-            Assert.False(intro.Egg.activeSelf || intro.SkipButton.activeSelf || GameUI.Get.gameObject.activeSelf);
-            Assert.True(Game.Get.CutscenePlaying && SkipCutscene.Get.gameObject.activeSelf && Game.Get.InputDisabled);
-            // At its event the path waits for the dialogs.
-            Run("wait 4");
-            Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
-            Run("click MessageBox", "wait 1");
-            Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);
-            printed = Printed("click MessageBox", "wait 1.5");
-            Assert.True(Game.Get.CutscenePlaying);
-            printed += Printed("wait 0.6");
         }
-        // Its end hands on to the next action and gives back HUD and input.
-        Assert.Contains("playlist BossFight", printed);
-        Assert.False(Game.Get.CutscenePlaying || Game.Get.InputDisabled || SkipCutscene.Get.gameObject.activeSelf || MessageBox.Get.IsVisible());
-        Assert.True(Game.Get.Chouchou.gameObject.activeSelf && GameUI.Get.gameObject.activeSelf);
+        Assert.False(intro.Egg.activeSelf || intro.SkipButton.activeSelf);
+        Assert.True(Game.Get.Chouchou.gameObject.activeSelf && intro.IntroLight.activeSelf);
+        Assert.Equal("[000000]Your Ultimate is over, you are back to normal.[-]", MessageBox.Get.Message.text);
+    }
 
-        // With an objective done (under 20 moves), the balloon takes off, gives its spell and ends the chapter.
-        Run("tap 320 568", "key RightArrow", "wait 1");
+    // C1L2: a step up sets off Sha'Lu's cutscene: its path plays with the skip button, HUD and input off, shows him, waits
+    // at its event for the two dialogs, hides him; played out or skipped, its end hands on to the fight music.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void StoryCutscenePlaysItsPathAndDialogsOrIsSkipped(bool skip)
+    {
+        PlayLevel("C1L2", 5);
+        Run("wait 0.5", "key UpArrow", "wait 0.5");
+        GameObject shaoLu = UnityEngine.Object.FindObjectsOfType<CutsceneAction>()[0].TargetToActivate;
+        Assert.True(Game.Get.CutscenePlaying && SkipCutscene.Get.gameObject.activeSelf);
+        Assert.False(GameUI.Get.gameObject.activeSelf);
+        string printed;
+        if (skip)
+        {
+            printed = Printed("click SkipCutscene");
+        }
+        else
+        {
+            Run("wait 0.3");
+            Assert.True(shaoLu.activeSelf);
+            Run("wait 0.5");
+            Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
+            Run("wait 0.5", "click MessageBox", "wait 0.5");
+            Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);
+            printed = Printed("click MessageBox", "wait 1.6");
+            Assert.True(Game.Get.CutscenePlaying);
+            Assert.False(shaoLu.activeSelf);
+            printed += Printed("wait 0.5");
+        }
+        Assert.Contains("playlist BossFight", printed);
+        Assert.False(Game.Get.CutscenePlaying || SkipCutscene.Get.gameObject.activeSelf || MessageBox.Get.IsVisible());
+        Assert.True(GameUI.Get.gameObject.activeSelf);
+    }
+
+    // C0L4: with an objective done (under 40 moves), the balloon on the top right square takes off, gives its spell and
+    // ends the chapter; played out (the hero rides in its basket) or skipped, the end screen follows.
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void BalloonTakesTheHeroAwayOrIsSkipped(bool skip)
+    {
+        PlayLevel("C0L4", 4);
+        Run("click MessageBox", "wait 0.5", "key RightArrow", "wait 1", "key RightArrow", "wait 1");
+        for (int i = 0; i < 6; i++)
+        {
+            Run("key UpArrow", "wait 1");
+        }
+        GoalShip balloon = UnityEngine.Object.FindObjectsOfType<GoalShip>()[0];
         Assert.True(balloon.SkipButton.activeSelf && Game.Get.InputDisabled && Global.Get.ContentComplete);
         Assert.False(GameUI.Get.gameObject.activeSelf);
         Assert.Contains("SPELL_FIREBOLT", ChouchouData.Get.Data.Items);
@@ -160,39 +102,16 @@ public class BossTests : PlayerTest
     }
 
     // The map's part: the level with its objectives in Global, then the load; the tap starts play.
-    private Level PlayLevel(string name, int number, params Objective[] objectives)
+    private Level PlayLevel(string name, int number)
     {
         Start();
         Run("wait 1");
         Level level = null;
-        EngineHost.BuildObjects(() => { level = Build.Add<Level>(name, null); level.Number = number; level.ObjectiveList = objectives.Length > 0 ? new List<Objective>(objectives) : Scenes.Objectives(name); });
+        EngineHost.BuildObjects(() => { level = Build.Add<Level>(name, null); level.Number = number; level.ObjectiveList = Scenes.Objectives(name); });
         Global.Get.SetCurrentLevel(level);
         Loading.Get.LoadLevel(name);
         Run("wait 2", "tap 320 568");
         return level;
-    }
-
-    // A trigger zone on a square of its own below the board (the designer's cube).
-    private ColliderTrigger Zone(float x, float z, TriggerAction action)
-    {
-        Node("Square", mMap.transform.Find("background").gameObject, x, z);
-        ColliderTrigger zone = Node("Zone", mMap, x, z).AddComponent<ColliderTrigger>();
-        zone.GetComponent<BoxCollider>().isTrigger = true;
-        zone.GetComponent<BoxCollider>().center = 0.5f * Vector3.up;
-        zone.Action = action;
-        return zone;
-    }
-
-    // An item the designer puts on a square of its own.
-    private GameObject Item(string name, float x, float z)
-    {
-        Node("Square", mMap.transform.Find("background").gameObject, x, z);
-        GameObject item = (GameObject)UnityEngine.Object.Instantiate(Resources.Load("ItemsPrefabs/" + name));
-        item.transform.parent = mMap.transform;
-        item.transform.localPosition = new Vector3(x, 0f, z);
-        item.AddComponent<EditorItem>().Name = name;
-        item.AddComponent<DynamicItems>();
-        return item;
     }
 
     // C0L4: King Bling laughs at the start; the zone below the hero begins his fight.
@@ -301,7 +220,8 @@ public class BossTests : PlayerTest
         }
         Until(() => sl.CurrentState == ShaoLu.BossFightState.Dead);
         Assert.True(sl.CrystalExplosionFx.activeSelf);   // the last crystal's cutscene broke his daughter's crystal
-        Assert.All(sl.Pipes, pipes => Assert.True(pipes.BrokenPipes[0].activeSelf && !pipes.Pipes[0].activeSelf));
+        // Each crystal's cutscene broke its pipe and put out its light.
+        Assert.All(sl.Pipes, pipes => Assert.True(pipes.BrokenPipes[0].activeSelf && !pipes.Pipes[0].activeSelf && !pipes.transform.parent.Find("Light").gameObject.activeSelf));
         Assert.True(objective.IsCompleted());
         // The ending: he is gone, the daughter speaks, the end screen shows.
         Until(() => ending.gameObject.activeSelf && MessageBox.Get.IsVisible());

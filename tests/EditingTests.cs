@@ -69,7 +69,7 @@ public class EditingTests : PlayerTest
             ItemsData.Get.Save();
 
             Start(1f);
-            Run("click Intro/SkipButton", "wait 2", "tap 320 568");
+            Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "click IntroSkip");
             Assert.Equal(" Coin     .        Sword\n Jade     Rat      Shield\n Coin     Chouchou Coin\n",
                 Commands.State().Split("board:\n")[1]);
             Monster rat = (Monster)Game.Get.ItemsByPos[Game.GetKey(new Vector2(1f, 1f))];

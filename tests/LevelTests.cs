@@ -11,7 +11,7 @@ public class LevelTests : PlayerTest
 {
     private static Chouchou Hero { get { return Game.Get.Chouchou; } }
 
-    // Through Startup as the game goes: the intro's Skip for C0L1, else the map's part (the selected level, then the load).
+    // Through Startup as the game goes: the intro's Skip for C0L1 (played before, its intro skipped), else the map's part (the selected level, then the load).
     private void Play(string level, int number, Action beforeLoad = null)
     {
         Start(1f);
@@ -21,6 +21,7 @@ public class LevelTests : PlayerTest
         }
         if (level == "C0L1")
         {
+            FirstLevelFinished();
             Run("click Intro/SkipButton");
         }
         else
@@ -31,6 +32,10 @@ public class LevelTests : PlayerTest
             Loading.Get.LoadLevel(level);
         }
         Run("wait 2", "tap 320 568", "wait 0.5");
+        if (level == "C0L1")
+        {
+            Run("click IntroSkip");
+        }
     }
 
     // A level "Board" of the rows given top first: item names, "." a bare square, "_" none; "*" before a frozen square,

@@ -1,5 +1,6 @@
-// Tutorials, messages, chests and the level mechanisms. The designer's objects are added to a level's scene as it builds
-// (inside the scene load's EngineHost.BuildObjects), then the level is played through the player's commands.
+// Tutorials, messages, chests and the level mechanisms, played in the player's levels through its commands: the tutorial
+// in C0L1, the message zone, chest and levers in C0L2, the lift, death trigger and rocket launcher in C0L3, the rolling log
+// in C1L1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -9,21 +10,12 @@ using Xunit;
 
 public class MechanismTests : PlayerTest
 {
-    // The level's scene as the player builds it, plus the designer's objects under "Map".
-    private void Level(string name, Action<GameObject> place)
-    {
-        EngineHost.RegisterScene(name, () =>
-        {
-            LevelScene.Build(name);
-            place(GameObject.Find("Map"));
-        });
-    }
-
-    // A new player skips the intro and lands in the first level, C0L1 (hero at 2,0; a rat at 2,3).
+    // A new player skips the intro and lands in the first level, C0L1 (hero at 2,0; a rat at 2,3), then skips the hero's
+    // birth there: the tutorial begins.
     private void PlayFirstLevel()
     {
         Start();
-        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
+        Run("wait 1", "click Intro/PlayButton", "click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "click IntroSkip", "wait 0.5");
     }
 
     // The map's part: the chosen level in Global, then the load.
@@ -36,69 +28,9 @@ public class MechanismTests : PlayerTest
         Run("wait 2", "tap 320 568", "wait 0.5");
     }
 
-    private static GameObject Node(string name, GameObject parent, float x, float z, float height = 0f)
-    {
-        GameObject go = Build.Node(name, parent);
-        go.transform.localPosition = new Vector3(x, height, z);
-        return go;
-    }
-
-    private static T Put<T>(string name, GameObject parent, float x, float z) where T : Component
-    {
-        return Node(name, parent, x, z).AddComponent<T>();
-    }
-
-    // A trigger cube on a square.
-    private static ColliderTrigger Zone(GameObject parent, float x, float z, TriggerAction action, ColliderTrigger.TriggerType type = ColliderTrigger.TriggerType.OnEnter)
-    {
-        ColliderTrigger zone = Put<ColliderTrigger>("Zone", parent, x, z);
-        BoxCollider box = zone.GetComponent<BoxCollider>();
-        box.isTrigger = true;
-        box.center = 0.5f * Vector3.up;
-        zone.Action = action;
-        zone.Type = type;
-        return zone;
-    }
-
-    private static TriggerMusic Music(GameObject map)
-    {
-        TriggerMusic music = Build.Add<TriggerMusic>("Music", map);
-        music.MusicClip = Sound.MusicClip.BossFight;
-        return music;
-    }
-
-    private static TutorialAction Tutorial(GameObject map, TutorialAction next, params TutorialMessage[] messages)
-    {
-        TutorialAction t = Build.Add<TutorialAction>("Tutorial", map);
-        t.Messages = new List<TutorialMessage>(messages);
-        t.Directions = new List<Vector2>();
-        t.TilesToHighlight = new List<Transform>();
-        t.ItemToHighlight = new List<ItemType>();
-        t.ShowUI = true;
-        t.NextAction = next;
-        return t;
-    }
-
     [Fact]
     public void TutorialShowsItsMessagesThenWaitsForTheMoveTheSpellAndTheBook()
     {
-        Level("C0L1", map =>
-        {
-            TutorialAction book = Tutorial(map, null, new TutorialMessage { TextId = "SPELL_FIREBOLT" });
-            book.MustToggleSpellList = true;
-            TutorialAction cast = Tutorial(map, book, new TutorialMessage { TextId = "SPELL_HEAL" });
-            cast.MustCastSpell = SpellName.SPELL_HEAL;
-            TutorialAction select = Tutorial(map, cast, new TutorialMessage { TextId = "SPELL_HEAL_DESC", TargetUI = GameUI.UITarget.FirstSpell });
-            select.MustSelectSpell = true;
-            select.CameraTarget = Node("Target", map, 2f, 4f);
-            TutorialAction move = Tutorial(map, select, new TutorialMessage { TextId = "TUTO_C1L4_1", Icon = MessageBox.Icon.PaoPao, TargetUI = GameUI.UITarget.HP },
-                new TutorialMessage { TextId = "TUTO_C1L4_2", Icon = MessageBox.Icon.Chouchou });
-            move.ShowUI = false;
-            move.Directions.Add(Game.Right);
-            move.ItemToHighlight.Add(ItemType.Monster);
-            move.TilesToHighlight.Add(Node("Tile", map, 3f, 0f).transform);
-            Zone(map, 2f, 0f, move).Tutorial = true;
-        });
         PlayFirstLevel();
         MessageBox box = MessageBox.Get;
         GameUI ui = GameUI.Get;

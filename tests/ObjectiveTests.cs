@@ -10,15 +10,17 @@ using Type = Objective.ObjectiveType;
 
 public class ObjectiveTests : PlayerTest
 {
-    // A new player's intro Skip: the first level, with the objectives its Level object holds (the scene's, or these).
+    // The intro's Skip: the first level (played before, its intro skipped), with the objectives its Level object holds
+    // (the scene's, or these).
     private void Play(params Objective[] objectives)
     {
         Start(1f);
+        FirstLevelFinished();
         if (objectives.Length > 0)
         {
             Commands.Find("Intro").GetComponent<LoadNextScene>().FirstLevel.ObjectiveList = objectives.ToList();
         }
-        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5");
+        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "click IntroSkip");
     }
 
     // Right (a combo of three coins), up the fourth column and left onto the goal square at the top.
@@ -154,7 +156,7 @@ public class ObjectiveTests : PlayerTest
         Win();
         Run("wait 6", "click EndLevel/RestartButton");
         Assert.Equal(new[] { "Loading", "C0L1" }, Scenes(1f));
-        Run("tap 320 568", "wait 0.5");
+        Run("tap 320 568", "wait 0.5", "click IntroSkip");
         Assert.True(Commands.Find("HUD/Objective1/Done").activeSelf);
         ToGoal();
         Run("wait 6");
@@ -182,7 +184,8 @@ public class ObjectiveTests : PlayerTest
         // A save whose hero has 1 HP: the rat's blow back kills him.
         Start(1f);
         ChouchouData.Get.Data.HP = 1;
-        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "key RightArrow", "wait 1", "key UpArrow", "wait 1",
+        FirstLevelFinished();
+        Run("click Intro/SkipButton", "wait 2", "tap 320 568", "wait 0.5", "click IntroSkip", "key RightArrow", "wait 1", "key UpArrow", "wait 1",
             "key LeftArrow", "wait 1");
         File.Delete(SavePath);
         Run("key UpArrow", "wait 3");
@@ -225,7 +228,7 @@ public class ObjectiveTests : PlayerTest
         Assert.Equal(new[] { "Loading", "C0L1" }, Scenes(1f));
         Assert.Equal(1f, Time.timeScale);
 
-        Run("tap 320 568", "wait 0.5");
+        Run("tap 320 568", "wait 0.5", "click IntroSkip");
         Run("click HUD/PauseButton", "click PauseMenu/HomeButton", "click YesNoDialog/Panel/Yes");
         Assert.Equal(new[] { "Loading", Global.MAP }, Scenes(1f));
     }

@@ -1,5 +1,6 @@
 // Base of the tests: a fresh engine, the player's assets and scenes, and a temporary data folder.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,12 @@ public abstract class PlayerTest : IDisposable
     {
         Player.Start();
         EngineHost.RunFor(seconds);
+    }
+
+    // A player who has finished C0L1 plays it again: its intro, skipped, hands on to no tutorial.
+    protected static void FirstLevelFinished()
+    {
+        ChouchouData.Get.Data.Progress.Add(new ChouchouData.LevelProgress { Number = 1, Level = "C0L1", Completed = true, CompletedObjectives = new List<bool> { false, false, false } });
     }
 
     // Runs the player's input commands, as a script would.

@@ -14,7 +14,7 @@ public class SpellTests : PlayerTest
 
     private static Chouchou Hero { get { return Game.Get.Chouchou; } }
 
-    // C0L1 through the intro's Skip; another level as the map loads it.
+    // C0L1 through the intro's Skip (played before, its intro skipped); another level as the map loads it.
     private void Play(string level, int weapon, int shield, params string[] spells)
     {
         Start(1f);
@@ -25,6 +25,7 @@ public class SpellTests : PlayerTest
         save.Spells = spells.Concat(Enumerable.Repeat("", 5)).Take(5).ToArray();
         if (level == "C0L1")
         {
+            FirstLevelFinished();
             Run("click Intro/SkipButton");
         }
         else
@@ -34,6 +35,10 @@ public class SpellTests : PlayerTest
             Loading.Get.LoadLevel(level);
         }
         Run("wait 2", "tap 320 568", "wait 0.5");
+        if (level == "C0L1")
+        {
+            Run("click IntroSkip");
+        }
     }
 
     private void PlayBoard(string spell)
@@ -285,7 +290,7 @@ public class SpellTests : PlayerTest
             if (i > 0)
             {
                 Loading.Get.LoadLevel("C0L1");
-                Run("wait 2", "tap 320 568", "wait 0.5");
+                Run("wait 2", "tap 320 568", "wait 0.5", "click IntroSkip");
             }
             rat = (Monster)At(2, 3);
             Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 2");

@@ -170,7 +170,8 @@ public class StartTests : PlayerTest
         Assert.Null(Commands.Find("DailyReward"));
 
         // The level's HUD shows the bonuses and the time left (15 minutes for day 3); the rat gives 50 XP + 10%.
-        Run("click SkipButton", "wait 1", "tap 320 568", "wait 0.5");
+        FirstLevelFinished();
+        Run("click SkipButton", "wait 1", "tap 320 568", "wait 0.5", "click IntroSkip");
         Assert.Equal(30f, Game.Get.Chouchou.MaxHP, 3);
         Assert.Equal("+20%", Commands.Find("DailyRewardsDisplay/HPBonus").GetComponent<UILabel>().text);
         Assert.StartsWith("14:5", Commands.Find("DailyRewardsDisplay/BonusTimer").GetComponent<UILabel>().text);
@@ -192,7 +193,8 @@ public class StartTests : PlayerTest
         Start();
         Restart(() => MoveRewardBack(6, 1.5));
         Assert.Equal(7, PlayerPrefs.GetInt("LastDailyReward"));
-        Run("wait 1.5", "click DailyReward", "click SkipButton", "wait 1", "tap 320 568", "wait 0.5");
+        FirstLevelFinished();
+        Run("wait 1.5", "click DailyReward", "click SkipButton", "wait 1", "tap 320 568", "wait 0.5", "click IntroSkip");
         Assert.Equal(30f, Game.Get.Chouchou.HP, 3);
         Assert.Equal(34, Game.Get.ItemsByPos.Count);
         Assert.StartsWith("29:5", Commands.Find("DailyRewardsDisplay/BonusTimer").GetComponent<UILabel>().text);
