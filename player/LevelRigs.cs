@@ -307,7 +307,7 @@ public static class LevelRigs
         Zone(2f, 0f, greeting).Tutorial = true;
     }
 
-    // The balloon on the top right square takes the hero away once an objective is done: the chapter's end.
+    // The balloon on its square takes the hero away once an objective is done: the chapter's end.
     private static void Balloon(float x, float z)
     {
         GoalShip balloon = Node("Balloon", sMap, x, z).AddComponent<GoalShip>();
