@@ -75,14 +75,21 @@ public static class LevelRigs
         return music;
     }
 
-    // A lever: a hit item with its switch animation that sets off the next action.
-    private static TriggerHitItem Lever(float x, float z, TriggerAction next, bool switcher = false)
+    // A hit item with the clip its model plays when hit.
+    private static T Hit<T>(float x, float z, string clip, float length) where T : TriggerHitItem
     {
         GameObject go = Item("HitItem", x, z);
         go.AddComponent<HitItem>();
-        Anim(Node("Model", go), "Lever_Switch", 0.5f);
-        TriggerHitItem lever = go.AddComponent<TriggerHitItem>();
-        lever.AnimationName = "Lever_Switch";
+        Anim(Node("Model", go), clip, length);
+        T hit = go.AddComponent<T>();
+        hit.AnimationName = clip;
+        return hit;
+    }
+
+    // A lever: a hit item with its switch animation that sets off the next action.
+    private static TriggerHitItem Lever(float x, float z, TriggerAction next, bool switcher = false)
+    {
+        TriggerHitItem lever = Hit<TriggerHitItem>(x, z, "Lever_Switch", 0.5f);
         lever.Switcher = switcher;
         lever.NextAction = next;
         return lever;
@@ -419,11 +426,8 @@ public static class LevelRigs
         Vector2[] crystals = { new Vector2(12f, 1f), new Vector2(13f, 0f), new Vector2(12f, -1f) };
         for (int i = 0; i < 3; i++)
         {
-            GameObject crystal = Item("HitItem", crystals[i].x, crystals[i].y);
-            crystal.AddComponent<HitItem>();
-            Anim(Node("Model", crystal), "Crystal_Hit", 0.3f);
-            TriggerHitCrystal hit = crystal.AddComponent<TriggerHitCrystal>();
-            hit.AnimationName = "Crystal_Hit";
+            TriggerHitCrystal hit = Hit<TriggerHitCrystal>(crystals[i].x, crystals[i].y, "Crystal_Hit", 0.3f);
+            GameObject crystal = hit.gameObject;
             hit.Index = i;
             hit.ShaoLu = sl;
             sl.Pipes[i] = Node("Pipes", crystal).AddComponent<BreakablePipes>();
