@@ -157,15 +157,15 @@ public static class LevelRigs
     // the hero's square, open the book.
     private static TutorialAction Tutorials()
     {
-        TutorialAction book = Tutorial(null, new TutorialMessage { TextId = "SPELL_FIREBOLT" });
+        TutorialAction book = Tutorial(null, new TutorialMessage { TextId = "TUTO_C0L1_5" });
         book.MustToggleSpellList = true;
-        TutorialAction cast = Tutorial(book, new TutorialMessage { TextId = "SPELL_HEAL" });
+        TutorialAction cast = Tutorial(book, new TutorialMessage { TextId = "TUTO_C0L1_4" });
         cast.MustCastSpell = SpellName.SPELL_HEAL;
-        TutorialAction select = Tutorial(cast, new TutorialMessage { TextId = "SPELL_HEAL_DESC", TargetUI = GameUI.UITarget.FirstSpell });
+        TutorialAction select = Tutorial(cast, new TutorialMessage { TextId = "TUTO_C0L1_3", TargetUI = GameUI.UITarget.FirstSpell });
         select.MustSelectSpell = true;
         select.CameraTarget = Node("Target", sMap, 2f, 4f);
-        TutorialAction move = Tutorial(select, new TutorialMessage { TextId = "TUTO_C1L4_1", Icon = MessageBox.Icon.PaoPao, TargetUI = GameUI.UITarget.HP },
-            new TutorialMessage { TextId = "TUTO_C1L4_2", Icon = MessageBox.Icon.Chouchou });
+        TutorialAction move = Tutorial(select, new TutorialMessage { TextId = "TUTO_C0L1_1", Icon = MessageBox.Icon.PaoPao, TargetUI = GameUI.UITarget.HP },
+            new TutorialMessage { TextId = "TUTO_C0L1_2", Icon = MessageBox.Icon.Chouchou });
         move.ShowUI = false;
         move.Directions.Add(Game.Right);
         move.ItemToHighlight.Add(ItemType.Monster);
@@ -207,7 +207,7 @@ public static class LevelRigs
         door.LogicTrigger = combination;
         combination.Combinaison = new List<StateLever> { new StateLever { Lever = Lever(3f, -1f, combination, true) },
             new StateLever { Lever = Lever(4f, -1f, combination, true) } };
-        Zone(3f, 0f, Tutorial(null, new TutorialMessage { TextId = "TUTO_C1L4_2", Icon = MessageBox.Icon.Chouchou })).Tutorial = true;
+        Zone(3f, 0f, Tutorial(null, new TutorialMessage { TextId = "TUTO_C0L2_1", Icon = MessageBox.Icon.Chouchou })).Tutorial = true;
     }
 
     // ---- C0L3 ----
@@ -332,7 +332,7 @@ public static class LevelRigs
     // ---- C1L1 ----
 
     // When the hero leaves his square a log rolls in along row 3, turns down column 2 onto him and rolls off the board;
-    // a big snowball follows.
+    // a big snowball follows down column 2: reaching (4,1), out of its way, escapes it.
     private static void RollingLog()
     {
         SlidingObject log = EngineHost.NewPrefab("Log").AddComponent<SlidingObject>();
@@ -351,6 +351,7 @@ public static class LevelRigs
         B.Node("Ball", snowball.gameObject);
         generator.NextAction = snowball;
         Zone(2f, 0f, generator, ColliderTrigger.TriggerType.OnExit);
+        Zone(4f, 1f, snowball);
     }
 
     // ---- C1L2 ----
@@ -359,7 +360,7 @@ public static class LevelRigs
     // the fight music follows.
     private static void StoryCutscene()
     {
-        CutsceneAction cutscene = Cutscene(3f, false, "FIGHT_SL_4", "FIGHT_SL_5");
+        CutsceneAction cutscene = Cutscene(3f, false, "FIGHT_SL_1", "FIGHT_SL_2");
         cutscene.TargetToActivate = Node("ShaoLu", sMap, 2f, 8f, false);
         Point(cutscene, 0.5f, "ActivateTarget");
         Point(cutscene, 2.5f, "DeactivateTarget");

@@ -126,6 +126,8 @@ public static class LevelScene
         for (SpellType t = SpellType.Attack; t <= SpellType.Utility; t++)
         {
             UIToggle category = B.Add<UIToggle>(t.ToString(), book);
+            category.group = 1;
+            category.optionCanBeNone = true;
             category.onChange.Add(new EventDelegate(grid, nameof(grid.UpdateCategory)));
             grid.Categories.Add(category);
         }

@@ -122,7 +122,9 @@ public class DistanceMonster : Monster {
 	}
 
 	void CheckDistanceAttack (object sender = null, EventArgs e = null) {
-		enabled = WithinRangeDistanceAttack ();
+		if (!IsMoving) {
+			enabled = WithinRangeDistanceAttack ();
+		}
 	}
 
 	bool WithinRangeDistanceAttack () {

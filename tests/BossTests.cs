@@ -31,7 +31,7 @@ public class BossTests : PlayerTest
         }
         Assert.False(intro.Egg.activeSelf || intro.SkipButton.activeSelf);
         Assert.True(Game.Get.Chouchou.gameObject.activeSelf && intro.IntroLight.activeSelf);
-        Assert.Equal("[000000]Your Ultimate is over, you are back to normal.[-]", MessageBox.Get.Message.text);
+        Assert.Equal("[000000]This is your health: the rat ahead hits back when you fight it.[-]", MessageBox.Get.Message.text);
     }
 
     // C1L2: a step up sets off Sha'Lu's cutscene: its path plays with the skip button, HUD and input off, shows him, waits
@@ -56,9 +56,9 @@ public class BossTests : PlayerTest
             Run("wait 0.3");
             Assert.True(shaoLu.activeSelf);
             Run("wait 0.5");
-            Assert.Equal("[000000]You will not escape my crystals![-]", MessageBox.Get.Message.text);
+            Assert.Equal("[000000]So you are the hero who got past King Bling.[-]", MessageBox.Get.Message.text);
             Run("wait 0.5", "click MessageBox", "wait 0.5");
-            Assert.Equal("[000000]Enough! Feel my true power![-]", MessageBox.Get.Message.text);
+            Assert.Equal("[000000]My forest is no place for you. Turn back while you can![-]", MessageBox.Get.Message.text);
             printed = Printed("click MessageBox", "wait 1.6");
             Assert.True(Game.Get.CutscenePlaying);
             Assert.False(shaoLu.activeSelf);
@@ -151,7 +151,7 @@ public class BossTests : PlayerTest
         EndAnimationKingBling end = UnityEngine.Object.FindObjectsOfType<EndAnimationKingBling>()[0];
         Assert.True(end.gameObject.activeSelf && Game.Get.CutscenePlaying);
         Assert.Equal(end.KingBlingPosition.position, kb.transform.position);
-        Assert.Equal("[000000]FIGHT_KB_END_1[-]", MessageBox.Get.Message.text);
+        Assert.Equal("[000000]Stop, stop! Take what you want and leave my treasure alone![-]", MessageBox.Get.Message.text);
         Run("click MessageBox", "wait 1", "click MessageBox", "wait 1");
         Assert.True(EndLevel.Get.gameObject.activeSelf && Global.Get.ContentComplete);
     }

@@ -79,6 +79,43 @@ public class EditingTests : PlayerTest
         });
     }
 
+    // The editor's camera looks at the board's plane: the arrow keys pan it, a middle-button drag keeps the grabbed point
+    // under the mouse, the wheel moves it in, no closer than -12, and out.
+    [Fact]
+    public void EditorCameraPansDragsAndZooms()
+    {
+        GameObject go = new GameObject("EditorCamera");
+        go.tag = "MainCamera";
+        go.AddComponent<Camera>();
+        go.AddComponent<EditorCamera>();
+        go.transform.position = new Vector3(0f, 0f, -15f);
+        EngineHost.SetMousePosition(new Vector3(320f, 568f, 0f));
+        EngineHost.PressKey(KeyCode.RightArrow);
+        EngineHost.RunFor(5 * EngineHost.DeltaTime);
+        EngineHost.ReleaseKey(KeyCode.RightArrow);
+        EngineHost.Step();
+        Assert.Equal(new Vector3(1f, 0f, -15f), go.transform.position);
+
+        EngineHost.PressMouse(2);
+        EngineHost.Step();
+        Vector3 grabbed = Utils.GetWorldPositionOnPlane(Input.mousePosition, 0f);
+        EngineHost.SetMousePosition(new Vector3(420f, 500f, 0f));
+        EngineHost.Step();
+        EngineHost.ReleaseMouse(2);
+        EngineHost.Step();
+        Assert.True((grabbed - Utils.GetWorldPositionOnPlane(Input.mousePosition, 0f)).magnitude < 1e-3f);
+        Assert.True(go.transform.position.x < 1f && go.transform.position.y > 0f);
+
+        float[] zoomed = new float[5];
+        for (int i = 0; i < 5; i++)
+        {
+            EngineHost.SetAxis("Mouse ScrollWheel", i < 4 ? 0.1f : -0.1f);
+            EngineHost.Step();
+            zoomed[i] = go.transform.position.z;
+        }
+        Assert.Equal(new[] { -14f, -13f, -12f, -12f, -13f }, zoomed);
+    }
+
     // Nested decor keeps its depth: each entry goes back under its own parent, not under the root.
     [Fact]
     public void DecorHierarchyIsRebuiltNested()

@@ -327,13 +327,19 @@ public class LevelTests : PlayerTest
         Assert.Equal(hp, Hero.HP);
     }
 
+    // A vertical combo under the archer drops it three squares; the hero steps away as it falls (his arrival checks its range).
     [Fact]
     public void ArcherOutOfRangeStillFallsIntoFreeSquares()
     {
-        Board(1, "Bush Bush Bush Bush RabbitArcher", "Bush Bush Bush Bush Jade", "Bush Coin Chouchou Coin Coin");
-        Item archer = Game.Get.ItemsByPos[Game.GetKey(new Vector2(4, 2))];
+        Board(1, "Bush Bush Bush Bush Bush Bush RabbitArcher", "Bush Bush Bush Bush Bush Bush Jade", "Bush Bush Bush Bush Bush Bush Sword",
+            "Bush Bush Bush Bush Bush Bush Shield", "Bush Bush Bush Bush Bush Bush Coin", "Bush Bush Bush Bush Bush Bush Coin",
+            "Bush Bush Bush . . Coin Chouchou");
+        Item archer = Game.Get.ItemsByPos[Game.GetKey(new Vector2(6, 6))];
+        Run("key LeftArrow");
+        StepUntil(() => archer.IsMoving);
         Run("key LeftArrow", "wait 2");
-        Assert.True(archer.Pos.y < 2f);
+        Assert.Equal(new Vector2(4f, 0f), Hero.Pos);
+        Assert.True(archer.Pos.y < 4f);
         Assert.Equal(new Vector3(archer.Pos.x, 0f, archer.Pos.y), archer.transform.localPosition);
     }
 

@@ -1,6 +1,6 @@
 // Tutorials, messages, chests and the level mechanisms, played in the player's levels through its commands: the tutorial
 // in C0L1, the message zone, chest and levers in C0L2, the lift, death trigger and rocket launcher in C0L3, the rolling log
-// in C1L1.
+// and snowball in C1L1.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,7 +34,7 @@ public class MechanismTests : PlayerTest
         PlayFirstLevel();
         MessageBox box = MessageBox.Get;
         GameUI ui = GameUI.Get;
-        Assert.Equal("[000000]Your Ultimate is over, you are back to normal.[-]", box.Message.text);
+        Assert.Equal("[000000]This is your health: the rat ahead hits back when you fight it.[-]", box.Message.text);
         Assert.Same(box.Textures[(int)MessageBox.Icon.PaoPao - 1], box.Sticker.mainTexture);
         Assert.False(ui.gameObject.activeSelf);
         Assert.Equal(ui.TargetUI[0].position, ui.Hand.transform.position);
@@ -43,7 +43,7 @@ public class MechanismTests : PlayerTest
 
         // The last message stays until the shown move; another move does nothing.
         Run("click MessageBox", "wait 0.5", "click MessageBox", "key LeftArrow", "wait 0.5");
-        Assert.Equal("[000000]Make combos to fill the gauge and become Ultimate again![-]", box.Message.text);
+        Assert.Equal("[000000]Step right to line up three coins and collect them.[-]", box.Message.text);
         Assert.False(box.Sticker.enabled);
         Assert.Equal(new Vector2(2, 0), Game.Get.Chouchou.Pos);
         Run("key RightArrow", "wait 2");
@@ -52,14 +52,14 @@ public class MechanismTests : PlayerTest
         Assert.False(ui.Arrow.activeSelf);
 
         // The camera goes to its target; selecting the spell ends the action and the camera comes back.
-        Assert.Equal("[000000]Restores some health.[-]", box.Message.text);
+        Assert.Equal("[000000]Tap the heal spell to select it.[-]", box.Message.text);
         Assert.Equal(new Vector3(2f, 9f, 4f), Camera.main.transform.position);
         Run("click Spells/Spell0/Button", "wait 2");
         Assert.Equal(new Vector3(3f, 9f, 0f), Camera.main.transform.position);
-        Assert.Equal("[000000]Heal[-]", box.Message.text);
+        Assert.Equal("[000000]Now tap the hero to heal him.[-]", box.Message.text);
         Run("tap 320 568", "wait 2");   // on the hero's square, under the camera
         Assert.Equal(10, Game.Get.Chouchou.Mana);
-        Assert.Equal("[000000]Firebolt[-]", box.Message.text);
+        Assert.Equal("[000000]Open the spell book to see all your spells.[-]", box.Message.text);
         Run("click HUD/SpellsToggle", "wait 0.5");
         Assert.False(box.IsVisible());
     }
@@ -120,7 +120,7 @@ public class MechanismTests : PlayerTest
         PlayLevel("C0L2", 2);
         int passage = Game.GetKey(new Vector2(5f, 0f));
         Run("key RightArrow", "wait 1");
-        Assert.Equal("[000000]Make combos to fill the gauge and become Ultimate again![-]", MessageBox.Get.Message.text);
+        Assert.Equal("[000000]The levers below open the door on the right, if you pull them in the right order.[-]", MessageBox.Get.Message.text);
         Run("click MessageBox", "wait 0.5", "key DownArrow", "wait 2", "key RightArrow", "wait 1");
         Assert.False(Game.Get.BackgroundItemsByPos.ContainsKey(passage));
         Assert.Contains("SFX_LargeDoorLifting", Printed("key DownArrow", "wait 4"));
@@ -166,6 +166,21 @@ public class MechanismTests : PlayerTest
         Assert.Contains("SFX_Chouchou_Death", Printed("wait 2"));
         Assert.True(Game.Get.GameOver);
         Assert.Equal(0f, Game.Get.Chouchou.HP);
+    }
+
+    // C1L1: off the log's path and out of the snowball's way at (4,1) the hero escapes it and walks up to the door.
+    [Fact]
+    public void BigSnowballIsEscapedOutOfItsWayAndTheLevelEnds()
+    {
+        Start();
+        PlayLevel("C1L1", 5);
+        Run("key RightArrow", "wait 0.6", "key RightArrow", "wait 0.6", "key UpArrow", "wait 6");
+        Assert.Equal(new Vector2(4f, 1f), Game.Get.Chouchou.Pos);
+        Assert.False(Game.Get.GameOver);
+        Run("key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1", "key UpArrow", "wait 1",
+            "key LeftArrow", "wait 1", "key LeftArrow", "wait 8");
+        Assert.Equal(25f, Game.Get.Chouchou.HP);
+        Assert.True(EndLevel.Get.gameObject.activeSelf);
     }
 
     // C0L3: the designer's rat below (4,0): its death grows the bridge and disables the zone on its square.

@@ -241,7 +241,13 @@ public class SpellTests : PlayerTest
         Assert.True(Game.Get.GamePaused);
         Assert.Equal(new[] { "SPELL_HEAL", "SPELL_FIREBOLT", "SPELL_ICE" }, Book());
 
-        // The category's toggle flips, and its change calls the book's UpdateCategory.
+        // The categories are options of one group that may have none on: each change calls the book's UpdateCategory.
+        Run("click Book/Defense");
+        Assert.Equal(new[] { "SPELL_ICE" }, Book());
+        Run("click Book/Utility");
+        Assert.Equal(new[] { "SPELL_HEAL" }, Book());
+        Run("click Book/Utility");
+        Assert.Equal(new[] { "SPELL_HEAL", "SPELL_FIREBOLT", "SPELL_ICE" }, Book());
         Run("click Book/Attack");
         Assert.Equal(new[] { "SPELL_FIREBOLT" }, Book());
         Run("click Grid/SPELL_FIREBOLT");

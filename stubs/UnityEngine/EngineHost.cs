@@ -130,6 +130,7 @@ namespace UnityEngine
         public static void ReleaseMouse(int button) { Input.sPendingUp[button] = true; }
         public static void PressKey(KeyCode key) { Input.sPendingKeysDown.Add(key); }
         public static void ReleaseKey(KeyCode key) { Input.sPendingKeysUp.Add(key); }
+        public static void SetAxis(string axis, float value) { Input.sPendingAxes[axis] = value; }
 
         // ---- frames ----
         public static void RunFor(float seconds)

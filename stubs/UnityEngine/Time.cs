@@ -57,6 +57,7 @@ namespace UnityEngine
         internal static bool[] sPendingDown = new bool[3], sPendingUp = new bool[3];
         internal static HashSet<KeyCode> sKeys = new HashSet<KeyCode>(), sKeysDown = new HashSet<KeyCode>(), sKeysUp = new HashSet<KeyCode>();
         internal static HashSet<KeyCode> sPendingKeysDown = new HashSet<KeyCode>(), sPendingKeysUp = new HashSet<KeyCode>();
+        internal static Dictionary<string, float> sAxes = new Dictionary<string, float>(), sPendingAxes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get { return sMousePosition; } }
         public static bool GetMouseButton(int button) { return button >= 0 && button < 3 && sHeld[button]; }
@@ -66,10 +67,11 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) { return sKeysDown.Contains(key); }
         public static bool anyKey { get { return sKeys.Count > 0 || Array.IndexOf(sHeld, true) >= 0; } }
 
-        // The game reads only the scroll wheel, which the host has not.
+        // The axes (the game reads the scroll wheel) as the host gives them for the frame.
         public static float GetAxis(string axisName)
         {
-            return 0f;
+            float value;
+            return sAxes.TryGetValue(axisName, out value) ? value : 0f;
         }
 
         internal static void BeginFrame()
@@ -87,6 +89,8 @@ namespace UnityEngine
             sKeys.ExceptWith(sKeysUp);
             sPendingKeysDown = new HashSet<KeyCode>();
             sPendingKeysUp = new HashSet<KeyCode>();
+            sAxes = sPendingAxes;
+            sPendingAxes = new Dictionary<string, float>();
         }
 
         internal static void Reset()
@@ -96,6 +100,7 @@ namespace UnityEngine
             sPendingUp = new bool[3];
             sPendingKeysDown.Clear();
             sPendingKeysUp.Clear();
+            sPendingAxes.Clear();
             sKeys.Clear();
             BeginFrame();
             sHeld = new bool[3];

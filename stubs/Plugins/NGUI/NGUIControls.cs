@@ -146,14 +146,35 @@ public class UISlider : UIProgressBar
     }
 }
 
+// Toggles of one group (not 0) are options: turning one on turns the others off.
 public class UIToggle : MonoBehaviour
 {
     public bool value;
+    public int group;
+    public bool optionCanBeNone;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     void OnClick()
     {
-        value = !value;
+        if (group == 0 || optionCanBeNone || !value)
+        {
+            Set(!value);
+        }
+    }
+
+    void Set(bool state)
+    {
+        if (state && group != 0)
+        {
+            foreach (UIToggle other in FindObjectsOfType<UIToggle>())
+            {
+                if (other != this && other.group == group && other.value)
+                {
+                    other.Set(false);
+                }
+            }
+        }
+        value = state;
         EventDelegate.Execute(onChange);
     }
 }
