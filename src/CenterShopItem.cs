@@ -23,7 +23,7 @@ public class CenterShopItem : MonoBehaviour
 
         if ( mCenterItem == null )
             return;
-        mChildTransform = mCenterItem.transform.GetChild(0);
+        mChildTransform = mCenterItem.transform.childCount > 0 ? mCenterItem.transform.GetChild(0) : null;
         if ( mChildTransform == null )
         {
             Debug.LogWarning("No child on currentCenterItem " + mChildTransform);

@@ -126,7 +126,10 @@ public class ChouchouData : MonoBehaviour
 
     void OnDestroy()
     {
-        Save();
+        if (mInstance == this)
+        {
+            Save();
+        }
     }
 
     #region Stats

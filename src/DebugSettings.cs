@@ -106,6 +106,8 @@ public class DebugSettings : MonoBehaviour
         else
         {
             mGodMode        = false;
+            chouchou.Attack = ChouchouData.Get.GetAttack();
+            chouchou.Defense = ChouchouData.Get.GetDefense();
             chouchou.Mana   = ChouchouData.Get.GetMana();
             chouchou.HP     = ChouchouData.Get.Data.HP;
         }

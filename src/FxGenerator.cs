@@ -19,7 +19,7 @@ public class FxGenerator : MonoBehaviour
 
     void Update()
     {
-        if ( Input.GetKey( KeyCode.Space ) )
+        if ( Input.GetKeyDown( KeyCode.Space ) )
         {
             StartLerping();
             Effect.SetActive(true);
@@ -46,6 +46,7 @@ public class FxGenerator : MonoBehaviour
     {
         Activated           = true;
         TimeStartedLerping  = Time.time;
+        StartPosition       = transform.position;
 
         EndPosition         = transform.position + Vector3.forward * Distance;
     }

@@ -136,14 +136,10 @@ public class Game : MonoBehaviour
         mInstance = this;
 
         // check for daily reward
-        if (PlayerPrefs.HasKey("LastDailyRewardTime") && PlayerPrefs.HasKey("LastDailyRewardTime"))
+        if (PlayerPrefs.HasKey("LastDailyRewardTime") && PlayerPrefs.HasKey("LastDailyReward"))
         {
             mLastDailyRewardTime = long.Parse(PlayerPrefs.GetString("LastDailyRewardTime"));
             mLastRewardDay = PlayerPrefs.GetInt("LastDailyReward");
-        }
-        else
-        {
-            gameObject.SetActive(false);
         }
     }
 

@@ -21,7 +21,7 @@ public class GoalShip : MonoBehaviour
         if (filter != null)
             Destroy(filter);
 
-        if (GetComponents<Goal>().Length > 1)
+        if (GetComponents<GoalShip>().Length > 1)
         {
             Debug.LogError("Multiple Goal component on gameobject " + name +
                                        " at pos " + transform.localPosition);
@@ -58,6 +58,7 @@ public class GoalShip : MonoBehaviour
 
     public void SkipCutScene()
     {
+        CancelInvoke();
         if (SkipButton)
         {
             SkipButton.SetActive(false);

@@ -33,14 +33,14 @@ public class HighlightEffect : MonoBehaviour {
 
         if(Activated)
         {
-            if (GetComponent<Renderer>().material != EffectMat)
+            if (GetComponent<Renderer>().sharedMaterial != EffectMat)
             {
                 GetComponent<Renderer>().material = EffectMat;
             }
         }
         else
         {
-            if (GetComponent<Renderer>().material != mDefaultMaterial)
+            if (GetComponent<Renderer>().sharedMaterial != mDefaultMaterial)
             {
                 GetComponent<Renderer>().material = mDefaultMaterial;
             }
@@ -56,7 +56,7 @@ public class HighlightEffect : MonoBehaviour {
 
         if(mTick > IntervalTime)
         {
-            if (GetComponent<Renderer>().material == mDefaultMaterial)
+            if (GetComponent<Renderer>().sharedMaterial == mDefaultMaterial)
             {
                 GetComponent<Renderer>().material = EffectMat;
             }

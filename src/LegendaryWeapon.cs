@@ -16,7 +16,7 @@ public class LegendaryWeapon : MonoBehaviour
     public void FreezeOnHit(System.Object sender, ItemEventArgs e)
     {
         int percent = UnityEngine.Random.Range(0, 100);
-        if (percent <= ICE_PERCENT)
+        if (percent < ICE_PERCENT)
         {
             SpellManager.Get.IceItem(e.Item);
         }

@@ -74,6 +74,7 @@ public class MessageBox : MonoBehaviour
 
         if (icon != Icon.None)
         {
+            Arrow.enabled = true;
             if (icon == Icon.Chouchou)
             {
                 Arrow.flip = UIBasicSprite.Flip.Horizontally;

@@ -80,6 +80,12 @@ public class ParseManager
 		ParseQuery<ParseObject> query = ParseObject.GetQuery("UserData").WhereEqualTo("user", ParseUser.CurrentUser);
 		query.FindAsync().ContinueWith(t =>
 		{
+			if (t.IsFaulted || t.IsCanceled)
+			{
+				Debug.Log("Failed to find user data on Parse: " + t.Exception);
+				return;
+			}
+
             ParseObject data = new ParseObject("UserData");
 
             // Reuse the player's existing user data object if there is one
@@ -102,9 +108,9 @@ public class ParseManager
 					Debug.Log("Failed to save user data to Parse");
 					foreach (Exception e in t2.Exception.InnerExceptions)
 					{
-						ParseException parseException = (ParseException)e;
-						Debug.Log("Error message " + parseException.Message);
-						Debug.Log("Error code: " + parseException.Code);
+						ParseException parseException = e as ParseException;
+						Debug.Log("Error message " + e.Message);
+						Debug.Log("Error code: " + (parseException != null ? parseException.Code.ToString() : "none"));
 					}
 				}
 				else
@@ -127,6 +133,12 @@ public class ParseManager
 		ParseQuery<ParseObject> query = ParseObject.GetQuery("UserData").WhereEqualTo("user", ParseUser.CurrentUser);
 		query.FirstAsync().ContinueWith(t =>
 		{
+			if (t.IsFaulted || t.IsCanceled)
+			{
+				Debug.Log("Failed to load user data from Parse: " + t.Exception);
+				return;
+			}
+
 			ParseObject result = t.Result;
 			byte[] bytes = result["data"] as byte[];
 			
@@ -177,9 +189,9 @@ public class ParseManager
 				Debug.Log("Parse signup failed");
 				foreach (Exception e in t.Exception.InnerExceptions)
 				{
-					ParseException parseException = (ParseException)e;
-					Debug.Log("Error message " + parseException.Message);
-					Debug.Log("Error code: " + parseException.Code);
+					ParseException parseException = e as ParseException;
+					Debug.Log("Error message " + e.Message);
+					Debug.Log("Error code: " + (parseException != null ? parseException.Code.ToString() : "none"));
 				}
 				
 				OnAuthenticationFailed();

@@ -33,7 +33,7 @@ public class PopUpGateAd : MonoBehaviour
             ChouchouData.Get.Data.Progress.Add(progress);
         }
 
-        gameObject.SetActive(false);
+        gameObject.SetActive(true);
     }
     
     public void Hide ()

@@ -72,6 +72,8 @@ public class PopUpWatchVideo : MonoBehaviour
 
     private void HandleAdHidden()
     {
+        AdsManager.Get.RewardedVideoCompleted -= HandleAdCompleted;
+        AdsManager.Get.RewardedVideoHidden -= HandleAdHidden;
         Sound.Get.Unmute();
     }
 }

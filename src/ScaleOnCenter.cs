@@ -35,6 +35,7 @@ public class ScaleOnCenter : MonoBehaviour
 		{
 			Debug.LogWarning(GetType() + " requires " + typeof(UIGrid) + " object in order to work", this);
 			Object.Destroy(this);
+			return;
 		}
 		if (mGrid.arrangement == UIGrid.Arrangement.Horizontal)
 		{

@@ -88,7 +88,8 @@ public class ShopItems : MonoBehaviour
 		// characters throws.
 		string text = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
 		// Instantiate gives the caller a new copy of the loaded texture.
-		Texture2D texture2D = UnityEngine.Object.Instantiate(Resources.Load("ItemsTextures/" + text)) as Texture2D;
+		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + text);
+		Texture2D texture2D = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
 		if (!texture2D)
 		{
 			Debug.LogError("No texture with name " + text + " in ItemsTextures");
@@ -101,7 +102,8 @@ public class ShopItems : MonoBehaviour
 	{
 		ShopItemDesc shopItemDesc = FindShield(index);
 		string text = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
-		Texture2D texture2D = UnityEngine.Object.Instantiate(Resources.Load("ItemsTextures/" + text)) as Texture2D;
+		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + text);
+		Texture2D texture2D = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
 		if (!texture2D)
 		{
 			Debug.LogError("No texture with name " + text + " in ItemsTextures");

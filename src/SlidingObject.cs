@@ -75,7 +75,7 @@ public class SlidingObject : MonoBehaviour
 		}
 		else
 		{
-			if (ShakeCamera)
+			if (ShakeCamera && !Game.Get.GameOver)
 			{
 				float dist = Vector3.Distance(transform.position, Game.Get.Chouchou.transform.position);
             	CameraShake3D.Get.shakeAmount = 0.5f / (2.0f * dist);

@@ -120,6 +120,10 @@ public class TriggerOpenDoor : TriggerAction
             Sound.Get.Play3D("SFX_LargeDoorLifting", transform.localPosition);
             Invoke("OnEndAnimation", mAnimation.clip.length);
         }
+        else
+        {
+            OnEndAnimation();
+        }
     }
 
     void OnEndAnimation()

@@ -61,6 +61,7 @@ public class TriggerRocketLaunch : TriggerAction {
 			mRotationTime = ROTATION_LENGTH;
 		} else {//No Animation
 			Debug.LogWarning(name + " has no Animation component");
+			mRotationTime = ROTATION_LENGTH;
 		}
 
 		mTime = 0;

@@ -235,8 +235,10 @@ public class TutorialAction : TriggerAction {
 	}
 
 	void HandleSpellCast (object sender, MessageEventArgs e) {
-		SpellManager.Get.SpellCast -= HandleSpellCast;
 		mSpellCast = (SpellName)Enum.Parse(typeof(SpellName), e.Message);
+		if(mSpellCast == MustCastSpell) {
+			SpellManager.Get.SpellCast -= HandleSpellCast;
+		}
 	}
 
 	bool ShouldHideOnClick() {

@@ -143,7 +143,7 @@ public class UIGameInfo: MonoBehaviour
             case LabelType.Gold:
                 if (mPreviousValue != ChouchouData.Get.Data.Gold + Game.Get.GoldCount)
                 {
-                    if (FxLocation != null && mPreviousValue < ChouchouData.Get.Data.Gold) PlayFX(false);
+                    if (FxLocation != null && mPreviousValue < ChouchouData.Get.Data.Gold + Game.Get.GoldCount) PlayFX(false);
                     mPreviousValue = Game.Get.GoldCount + ChouchouData.Get.Data.Gold;
                     mText.text = (Game.Get.GoldCount + ChouchouData.Get.Data.Gold).ToString();
                 }
@@ -162,7 +162,7 @@ public class UIGameInfo: MonoBehaviour
             case LabelType.ChouchouLevel:
                 if (mPreviousValue != ChouchouData.Get.Data.XP)
                 {
-                    if (!mFxPlayed && FxLocation != null && mPreviousValue < ChouchouData.Get.Data.Level)
+                    if (!mFxPlayed && FxLocation != null && mPreviousValue < ChouchouData.Get.Data.XP)
                     {
                         PlayFX(true);
                     }
@@ -224,6 +224,7 @@ public class UIGameInfo: MonoBehaviour
             if (mSprite.fillAmount <= 0.3f && Game.Get.Chouchou.HP > 0)
             {
                 Sound.Get.Play("SFX_LowHealth");
+                GameUI.Get.LowHealthVignetting.SetActive(true);
             }
             break;
         case LabelType.Att:

@@ -88,7 +88,8 @@ public class BossTests : PlayerTest
         Assert.Contains("SPELL_FIREBOLT", ChouchouData.Get.Data.Items);
         if (skip)
         {
-            Run("click BalloonSkip");
+            Run("click BalloonSkip", "wait 6");
+            Assert.NotSame(balloon.ShipPosition, Game.Get.Chouchou.transform.parent);   // the skipped flight does not go on
         }
         else
         {

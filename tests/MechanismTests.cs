@@ -160,7 +160,17 @@ public class MechanismTests : PlayerTest
         Run("wait 0.4");
         Assert.Equal(25f - 10f * 100f / 104f, Game.Get.Chouchou.HP, 3);
         Assert.Equal(1, Game.Get.HitByTrap);
-        Run("wait 0.5");
+        // The shake ends with the log, and the camera is back in its place over the hero.
+        float reach = CameraShake3D.Get.shakeAmount;
+        while (CameraShake3D.Get.shakeTime > 0)
+        {
+            reach = CameraShake3D.Get.shakeAmount;
+            EngineHost.Step();
+        }
+        EngineHost.Step();
+        Vector3 place = Game.Get.Chouchou.transform.position + new Vector3(0f, Game.Get.DistanceCamera, Game.Get.CamOffset);
+        Assert.InRange((Camera.main.transform.position - place).magnitude, 0f, 0.2f * reach);
+        Run("wait 0.3");
         Assert.False(rolling.gameObject.activeSelf);
         Assert.False(Game.Get.GameOver);
         Assert.Contains("SFX_Chouchou_Death", Printed("wait 2"));

@@ -132,6 +132,12 @@ public class ShopTests : PlayerTest
         int mute = output.IndexOf("[Sound] mute"), reward = output.IndexOf("Gold reward: 25"), unmute = output.IndexOf("[Sound] unmute");
         Assert.True(mute >= 0 && mute < reward && reward < unmute);
         Assert.Null(Commands.Find("PopUpWatchVideo"));
+
+        // A second video rewards and unmutes once: the first one's handlers are gone.
+        Run("click AddGold");
+        output = Printed("click WatchButton", "wait 0.1");
+        Assert.Equal(60, Saved().Gold);
+        Assert.Equal(2, output.Split("[Sound] unmute").Length);
     }
 
     [Fact]

@@ -69,5 +69,6 @@ namespace UnityEngine
         }
 
         public void CancelInvoke(string methodName) { EngineHost.sInvokes.RemoveAll(e => ReferenceEquals(e.Owner, this) && e.Method == methodName); }
+        public void CancelInvoke() { EngineHost.sInvokes.RemoveAll(e => ReferenceEquals(e.Owner, this)); }
     }
 }
