@@ -833,7 +833,7 @@ public class Game : MonoBehaviour
                 }
 
                 // attack monsters && push item
-                if (((targetItem.Type == ItemType.Monster || targetItem.Type == ItemType.DistanceMonster) && (!DebugSettings.Get.QuickMove)))
+                if ((targetItem.Type == ItemType.Monster || targetItem.Type == ItemType.DistanceMonster) && (!DebugSettings.Get.QuickMove))
                 {
                     //tweak to make chouchou always look at the monster
                     UpdateOrientation(targetItem, GetOppositeOrientation(targetDir));
@@ -880,7 +880,7 @@ public class Game : MonoBehaviour
                 else
                 {
                     // attack hit item (not target)
-                    if ((!DebugSettings.Get.QuickMove))
+                    if (!DebugSettings.Get.QuickMove)
                     {
                         if (Ultimate.Get.IsOn)
                         {
@@ -917,18 +917,18 @@ public class Game : MonoBehaviour
         if (mBackgroundItemsByPos.TryGetValue(GetKey(newPos), out height))
         {
             // only accept horizontal or vertical moves
-            bool isDiagCase = false;
+            bool isStraightMove = false;
             Vector2 MovementDir = newPos - Get.Chouchou.Pos;
             for (int i = 0; i < Directions.Length; i++)
             {
                 if (MovementDir == Directions[i])
                 {
-                    isDiagCase = true;
+                    isStraightMove = true;
                     break;
                 }
             }
 
-            if (isDiagCase)
+            if (isStraightMove)
             {
                 return MovementDir;
             }
@@ -1592,7 +1592,7 @@ public class Game : MonoBehaviour
         {
             moveDirection = mLastMove;
         }
-        if (!(moveDirection.Equals(new Vector2(0, 0))))
+        if (!moveDirection.Equals(new Vector2(0, 0)))
         {
             if (!mSliding && Time.time - mLastMoveTime < MINIMUM_MOVE_TIME)
             {
@@ -1705,8 +1705,8 @@ public class Game : MonoBehaviour
 
         for (int j = 0; j < mItems.Count; j++)
         {
-            Item item2 = mItems[j];
-            if (!item2.Checked)
+            Item item = mItems[j];
+            if (!item.Checked)
             {
                 CheckItem(mItems[j]);
             }

@@ -14,7 +14,7 @@ public class PauseMenuHandler : MonoBehaviour
     public SpellGrid SpellGrid;
 
     private bool mUIWasEnabled;
-    private bool mInputWasEnabled;
+    private bool mInputWasDisabled;
 
     // -------- MonoBehaviour methods --------
     private void Awake()
@@ -66,7 +66,7 @@ public class PauseMenuHandler : MonoBehaviour
 
         gameObject.SetActive(true);
         mUIWasEnabled = GameUI.Get.gameObject.activeSelf;
-        mInputWasEnabled = Game.Get.InputDisabled;
+        mInputWasDisabled = Game.Get.InputDisabled;
         GameUI.Get.Show(false);
         Game.Get.Pause(true);
 
@@ -100,7 +100,7 @@ public class PauseMenuHandler : MonoBehaviour
             ChouchouData.Get.Save();
             Game.Get.Close();
             Game.Get.Resume();
-			Game.Get.InputDisabled = mInputWasEnabled;
+			Game.Get.InputDisabled = mInputWasDisabled;
             Loading.Get.LoadLevel("Map3D");			
         };
     }
@@ -115,7 +115,7 @@ public class PauseMenuHandler : MonoBehaviour
             Sound.Get.Play("GUI_RestartMap");
             ChouchouData.Get.Save();
             Game.Get.Resume();
-			Game.Get.InputDisabled = mInputWasEnabled;
+			Game.Get.InputDisabled = mInputWasDisabled;
 			Game.Get.Close();
 			Loading.Get.LoadLevel(UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         };
@@ -129,7 +129,7 @@ public class PauseMenuHandler : MonoBehaviour
 		PlayerPrefs.SetFloat("MUSIC", MusicVolume.value);
         GameUI.Get.Show(mUIWasEnabled);
         Game.Get.Resume();
-		Game.Get.InputDisabled = mInputWasEnabled;
+		Game.Get.InputDisabled = mInputWasDisabled;
         gameObject.SetActive(false);
     }
 

@@ -51,20 +51,20 @@ public class ScaleOnCenter : MonoBehaviour
 
 	private void Update()
 	{
-		if (!(mDrag.panel == null))
+		if (mDrag.panel != null)
 		{
 			Transform cachedTransform = mDrag.panel.cachedTransform;
 			Vector3 localPosition = cachedTransform.localPosition;
 			for (int i = 0; i < mChildren.Length; i++)
 			{
-				float num = ((!mScrollViewIsHorizontal) ? Mathf.Abs(localPosition.y + mChildren[i].localPosition.y) : Mathf.Abs(localPosition.x + mChildren[i].localPosition.x));
+				float offset = (mScrollViewIsHorizontal ? Mathf.Abs(localPosition.x + mChildren[i].localPosition.x) : Mathf.Abs(localPosition.y + mChildren[i].localPosition.y));
 				// A child one cell from centre gets 1 - 1/4 = 0.75 of its scale and two cells 0.5;
 				// at four cells or more the factor is not positive, and the last scale is left
 				// unchanged.
-				float num2 = 1f - Mathf.Abs(num / mMaxOffset) / 4f;
-				if (num2 > 0f)
+				float factor = 1f - Mathf.Abs(offset / mMaxOffset) / 4f;
+				if (factor > 0f)
 				{
-					mChildren[i].localScale = new Vector3(mStartingScale[i].x * num2, mStartingScale[i].y * num2, mStartingScale[i].z * num2);
+					mChildren[i].localScale = new Vector3(mStartingScale[i].x * factor, mStartingScale[i].y * factor, mStartingScale[i].z * factor);
 				}
 			}
 		}

@@ -86,30 +86,30 @@ public class ShopItems : MonoBehaviour
 		ShopItemDesc shopItemDesc = FindWeapon(index);
 		// The texture name is Name without its first five characters, so a Name shorter than five
 		// characters throws.
-		string text = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
+		string textureName = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
 		// Instantiate gives the caller a new copy of the loaded texture.
-		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + text);
-		Texture2D texture2D = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
-		if (!texture2D)
+		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + textureName);
+		Texture2D texture = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
+		if (!texture)
 		{
-			Debug.LogError("No texture with name " + text + " in ItemsTextures");
+			Debug.LogError("No texture with name " + textureName + " in ItemsTextures");
 			return null;
 		}
-		return texture2D;
+		return texture;
 	}
 
 	public Texture2D GetShieldTexture(int index)
 	{
 		ShopItemDesc shopItemDesc = FindShield(index);
-		string text = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
-		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + text);
-		Texture2D texture2D = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
-		if (!texture2D)
+		string textureName = shopItemDesc.Name.Substring(5, shopItemDesc.Name.Length - 5);
+		UnityEngine.Object asset = Resources.Load("ItemsTextures/" + textureName);
+		Texture2D texture = asset ? UnityEngine.Object.Instantiate(asset) as Texture2D : null;
+		if (!texture)
 		{
-			Debug.LogError("No texture with name " + text + " in ItemsTextures");
+			Debug.LogError("No texture with name " + textureName + " in ItemsTextures");
 			return null;
 		}
-		return texture2D;
+		return texture;
 	}
 
 	private void Load()

@@ -24,15 +24,14 @@ public class SwipeChouchou : MonoBehaviour
 		GetMouseInput();
 		if (mMouseDown)
 		{
-			float num = GetMove();
-			num -= 5f * mSpeed;
-			mSpeed = num * Time.deltaTime + mSpeed;
+			float acceleration = GetMove();
+			acceleration -= FRICTION * mSpeed;
+			mSpeed += acceleration * Time.deltaTime;
 			RotateChouchou();
 		}
 		else if (Mathf.Abs(mSpeed) > Utils.EPSILON)
 		{
-			float num2 = -5f * mSpeed;
-			mSpeed = num2 * Time.deltaTime + mSpeed;
+			mSpeed += -FRICTION * mSpeed * Time.deltaTime;
 			RotateChouchou();
 		}
 	}
@@ -64,9 +63,9 @@ public class SwipeChouchou : MonoBehaviour
 
 	private float GetMove()
 	{
-		Vector2 a = mClickedPos - Input.mousePosition;
+		Vector2 delta = mClickedPos - Input.mousePosition;
 		mClickedPos = Input.mousePosition;
 		// Dragging right gives a negative angle.
-		return 5f * a.x;
+		return ROTATION_SPEED_FACTOR * delta.x;
 	}
 }
