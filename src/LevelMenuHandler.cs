@@ -149,7 +149,7 @@ public class LevelMenuHandler : MonoBehaviour
             return false;
         }
 
-        if (progress == null && (number % 3) == 2)
+        if (progress == null && (number % INC_GATE) == ID_FIRST_GATE)
 		{
 			return true;
 		}

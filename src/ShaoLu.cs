@@ -765,12 +765,12 @@ public class ShaoLu : MonoBehaviour
 
         //Explosion
         Explosion();
-		Vector3 hitiempos = new Vector3 (pos.x, 0, pos.y);
-        Item item2 = Game.Get.AddItem(Items.Get.Find("HitItem"), hitiempos, new Vector3());
-		item2.SetPos (pos);
+		Vector3 hitItemPos = new Vector3 (pos.x, 0, pos.y);
+        Item hitItem = Game.Get.AddItem(Items.Get.Find("HitItem"), hitItemPos, new Vector3());
+		hitItem.SetPos (pos);
         
-        Destroy(item2.gameObject.GetComponent<TriggerHitItem>());
-        mTriggerShaoLu = item2.gameObject.AddComponent<TriggerHitCrystal>();
+        Destroy(hitItem.gameObject.GetComponent<TriggerHitItem>());
+        mTriggerShaoLu = hitItem.gameObject.AddComponent<TriggerHitCrystal>();
         mTriggerShaoLu.ShaoLu = this;
 
         mDelayOnTheGround = 0;
@@ -788,12 +788,12 @@ public class ShaoLu : MonoBehaviour
             pos.x = impact.x;
             pos.y = impact.z;
 
-            Item code;
+            Item item;
 
-            if (Game.Get.ItemsByPos.TryGetValue(Game.GetKey(pos), out code) && code.Type == ItemType.Empty)
+            if (Game.Get.ItemsByPos.TryGetValue(Game.GetKey(pos), out item) && item.Type == ItemType.Empty)
             {
-                Game.Get.ApplyBossDamage(code, Damage);
-                IceItem(code, DelayOnGround);
+                Game.Get.ApplyBossDamage(item, Damage);
+                IceItem(item, DelayOnGround);
             }
         }
     }

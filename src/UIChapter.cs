@@ -86,19 +86,18 @@ public class UIChapter : MonoBehaviour
 		}
 		else if (mMouseDown)
 		{
-			Vector2 vector = GetMove();
+			Vector2 acceleration = GetMove();
 			// Acceleration is the drag from GetMove minus 5 times speed: with GetMove giving 60,
 			// speed 10 and a 0.02 s frame, speed becomes 10 + 10 * 0.02 = 10.2.
-			vector -= 5f * mSpeed;
-			mSpeed = vector * Time.deltaTime + mSpeed;
+			acceleration -= FRICTION * mSpeed;
+			mSpeed += acceleration * Time.deltaTime;
 			Move();
 		}
 		else if (mSpeed.sqrMagnitude > Utils.EPSILON)
 		{
 			// With friction alone, speed 10 drops to 9 after 0.02 s, and this repeats until its
 			// squared length falls below Utils.EPSILON.
-			Vector2 vector2 = -5f * mSpeed;
-			mSpeed = vector2 * Time.deltaTime + mSpeed;
+			mSpeed += -FRICTION * mSpeed * Time.deltaTime;
 			Move();
 		}
 	}
@@ -106,10 +105,10 @@ public class UIChapter : MonoBehaviour
 	private void OnEnable()
 	{
 		mStartingPos = base.transform.localPosition;
-		ShopItemDesc shopItemDesc = ShopItems.Get.FindWeapon(ChouchouData.Get.Data.Weapon);
-		Chouchou.transform.GetChild(0).GetComponent<EquipItemsOnMesh>().EquipItem(shopItemDesc);
-		ShopItemDesc shopItemDesc2 = ShopItems.Get.FindShield(ChouchouData.Get.Data.Shield);
-		Chouchou.transform.GetChild(0).GetComponent<EquipItemsOnMesh>().EquipItem(shopItemDesc2);
+		ShopItemDesc weapon = ShopItems.Get.FindWeapon(ChouchouData.Get.Data.Weapon);
+		Chouchou.transform.GetChild(0).GetComponent<EquipItemsOnMesh>().EquipItem(weapon);
+		ShopItemDesc shield = ShopItems.Get.FindShield(ChouchouData.Get.Data.Shield);
+		Chouchou.transform.GetChild(0).GetComponent<EquipItemsOnMesh>().EquipItem(shield);
 		BackgroundTexture.mainTexture = Resources.Load("ChaptersTextures/" + Global.Get.CurrentChapter) as Texture;
 	}
 
@@ -152,8 +151,8 @@ public class UIChapter : MonoBehaviour
 		// The level position, scaled by FinalScale, is projected onto the path: StartPos (0,0),
 		// EndPos (1000,0), FinalScale 2 and a level at (300,50) give (-600,0), which is not
 		// clamped.
-		Vector3 vector = level.transform.localPosition * FinalScale - StartPos.localPosition;
-		Vector3 to = -(StartPos.localPosition + Vector3.Dot(vector, mMoveDir) * mMoveDir);
+		Vector3 levelOffset = level.transform.localPosition * FinalScale - StartPos.localPosition;
+		Vector3 to = -(StartPos.localPosition + Vector3.Dot(levelOffset, mMoveDir) * mMoveDir);
 		if (skipTween)
 		{
 			base.transform.localPosition = to;
@@ -164,7 +163,7 @@ public class UIChapter : MonoBehaviour
 			mTweenPosition = TweenPosition.Begin(base.gameObject, 0.5f, to);
 			Invoke("ResetMove", 0.5f);
 		}
-		if (level.LevelStatus != 0)
+		if (level.LevelStatus != Level.Status.Locked)
 		{
 			Chouchou.transform.localScale = new Vector3(ChouchouScale, ChouchouScale, ChouchouScale);
 			Chouchou.SetActive(true);
@@ -176,19 +175,19 @@ public class UIChapter : MonoBehaviour
 	{
 		Vector3 localPosition = base.transform.localPosition;
 		// Subtracting speed makes the map follow the finger, so dragging left lowers x.
-		float num = localPosition.x - mSpeed.x;
-		float num2 = localPosition.y - mSpeed.y;
+		float x = localPosition.x - mSpeed.x;
+		float y = localPosition.y - mSpeed.y;
 		// Bounds are the path ends negated and scaled by FinalScale, so they assume the zoom has
 		// finished.
-		float min = (0f - EndPos.localPosition.x) * FinalScale;
-		float min2 = (0f - EndPos.localPosition.y) * FinalScale;
-		float max = (0f - StartPos.localPosition.x) * FinalScale;
-		float max2 = (0f - StartPos.localPosition.y) * FinalScale;
-		num = Mathf.Max(num, min);
-		num2 = Mathf.Max(num2, min2);
-		num = Mathf.Min(num, max);
-		num2 = Mathf.Min(num2, max2);
-		localPosition = new Vector3(num, num2, 0f);
+		float minX = -EndPos.localPosition.x * FinalScale;
+		float minY = -EndPos.localPosition.y * FinalScale;
+		float maxX = -StartPos.localPosition.x * FinalScale;
+		float maxY = -StartPos.localPosition.y * FinalScale;
+		x = Mathf.Max(x, minX);
+		y = Mathf.Max(y, minY);
+		x = Mathf.Min(x, maxX);
+		y = Mathf.Min(y, maxY);
+		localPosition = new Vector3(x, y, 0f);
 		base.transform.localPosition = localPosition;
 	}
 
@@ -207,9 +206,9 @@ public class UIChapter : MonoBehaviour
 
 	private Vector2 GetMove()
 	{
-		Vector2 vector = mClickedPos - Input.mousePosition;
+		Vector2 drag = mClickedPos - Input.mousePosition;
 		mClickedPos = Input.mousePosition;
-		return 5f * Vector3.Dot(vector, mMoveDir) * mMoveDir;
+		return SPEED_FACTOR * Vector3.Dot(drag, mMoveDir) * mMoveDir;
 	}
 
 	private void ResetMove()
