@@ -33,8 +33,8 @@ public class BigSnowball : TriggerAction {
 		if (Game.Get.InputDisabled) {
 			return;
 		}
-		float move = transform.position.z - Game.Get.Chouchou.transform.position.z;
-		CameraShake3D.Get.shakeAmount = 1 / (2 * Mathf.Max (1, Mathf.Abs (move)));
+		float distance = transform.position.z - Game.Get.Chouchou.transform.position.z;
+		CameraShake3D.Get.shakeAmount = 1 / (2 * Mathf.Max (1, Mathf.Abs (distance)));
 		UpdateMove ();
 	}
 

@@ -180,7 +180,6 @@ public class DistanceMonster : Monster {
 
 	void HandleDistanceAttackPlayed (object sender, EventArgs e) {
 		mRadialFill.enabled = false;
-		Vector3 src, dst;
 		Vector3 chouPos = Game.Get.Chouchou.transform.position;
 		Anim anim = sender as Anim;
 		anim.DistanceAttackPlayed -= new Anim.EventHandler (HandleDistanceAttackPlayed);
@@ -192,9 +191,9 @@ public class DistanceMonster : Monster {
 		float diff = mPath[0].y - chouPos.y;
 		chouPos.y += diff;
 		float distance = Vector3.Distance(mPath[0], chouPos);
-		Vector3 path = Vector3.MoveTowards(mPath[0], chouPos, distance * 0.5f);
-		path.y += Mathf.Tan(Mathf.Deg2Rad * PROJECTILE_ANGLE) * distance/2;
-		mPath[1] = path;
+		Vector3 midPoint = Vector3.MoveTowards(mPath[0], chouPos, distance * 0.5f);
+		midPoint.y += Mathf.Tan(Mathf.Deg2Rad * PROJECTILE_ANGLE) * distance/2;
+		mPath[1] = midPoint;
 		chouPos.y -= diff;
 		mPath[2] = chouPos;
 		

@@ -147,9 +147,9 @@ public class EndLevel : MonoBehaviour
 		Sound.Get.Play("GUI_ExitMap");
 		Game.Get.Close();
 		int currentChapter = Global.Get.CurrentChapter;
-		int num = Global.Get.CurrentLevel.Number + 1;
+		int nextLevel = Global.Get.CurrentLevel.Number + 1;
 		int levelCount = ChapterManager.Get.ChapterList[currentChapter].LevelCount;
-		if (num < levelCount)
+		if (nextLevel < levelCount)
 		{
 			Global.Get.Menu = MenuManager.MenuType.ChapterSelection;
 			Loading.Get.LoadLevel("Map3D");
@@ -212,18 +212,18 @@ public class EndLevel : MonoBehaviour
 		{
 			// The daily bonus applies to XP only and truncates: 130 XP with an XP_BONUS of 20
 			// gives (int)(130 * 1.2) = 156.
-			mXpWon = (int)((float)mXpWon * (1f + DailyReward.XP_BONUS / 100f));
+			mXpWon = (int)(mXpWon * (1f + DailyReward.XP_BONUS / 100f));
 		}
 		while (true)
 		{
 			mXpElapsedTime += Time.deltaTime;
-			if (mXpElapsedTime > 0.5f)
+			if (mXpElapsedTime > ANIM_LENGTH)
 			{
 				break;
 			}
 			// Shown XP grows linearly over 0.5 s: with 100 XP won, 0.25 s in adds 50. The loop
 			// exits before the end, so the line after it sets the exact total.
-			int xp = Mathf.RoundToInt((float)mXpWon * mXpElapsedTime / 0.5f);
+			int xp = Mathf.RoundToInt(mXpWon * mXpElapsedTime / ANIM_LENGTH);
 			ChouchouData.Get.Data.XP = mSaveXp + xp;
 			yield return null;
 		}
@@ -245,11 +245,11 @@ public class EndLevel : MonoBehaviour
 		while (true)
 		{
 			mGoldElapsedTime += Time.deltaTime;
-			if (mGoldElapsedTime > 0.5f)
+			if (mGoldElapsedTime > ANIM_LENGTH)
 			{
 				break;
 			}
-			int gold = Mathf.RoundToInt((float)mGoldWon * mGoldElapsedTime / 0.5f);
+			int gold = Mathf.RoundToInt(mGoldWon * mGoldElapsedTime / ANIM_LENGTH);
 			ChouchouData.Get.Data.Gold = mSaveGold + gold;
 			yield return null;
 		}

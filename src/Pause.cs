@@ -8,9 +8,9 @@ public class Pause : MonoBehaviour
         if (Input.GetMouseButtonDown(0))
         {
             Vector3 mousePos = Utils.GetWorldPositionOnPlane(Input.mousePosition, transform.position.z);
-            Vector2 ray = new Vector2(mousePos.x, mousePos.y);
+            Vector2 point = new Vector2(mousePos.x, mousePos.y);
 
-            if (this.GetComponent<Collider2D>() == Physics2D.OverlapPoint(ray))
+            if (this.GetComponent<Collider2D>() == Physics2D.OverlapPoint(point))
             {
                 Game.Get.LoadLevel();
             }

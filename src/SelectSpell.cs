@@ -15,8 +15,7 @@ public class SelectSpell : MonoBehaviour {
         
         mSprite = GetComponent<UISprite>();
 
-        string spellName = string.Empty;
-        spellName = ChouchouData.Get.GetSpell(SpellNumber);
+        string spellName = ChouchouData.Get.GetSpell(SpellNumber);
         ShopItemDesc shopItemDesc = ShopItems.Get.FindSpell(spellName);
 
         if (shopItemDesc != null)

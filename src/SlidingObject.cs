@@ -181,7 +181,7 @@ public class SlidingObject : MonoBehaviour
 	{
 		for (int i = Width / 2; i >= -Width / 2; i--)
 		{
-			if (-((float)Width) / 2.0f == i)
+			if (-(float)Width / 2.0f == i)
 			{
 				break;
 			}

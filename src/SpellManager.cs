@@ -736,22 +736,22 @@ public class SpellManager : MonoBehaviour
 			target = mTarget;
 		}
 		
-		TriggerTimer timer = (target).gameObject.GetComponent<TriggerTimer>();
+		TriggerTimer timer = target.gameObject.GetComponent<TriggerTimer>();
 		if (timer == null)
 		{
-			float rot = (target).transform.rotation.eulerAngles.y;
+			float rot = target.transform.rotation.eulerAngles.y;
 			rot = Mathf.RoundToInt(rot / 90.0f) * 90.0f;
 			target.transform.localEulerAngles = new Vector3(0, rot, 0);
 
 			
-			GameObject iceBlock = Instantiate(GetIceBlockResource()) as GameObject;
-			iceBlock.name = iceBlock.name.Replace("(Clone)", string.Empty);
-			iceBlock.transform.SetParent((target).transform, false);
+			GameObject iceBlockObject = Instantiate(GetIceBlockResource()) as GameObject;
+			iceBlockObject.name = iceBlockObject.name.Replace("(Clone)", string.Empty);
+			iceBlockObject.transform.SetParent(target.transform, false);
 
-			IceBlock iceblock = (target).gameObject.AddComponent<IceBlock>();
+			IceBlock iceblock = target.gameObject.AddComponent<IceBlock>();
 			iceblock.Init(true, true);
 	
-			timer = (target).gameObject.AddComponent<TriggerTimer>();
+			timer = target.gameObject.AddComponent<TriggerTimer>();
 		}
 		timer.Delay = ICE_DURATION;
 	}
@@ -803,13 +803,13 @@ public class SpellManager : MonoBehaviour
 		Vector3 dir = mTarget.transform.localPosition - Game.Get.Chouchou.transform.localPosition;
 		dir.Normalize();
 
-		Vector2 newPos = new Vector2(dir.x, dir.z);
+		Vector2 offset = new Vector2(dir.x, dir.z);
 		Item item;
-		if (Game.Get.ItemsByPos.TryGetValue(Game.GetKey(mTarget.Pos + newPos), out item))
+		if (Game.Get.ItemsByPos.TryGetValue(Game.GetKey(mTarget.Pos + offset), out item))
 		{
-			Vector2 target = mTarget.Pos;
+			Vector2 targetPos = mTarget.Pos;
 			mTarget.SetPos(item.Pos);
-			item.SetPos(target);
+			item.SetPos(targetPos);
 		}
 	}
 
@@ -842,13 +842,13 @@ public class SpellManager : MonoBehaviour
 	#region Save/Load
 	private void Load()
 	{
-		TextAsset bindingText = Resources.Load<TextAsset>("Spells");
-		if (bindingText == null)
+		TextAsset spellsText = Resources.Load<TextAsset>("Spells");
+		if (spellsText == null)
 		{
 			Debug.LogError("Spells.xml not found");
 		}
 
-		SpellList = Serialization.DeserialiseFromTextAsset<List<Spell>>(bindingText);
+		SpellList = Serialization.DeserialiseFromTextAsset<List<Spell>>(spellsText);
 	}
 
 	private void SaveToFile()
