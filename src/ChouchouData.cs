@@ -144,7 +144,7 @@ public class ChouchouData : MonoBehaviour
         float attack = currentSword.Bonus;
         for (int i = 0; i < upgradeLevel; i++)
         {
-            attack += System.Math.Min(Mathf.Max(1, ((float)attack) * UPGRADE_PERCENT), UPGRADE_MAX);
+            attack += System.Math.Min(Mathf.Max(1, attack * UPGRADE_PERCENT), UPGRADE_MAX);
         }
         return (int)attack;
     }
@@ -153,7 +153,7 @@ public class ChouchouData : MonoBehaviour
         float defense = currentShield.Bonus;
         for (int i = 0; i < upgradeLevel; i++)
         {
-            defense += System.Math.Min(Mathf.Max(1, ((float)defense) * UPGRADE_PERCENT), UPGRADE_MAX);
+            defense += System.Math.Min(Mathf.Max(1, defense * UPGRADE_PERCENT), UPGRADE_MAX);
         }
         return (int)defense;
     }

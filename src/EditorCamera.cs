@@ -14,7 +14,7 @@ public class EditorCamera : MonoBehaviour
     {
         Vector3 ratio = mCamera.ScreenToViewportPoint(Input.mousePosition);
 
-        if (!(!Input.anyKey && !Input.GetMouseButton(2) && Input.GetAxis("Mouse ScrollWheel") == 0f) &&
+        if ((Input.anyKey || Input.GetMouseButton(2) || Input.GetAxis("Mouse ScrollWheel") != 0f) &&
             ratio.x >= 0 && ratio.x <= 1 &&
             ratio.y >= 0 &&  ratio.y <= 1)
         {
