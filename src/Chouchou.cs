@@ -11,7 +11,7 @@ public class Chouchou : Item {
 	
 	int mShield;
 	GameObject mShieldObject;
-	GameObject mElectrictyAura;
+	GameObject mElectricityAura;
 
 	Anim mUltimateAnim;
 
@@ -38,7 +38,7 @@ public class Chouchou : Item {
 		XP = desc.GetXp ();
 		EquipItemsOnMesh equip = GetComponent<EquipItemsOnMesh> ();
 		mShieldObject = equip.ShieldFX;
-		mElectrictyAura = equip.ElectricityAura;
+		mElectricityAura = equip.ElectricityAura;
 		mUltimateAnim = transform.Find ("UltimateChouchou").GetComponent<Anim> ();
 		mAnim = transform.Find ("CHOUCHOU_T_Position").GetComponent<Anim> ();
 		base.Init (desc);
@@ -92,7 +92,7 @@ public class Chouchou : Item {
 
 	System.Collections.IEnumerator GoToUltimate () {
 		Game.Get.InputDisabled = true;
-		mElectrictyAura.SetActive (true);
+		mElectricityAura.SetActive (true);
 		yield return new WaitForSeconds (0.2f);
 		while (Game.Get.GamePaused) {
 			yield return null;
@@ -107,7 +107,7 @@ public class Chouchou : Item {
 		FxManager.Get.Play (FX.Bang, this.transform.position + 0.34f * Vector3.up);
 		SwitchAnims ();
 		Ultimate.Get.SwitchIcon ();
-		mElectrictyAura.SetActive (false);
+		mElectricityAura.SetActive (false);
 		Game.Get.InputDisabled = false;
 		yield return null;
 	}

@@ -80,7 +80,7 @@ public class GenerateShopPanel : MonoBehaviour
             return;
 
         foreach (ShopItemDesc itemDesc in mShopItemsList)
-            if ((itemDesc.Type == ItemType))
+            if (itemDesc.Type == ItemType)
                 mItemsList.Add(itemDesc);
         Show();
     }
@@ -136,13 +136,13 @@ public class GenerateShopPanel : MonoBehaviour
         // To center on object due to NGUI issue
         Vector3 targetPos = targetItem.localPosition;
         Transform parent = transform.parent;
-        UICenterOnChild mScrollChild = parent.GetChild(0).GetComponent<UICenterOnChild>();
+        UICenterOnChild centerOnChild = parent.GetChild(0).GetComponent<UICenterOnChild>();
 
         transform.localPosition = new Vector3(0, 120, 0);
         parent.GetComponent<UIScrollView>().DisableSpring();
         parent.GetComponent<UIPanel>().clipOffset = new Vector2(targetPos.x, targetPos.y);
         parent.localPosition = new Vector3(-targetPos.x, parent.localPosition.y, 0);
-        mScrollChild.CenterOn(targetItem);
+        centerOnChild.CenterOn(targetItem);
     }
 	private void CreateContainer(List<ShopItemDesc> shopItemsList)
 	{

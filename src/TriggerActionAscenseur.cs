@@ -36,7 +36,7 @@ public class TriggerActionAscenseur : TriggerAction {
         int retValue;
         if (!Game.Get.BackgroundItemsByPos.TryGetValue(oldPos, out retValue))
         {
-            Game.Get.BackgroundItemsByPos.Add(oldPos, (int)Mathf.RoundToInt(Target.position.y));
+            Game.Get.BackgroundItemsByPos.Add(oldPos, Mathf.RoundToInt(Target.position.y));
         }
     }
 	
@@ -137,7 +137,7 @@ public class TriggerActionAscenseur : TriggerAction {
             mDecelerate = false;
             mReverse = !mReverse;
             Destination = mPosition;
-            Game.Get.BackgroundItemsByPos.Add(Game.GetKey(pos), (int)Mathf.RoundToInt(Target.position.y));
+            Game.Get.BackgroundItemsByPos.Add(Game.GetKey(pos), Mathf.RoundToInt(Target.position.y));
 
 			if (mItem == Game.Get.Chouchou)
 			{
