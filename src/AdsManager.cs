@@ -26,7 +26,7 @@ public class AdsManager : MonoBehaviour
 
 	public event EventHandler RewardedVideoHidden;
 
-	public event EventHandler InsterstitialCompleted;
+	public event EventHandler InterstitialCompleted;
 
 	private void Awake()
 	{
@@ -99,12 +99,12 @@ public class AdsManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// An interstitial closing is reported as InsterstitialCompleted.
+	/// An interstitial closing is reported as InterstitialCompleted.
 	/// </summary>
 	private void OnInterstitialHidden()
 	{
 		Debug.Log("Interstitial hidden.");
-		OnInsterstitialCompleted();
+		OnInterstitialCompleted();
 	}
 
 	/// <summary>
@@ -127,11 +127,11 @@ public class AdsManager : MonoBehaviour
 		}
 	}
 
-	public void OnInsterstitialCompleted()
+	public void OnInterstitialCompleted()
 	{
-		if (this.InsterstitialCompleted != null)
+		if (this.InterstitialCompleted != null)
 		{
-			this.InsterstitialCompleted();
+			this.InterstitialCompleted();
 		}
 	}
 }
